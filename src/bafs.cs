@@ -1,0 +1,104 @@
+using UnityEngine;
+using UnityScript.Lang;
+using System.Collections;
+
+/// <summary>
+/// Queues stat-change indicators per character, spacing them at least bafs_delta seconds apart and
+/// tilting close ones alternately.
+/// </summary>
+[System.Serializable]
+public class bafs : MonoBehaviour {
+	public float bafs_delta = 0.43f;
+	
+	public float deviation_time = 0.43f;
+	public Array atl = new Array();
+	public Array bafs_live = new Array();
+	public float bafs_time_last = 0;
+	
+	public float deviation_angle = 15.0f;
+	public int id = 0;
+	
+	public IEnumerator US_BAF(string msg, bool immediately, bool callback, bool depended) {
+		id++;
+		string target = funcs.Part(msg, 1, "1");
+		string dir = funcs.Part(msg, 2, "DEF");
+		if (dir == "0") {
+			dir = "DEF";
+		} else if (dir == "1") {
+			dir = "DEX";
+		} else if (dir == "2") {
+			dir = "RAG";
+		} else if (dir == "3") {
+			dir = "STR";
+		} else if (dir == "4") {
+			dir = "VIT";
+		}
+		string BL = funcs.Part(msg, 3, "34");
+		// Values without a minus sign get an explicit "+", so "34" becomes "+34".
+		if (!BL.Contains("-")) BL = "+" + BL;
+		
+		object cx = funcs.GetUserOrEnemyCharacterScript(target);
+		if (Boo.Lang.Runtime.RuntimeServices.ToBool(cx)) {
+		
+			BafInfo bi = null;
+			
+			if (atl.length > 0) {
+				bi = (BafInfo)atl[atl.length-1];
+			} else if (bafs_live.length > 0) {
+				bi = (BafInfo)bafs_live[bafs_live.length-1];
+			}
+			
+			var tfx = bi==null ? null : bi.sfx_react;
+			// Tilt applies only when the previous indicator appeared within deviation_time
+			// seconds.
+			var canDeviation = bi!=null && Time.time-bi.create_time < deviation_time;
+			
+			if (canDeviation && tfx) {
+				if (!tfx.do_translate) {
+					tfx.do_translate = true;
+					tfx.SetDeviationAngle(GetDeviationAngle());
+				}
+			}
+			
+			
+			atl.push( new BafInfo(id, dir, BL, false));
+			// Waits until bafs_delta has passed since the last shown indicator; concurrent calls
+			// each poll here.
+			while(Time.time - bafs_time_last < bafs_delta)
+				yield return null;
+			
+			if (0 < atl.length) {
+				bafs_time_last = Time.time;
+				var baf = (BafInfo)atl.shift();
+				baf.Show(cx, this, canDeviation);
+				bafs_live.push(baf);
+				
+				if (bi!=null && canDeviation && baf.sfx_react!=null) {
+					// A zero tan means no angle was set yet, so only then is one assigned.
+					if (baf.sfx_react.tan==0) baf.sfx_react.SetDeviationAngle(GetDeviationAngle());
+					baf.sfx_react.do_translate = true;
+				}
+			}
+		}
+		
+		yield return null;
+	}
+	
+	public void Clear() {
+		atl = new Array();
+		bafs_live = new Array();
+		bafs_time_last = 0;
+	}
+	
+	public float GetDeviationAngle() {
+		var a = deviation_angle;
+		// Flips sign on each call so consecutive tilts alternate, 15 then -15 then 15.
+		deviation_angle *= -1;
+		return a;
+	}
+
+	public void Main() {
+		
+	}
+
+}
