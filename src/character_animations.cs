@@ -7,7 +7,7 @@ using UnityScript.Lang;
 
 [Serializable]
 public class character_animations : MonoBehaviour{
-  private AnimationTypes type;
+  public AnimationTypes type;
   private AnimationTypes last_loaded_type;
   
   /* Constructor Character_animations */

@@ -11,7 +11,7 @@ public class character_body : UnityEngine.MonoBehaviour
 
 	private object armor;
 
-	private object animations;
+	public object animations;
 
 	private UnityEngine.Vector3 size;
 
@@ -19,7 +19,7 @@ public class character_body : UnityEngine.MonoBehaviour
 
 	private UnityScript.Lang.Array powers;
 
-	private UnityEngine.GameObject lastLoadedArmor;
+	public UnityEngine.GameObject lastLoadedArmor;
 
 	public bool hairs_off;
 

@@ -287,6 +287,7 @@ public class flash_commands : MonoBehaviour {
         GameObject a = new GameObject("battle");
         a.AddComponent("battle");
         flash.Send(@params.UR_LOAD_COMPLETE.ToString());
+        demo.show_loadscreen = false;
         yield return new WaitForSeconds(0.2f);
         yield break;
     }

@@ -639,7 +639,7 @@ public class  gui_dialogs : MonoBehaviour {
         // block selected.
         if(timeout > 0){
             int index = -1;
-            gui.dialogs.block_active_index = index;
+            block_active_index = index;
         }
     }
 }

@@ -283,12 +283,12 @@ public class maneken_impl : MonoBehaviour
                 // reached.
                 foreach (var action in scnrio.maneken_actions)
                 {
-                    if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(action[0], frame_no))
+                    if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(((object[])action)[0], frame_no))
                     {
                         var m_user_id = (string)((character)gameObject.GetComponent("character")).user_id;
-                        ((character)gameObject.GetComponent("character")).scenarios.Play(true, action[1], "0", "0", "0",
+                        UnityScript.Lang.UnityRuntimeServices.Invoke(((character)gameObject.GetComponent("character")).scenarios, "Play", new object[] { true, ((object[])action)[1], "0", "0", "0",
                                                                             "-1",
-                                        "0", "0", false, false, false, true);
+                                        "0", "0", false, false, false, true }, typeof(MonoBehaviour));
                     }
                 }
             }
