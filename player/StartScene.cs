@@ -42,14 +42,7 @@ public static class StartScene
 				continue;
 			}
 			Component c = core.AddComponent(name);
-			if (c is gui g)
-			{
-				g.cursor_default = Blank();
-				g.cursor_link = Blank();
-				g.unicode_font = new Font();
-				g.styleControlpanelList = new GUIStyle();
-			}
-			else if (c is gui_dialogs dialogs)
+			if (c is gui_dialogs dialogs)
 			{
 				dialogs.action_forward = new GUIStyle();
 				dialogs.action_left = new GUIStyle();

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 [Serializable]
 public class ShieldUvAnimation : MonoBehaviour {
-	public float speed = 0.25f;
+	private float speed = 0.25f;
 
 	public void Update() {
 		Renderer r = gameObject.renderer;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 [Serializable]
 public class asset_proxy {
-	public AssetBundle bundle;
+	protected AssetBundle bundle;
 
 	public static asset_proxy New(AssetBundle b) {
 		asset_proxy p = new asset_proxy();

@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 [Serializable]
 public class asset_proxy_pair : asset_proxy {
-	public AssetBundle second;
+	private AssetBundle second;
 
 	public static asset_proxy NewPair(AssetBundle first, AssetBundle second) {
 		asset_proxy_pair p = new asset_proxy_pair();

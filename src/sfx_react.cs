@@ -13,8 +13,8 @@ public class sfx_react : MonoBehaviour {
 	/// Sideways drift per unit of rise; 0 means no angle was set yet.
 	/// </summary>
 	public float tan = 0;
-	public float lifetime = 1.5f;
-	public float speed = 0.8f;
+	private float lifetime = 1.5f;
+	private float speed = 0.8f;
 	private float age = 0;
 
 	public void SetDeviationAngle(float degrees) {
