@@ -73,7 +73,7 @@ public class character_body : UnityEngine.MonoBehaviour
 		this.animations = (object)((UnityEngine.Component)(object)base.gameObject.AddComponent("character_animations"));
 		// Shadows are turned off and off-screen updates forced on the renderers that exist at
 		// Start. Parts added later are not changed.
-		object obj = (object)((UnityEngine.Component)(object)base.gameObject).GetComponentsInChildren(typeof(UnityEngine.SkinnedMeshRenderer));
+		object obj = (object)base.gameObject.GetComponentsInChildren(typeof(UnityEngine.SkinnedMeshRenderer));
 		if (!RuntimeServices.ToBool(obj))
 		{
 			return;

@@ -11,8 +11,8 @@
 //   material NAME [R G B [A]] [PROPERTY ...]    a standalone Material, its color and extra property names
 // VALUE is read by the member's type: text, number, true/false, "X Y Z" (Vector3), "X Y" (Vector2), "R G B [A]"
 // (Color), an enum name, null, "@root/child[:Type]" (an object of the bundle: the GameObject, its Transform or
-// its component of that class), "@NAME" (a named asset or clip), "new [W H]" (a blank Material, Mesh or
-// Texture2D) or "[a, b, ...]" (an array or list of those).
+// its component of that class), "@NAME" (a named asset or clip), "new [W H]" (a blank Material, Mesh,
+// GUISkin or Texture2D) or "[a, b, ...]" (an array or list of those).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -159,6 +159,7 @@ namespace UnityEngine
 				if (t.IsAssignableFrom(typeof(Material))) return new Material();
 				if (t.IsAssignableFrom(typeof(Texture2D))) return new Texture2D(w.Length > 2 ? (int)Num(w[1]) : 64, w.Length > 2 ? (int)Num(w[2]) : 64);
 				if (t.IsAssignableFrom(typeof(Mesh))) return new Mesh();
+				if (t.IsAssignableFrom(typeof(GUISkin))) return new GUISkin();
 				throw new ArgumentException("cannot make a new " + t.Name);
 			}
 			if (t == typeof(bool)) return bool.Parse(s);

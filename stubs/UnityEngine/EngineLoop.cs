@@ -146,6 +146,9 @@ namespace UnityEngine
 
 		static void RunCoroutines()
 		{
+			// waiters of finished downloads go first, so a download is handled before anyone polling it sees it done
+			foreach (var co in Coroutines.ToArray())
+				if (!co.EngineDone && co.EngineWaitOn is IEngineWait && co.EngineStepFrame < Frame && Ready(co)) Resume(co);
 			foreach (var co in Coroutines.ToArray())
 				if (!co.EngineDone && co.EngineStepFrame < Frame && Ready(co)) Resume(co);
 			// waiters of routines that ended during this pass go on in the same frame

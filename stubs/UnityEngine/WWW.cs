@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once, http(s):// through HttpClient in the background.
+// Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once but done only from the next frame on,
+// as a real download is; http(s):// through HttpClient in the background.
 using System;
 using System.IO;
 using System.Net.Http;
@@ -19,10 +20,12 @@ namespace UnityEngine
 		bool engineDone;
 		AssetBundle engineBundle;
 		bool engineBundleRead;
+		readonly int engineReadyFrame;
 
 		public WWW(string url)
 		{
 			engineUrl = url ?? "";
+			engineReadyFrame = EngineLoop.Frame + 1;
 			try {
 				if (engineUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || engineUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) {
 					engineCancel = new CancellationTokenSource();
@@ -48,7 +51,7 @@ namespace UnityEngine
 
 		bool EngineCheck()
 		{
-			if (engineDone) return true;
+			if (engineDone) return EngineLoop.Frame >= engineReadyFrame;
 			if (!engineTask.IsCompleted) return false;
 			if (engineTask.Status == TaskStatus.RanToCompletion) engineBytes = engineTask.Result;
 			else engineError = engineTask.IsCanceled ? "aborted" : (engineTask.Exception.InnerException ?? engineTask.Exception).Message;
