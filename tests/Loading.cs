@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class Loading
+public class Loading : IDisposable
 {
 	const string Sample = "armor(6#4098,6#4352,6#4104,6#4224,6#4112,6#4097,6#4100);head(0,0,8,152);skin()";
 
@@ -23,13 +23,28 @@ public class Loading
 		return Path.Combine(dir.FullName, "stubs", "assets") + "/";
 	}
 
-	/// <summary>A new start scene with the settings and the bundle cache of earlier tests cleared, pointed at the asset server.</summary>
-	static Game Start(string prefs = null)
+	/// <summary>Settings that these tests change, back to their defaults before and after each test.</summary>
+	static void Defaults()
 	{
 		@params.LOAD_LIGHT_ARENA = false;
 		@params.LIGHTMODE = false;
 		@params.LOAD_ARMOR = true;
-		@params.ADDITIONAL_ANIMATIONS = true;
+		@params.ASSETS_CACHE_SIZE = 64 * 1024 * 1024;
+	}
+
+	public Loading()
+	{
+		Defaults();
+	}
+
+	public void Dispose()
+	{
+		Defaults();
+	}
+
+	/// <summary>A new start scene with an empty bundle cache, pointed at the asset server.</summary>
+	static Game Start(string prefs = null)
+	{
 		assets_downloader.assets = new assets_cache_with_priorities();
 		return new Game(prefsFile: prefs).Run("1:200:" + Url);
 	}
@@ -118,8 +133,9 @@ public class Loading
 		Assert.True(@params.is_sputnik_battle);
 		Assert.Contains("901", g.Received);
 
-		g = Start();
+		@params.LOAD_LIGHT_ARENA = false;
 		@params.LIGHTMODE = true;
+		g = Start();
 		g.Run("2:402:12_1:10:1:" + Sample).Finish();
 		Assert.Equal("0", Char(assets.player).model_id);
 		Assert.Null(assets.player.transform.Find("bones"));
@@ -206,7 +222,6 @@ public class Loading
 		Assert.True(Vector3.Distance(new Vector3(0, 0.05f, 0), Child(assets.player, "bones/weapon/sword_6").localPosition) < 0.001f);
 
 		g = Start().Run("2:208:1", "3:402:12_1:10:1:armor(6#3)").Finish();
-		@params.LOAD_ARMOR = true;
 		GameObject player = assets.player;
 		Assert.Null(player.transform.Find("helm_6"));
 		Assert.NotNull(Child(player, "bones/weapon/sword_6"));
@@ -286,7 +301,6 @@ public class Loading
 			d.GetAsset("effects");
 		}
 		d.CompressCache();
-		@params.ASSETS_CACHE_SIZE = 64 * 1024 * 1024;
 		Assert.Equal(characters + effects, cache.AssetsTotalSize());
 		Assert.NotNull(d.GetAsset("effects"));
 		Assert.Null(d.GetAsset("sounds"));
