@@ -17,6 +17,12 @@ public class assets_loader : MonoBehaviour
 	public IEnumerator LoadArena( string id )
 	{
 		funcs.Print( "LoadArena " + @params.LOAD_LIGHT_ARENA + " " + id );
+		// A light arena is the "_0" variant of the scene, which LoadArena2 loads.
+		if( @params.LOAD_LIGHT_ARENA )
+		{
+			yield return StartCoroutine( LoadArena2( id ) );
+			yield break;
+		}
 		var sid = "scenes/" + id;
 		yield return UnityRuntimeServices.Invoke(assets.downloader, "AssetDownload",  new object[]{  sid, false }, typeof(MonoBehaviour));
 		var scene = (UnityEngine.Object) UnityRuntimeServices.Invoke(assets.downloader, "AssetCreate",  new object[]{  sid }, typeof(MonoBehaviour));

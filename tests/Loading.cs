@@ -129,7 +129,8 @@ public class Loading : IDisposable
 	public void LightArenaLightModeAndSputnik()
 	{
 		Game g = Start().Run("2:209:1", "3:403:12_1:10:1:" + Sample).Finish();
-		Assert.Null(Find("12_1").transform.Find("morefx(Clone)"));
+		Assert.Null(Find("12_1"));
+		Assert.Null(Find("12_1_0").transform.Find("morefx(Clone)"));
 		Assert.True(@params.is_sputnik_battle);
 		Assert.Contains("901", g.Received);
 

@@ -76,5 +76,7 @@ public class Protocol
 		Assert.False(((Behaviour)GameObject.Find("camera").GetComponent("GlowThresholdEffect")).enabled);
 		Assert.False(@params.LOAD_ARMOR);
 		Assert.True(@params.ADDITIONAL_ANIMATIONS);
+		// Back to the defaults for the tests that follow.
+		game.Run("17:202:1", "18:205:ru", "19:203:0", "20:209:0", "21:210:1:1", "22:211:0", "23:208:0").Finish();
 	}
 }
