@@ -34,13 +34,6 @@ public class assets : MonoBehaviour {
 		transparent = new Texture2D(1, 1);
 	}
 
-	/// <summary>
-	/// Linked again before the first frame, in case the neighbours were added after this one.
-	/// </summary>
-	public void Start() {
-		Link();
-	}
-
 	private void Link() {
 		downloader = (assets_downloader)GetComponent(typeof(assets_downloader));
 		loader = (assets_loader)GetComponent(typeof(assets_loader));

@@ -15,13 +15,6 @@ public class flash : MonoBehaviour {
 		Link();
 	}
 
-	/// <summary>
-	/// Linked again before the first frame, in case the neighbours were added after this one.
-	/// </summary>
-	public void Start() {
-		Link();
-	}
-
 	private void Link() {
 		commands = (flash_commands)GetComponent(typeof(flash_commands));
 		messages = (flash_messages)GetComponent(typeof(flash_messages));

@@ -26,13 +26,6 @@ public class gui : MonoBehaviour {
 		styleControlpanelList = new GUIStyle();
 	}
 
-	/// <summary>
-	/// Linked again before the first frame, in case the neighbours were added after this one.
-	/// </summary>
-	public void Start() {
-		Link();
-	}
-
 	private void Link() {
 		controlpanel = (gui_controlpanel)GetComponent(typeof(gui_controlpanel));
 		console = (gui_console)GetComponent(typeof(gui_console));
