@@ -77,7 +77,7 @@ public class Player
 			pending.Add(line);
 			return;
 		}
-		string[] w = line.Substring(1).Split(' ', 3, StringSplitOptions.RemoveEmptyEntries);
+		string[] w = line.Substring(1).Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		switch (w[0])
 		{
 			case "wait":

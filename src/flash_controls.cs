@@ -42,7 +42,9 @@ public class flash_controls : MonoBehaviour {
 	}
 
 	public void KeysEventsToFlash() {
-		if (UnityEngine.Input.anyKey) {
+		// Not guarded by Input.anyKey: on the frame a lone key is let go none is held, and its key-up
+		// would be lost.
+		{
 			this.GetKeyPress("0", "num_0");
 			this.GetKeyPress("1", "num_1");
 			this.GetKeyPress("2", "num_2");

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once, http(s):// through HttpClient in the background.
+// Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once, http(s):// through HttpClient, waited for at the first check
+// (so a download from a local test server ends within the frame, as a file does).
 using System;
 using System.IO;
 using System.Net.Http;
@@ -49,7 +50,7 @@ namespace UnityEngine
 		bool EngineCheck()
 		{
 			if (engineDone) return true;
-			if (!engineTask.IsCompleted) return false;
+			((IAsyncResult)engineTask).AsyncWaitHandle.WaitOne();
 			if (engineTask.Status == TaskStatus.RanToCompletion) engineBytes = engineTask.Result;
 			else engineError = engineTask.IsCanceled ? "aborted" : (engineTask.Exception.InnerException ?? engineTask.Exception).Message;
 			engineDone = true;
