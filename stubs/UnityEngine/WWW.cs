@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once, http(s):// through HttpClient, waited for at the first check
-// (so a download from a local test server ends within the frame, as a file does).
+// Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once but done only from the next frame on,
+// as a real download is; http(s):// through HttpClient, waited for at the first check (so a download from a local
+// test server ends as a file does).
 using System;
 using System.IO;
 using System.Net.Http;
@@ -20,10 +21,12 @@ namespace UnityEngine
 		bool engineDone;
 		AssetBundle engineBundle;
 		bool engineBundleRead;
+		readonly int engineReadyFrame;
 
 		public WWW(string url)
 		{
 			engineUrl = url ?? "";
+			engineReadyFrame = EngineLoop.Frame + 1;
 			try {
 				if (engineUrl.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || engineUrl.StartsWith("https://", StringComparison.OrdinalIgnoreCase)) {
 					engineCancel = new CancellationTokenSource();
@@ -49,12 +52,12 @@ namespace UnityEngine
 
 		bool EngineCheck()
 		{
-			if (engineDone) return true;
+			if (engineDone) return EngineLoop.Frame >= engineReadyFrame;
 			((IAsyncResult)engineTask).AsyncWaitHandle.WaitOne();
 			if (engineTask.Status == TaskStatus.RanToCompletion) engineBytes = engineTask.Result;
 			else engineError = engineTask.IsCanceled ? "aborted" : (engineTask.Exception.InnerException ?? engineTask.Exception).Message;
 			engineDone = true;
-			return true;
+			return EngineLoop.Frame >= engineReadyFrame;
 		}
 
 		bool IEngineWait.EngineDone { get { return EngineCheck(); } }
