@@ -19,8 +19,6 @@ public class Battle_hud
 	static void Serve()
 	{
 		if (server != null) return;
-		string root = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(root, "game.slnx"))) root = Path.GetDirectoryName(root);
 		server = new HttpListener();
 		server.Prefixes.Add("http://127.0.0.1:80/");
 		server.Start();
@@ -28,12 +26,31 @@ public class Battle_hud
 			while (true)
 			{
 				HttpListenerContext c = await server.GetContextAsync();
-				string file = Path.Combine(root, "stubs", "assets", c.Request.Url.AbsolutePath.TrimStart('/'));
+				string file = Path.Combine(Root(), "stubs", "assets", c.Request.Url.AbsolutePath.TrimStart('/'));
 				if (File.Exists(file)) c.Response.OutputStream.Write(File.ReadAllBytes(file));
 				else c.Response.StatusCode = 404;
 				c.Response.Close();
 			}
 		});
+	}
+
+	static string root;
+
+	static string Root()
+	{
+		if (root != null) return root;
+		root = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(root, "game.slnx"))) root = Path.GetDirectoryName(root);
+		return root;
+	}
+
+	/// <summary>The sample battle: arena 12_1, player 10 of model 1, opponent 1 of model 11; the mouse over the window.</summary>
+	static Game Battle(string load = "402")
+	{
+		Game game = new Game().Run("1:200:" + Path.Combine(Root(), "stubs", "assets") + "/", "2:202:1",
+			"3:" + load + ":12_1:10:1:armor(6#4098,6#4097);head(3,0,8,152);skin(0,5,7)", "4:100:1:11:armor(4#2)", "@mouse 400 300").Finish();
+		game.Clear();
+		return game;
 	}
 
 	static string[] Screen()
@@ -106,5 +123,17 @@ public class Battle_hud
 		game.Run("msg:2:304").Wait(0.3f);
 		Assert.Contains("900", game.Received);
 		Assert.NotNull(GameObject.Find("core").GetComponent("flash_messages"));
+	}
+
+	[Fact]
+	public void TurnButtonsShowAfterScenariosAndAClickSendsTheMove()
+	{
+		Game game = Battle().Run("5:608:30", "6:601:1").Finish();
+		Assert.Equal(new[] { "904:6", "906:6", "804" }, game.Received);
+		Assert.Contains("button [321,534,158,34] actionbutton_forward", Screen());
+		Assert.Contains("guitext timeout \"00:29\"", Screen());
+		game.Run("@click 400 550", "@wait 0.5");
+		Assert.Equal(new[] { "904:6", "906:6", "804", "912", "930:2", "805" }, game.Received);
+		Assert.DoesNotContain(Screen(), l => l.StartsWith("button"));
 	}
 }

@@ -12,7 +12,7 @@
 // VALUE is read by the member's type: text, number, true/false, "X Y Z" (Vector3), "X Y" (Vector2), "R G B [A]"
 // (Color), an enum name, null, "@root/child[:Type]" (an object of the bundle: the GameObject, its Transform or
 // its component of that class), "@NAME" (a named asset or clip), "new [W H]" (a blank Material, Mesh,
-// GUISkin or Texture2D) or "[a, b, ...]" (an array or list of those).
+// GUISkin or Texture2D, named after the member) or "[a, b, ...]" (an array or list of those).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -129,10 +129,12 @@ namespace UnityEngine
 		{
 			var type = comp.GetType();
 			var field = type.GetField(member, BindingFlags.Public | BindingFlags.Instance);
-			if (field != null) { field.SetValue(comp, Convert(value, field.FieldType, bundle, named)); return; }
-			var prop = type.GetProperty(member, BindingFlags.Public | BindingFlags.Instance);
-			if (prop == null || !prop.CanWrite) throw new MissingMemberException("no public field or settable property");
-			prop.SetValue(comp, Convert(value, prop.PropertyType, bundle, named));
+			var prop = field == null ? type.GetProperty(member, BindingFlags.Public | BindingFlags.Instance) : null;
+			if (field == null && (prop == null || !prop.CanWrite)) throw new MissingMemberException("no public field or settable property");
+			object v = Convert(value, field != null ? field.FieldType : prop.PropertyType, bundle, named);
+			// a blank asset made here ("new") takes the member's name, so a screen line tells which it is
+			if (v is Object o && o.name == "") o.name = member;
+			if (field != null) field.SetValue(comp, v); else prop.SetValue(comp, v);
 		}
 
 		static object Convert(string s, Type t, AssetBundle bundle, Dictionary<string, Object> named)

@@ -10,6 +10,7 @@ namespace UnityEngine
 	//   button [r] "text" | button [r] <texture name> | label [r] "text" | box [r] "text" | texture [r] <name>
 	//   window [r] "title" | button "text" | label "text" | toggle [x] "text" / toggle [ ] "text"
 	//   textfield "value" | textarea "value" | toolbar "a" *"b" "c" (* = selected) | slider <value>
+	//   then the active GUIText / GUITexture objects: guitext <object> "text" | guitexture <object> <texture name>
 	public static class GUI
 	{
 		public delegate void WindowFunction(int id);
@@ -38,6 +39,13 @@ namespace UnityEngine
 
 		internal static void EngineEndFrame()
 		{
+			// GUIText and GUITexture objects are drawn by the engine after the OnGUI controls
+			foreach (var go in EngineLoop.Scene)
+				if (go && go.EngineActive)
+					foreach (var c in go.EngineComponents) {
+						if (c is GUIText t && t.enabled) engineDrawing.Add("guitext " + go.name + " " + EngineQuote(t.text));
+						else if (c is GUITexture x && x.enabled) engineDrawing.Add("guitexture " + go.name + " " + (x.texture ? x.texture.name : "null"));
+					}
 			EngineScreen.Clear();
 			EngineScreen.AddRange(engineDrawing);
 			EnginePress = null;
@@ -116,7 +124,12 @@ namespace UnityEngine
 			return EngineClicked(position, text);
 		}
 
-		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
+		// a text-less button shows its style's picture, as an image button does
+		public static bool Button(Rect position, string text, GUIStyle style)
+		{
+			if (string.IsNullOrEmpty(text) && style != null && style.normal.background) return Button(position, style.normal.background, style);
+			return Button(position, text);
+		}
 
 		public static bool Button(Rect position, Texture image, GUIStyle style)
 		{
@@ -241,7 +254,12 @@ namespace UnityEngine
 
 		public GUIStyle GetStyle(string styleName)
 		{
-			if (!engineStyles.TryGetValue(styleName ?? "", out var s)) engineStyles[styleName ?? ""] = s = new GUIStyle();
+			// a style the skin has no art for gets blank pictures named after it ("name", "name active")
+			if (!engineStyles.TryGetValue(styleName ?? "", out var s)) {
+				engineStyles[styleName ?? ""] = s = new GUIStyle();
+				s.normal.background = new Texture2D(16, 16) { name = styleName };
+				s.active.background = new Texture2D(16, 16) { name = styleName + " active" };
+			}
 			return s;
 		}
 	}
