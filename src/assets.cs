@@ -30,7 +30,7 @@ public class assets : MonoBehaviour {
 	public void Awake() {
 		Link();
 		berserk_blood = (Material)Resources.Load("berserk_blood");
-		black_ac = new Texture2D(1, 1);
+		black_ac = new Texture2D(1, 1) { name = "black_ac" };
 		transparent = new Texture2D(1, 1);
 	}
 

@@ -21,8 +21,8 @@ public class gui : MonoBehaviour {
 	public void Awake() {
 		Link();
 		unicode_font = new Font();
-		cursor_default = new Texture2D(32, 32);
-		cursor_link = new Texture2D(32, 32);
+		cursor_default = new Texture2D(32, 32) { name = "cursor_default" };
+		cursor_link = new Texture2D(32, 32) { name = "cursor_link" };
 		styleControlpanelList = new GUIStyle();
 	}
 

@@ -136,4 +136,160 @@ public class Battle_hud
 		Assert.Equal(new[] { "904:6", "906:6", "804", "912", "930:2", "805" }, game.Received);
 		Assert.DoesNotContain(Screen(), l => l.StartsWith("button"));
 	}
+
+	[Fact]
+	public void ActionOffRevokesTheTurnAndAChosenMoveIgnoresTheNextAction()
+	{
+		Game game = Battle().Run("5:608:30", "6:601:1", "7:601:0").Finish();
+		Assert.False(gui.dialogs.battle_action);
+		Assert.Equal(new[] { "904:6", "906:6", "804", "904:7", "906:7", "805" }, game.Received);
+		// Nothing in the game raises the buttons "from react"; the flag is set here as that would.
+		game.Run("8:601:1").Finish();
+		gui.dialogs.action_displayed_from_react = true;
+		game.Run("@click 200 580", "9:601:1").Finish();
+		Assert.Equal(2, game.Received.Count(r => r == "804"));
+		Assert.Contains("930:1", game.Received);
+		Assert.False(gui.dialogs.battle_action);
+		game.Run("10:601:1").Finish();
+		Assert.True(gui.dialogs.battle_action);
+		game.Run("@click 200 580", "11:609:20").Finish();
+		Assert.False(gui.dialogs.action_ignore_next_message);
+	}
+
+	[Fact]
+	public void CountdownsRunOnRealTimeLessTheQueueWaitAndShowDefenceThenBackstabThenOpponent()
+	{
+		// 609 holds the queue 0.55 game seconds, 1.1 s at half speed, and 608 waited longer than that.
+		Game game = Battle().Run("5:206:0.5", "6:605:8", "7:609:20", "8:608:30").Finish();
+		float timeout = gui.dialogs.timeout;
+		Assert.InRange(timeout, 28.3f, 28.9f);
+		Assert.Contains("guitexture timeout_label timeout_label_backstab_texture", Screen());
+		game.Wait(2);
+		Assert.Equal(timeout - 2, gui.dialogs.timeout, 2);
+		game.Run("9:610:3").Wait(0.2f);
+		Assert.Contains("guitext timeout \"00:02\"", Screen());
+		Assert.Contains("guitexture timeout_label timeout_label_defense_texture", Screen());
+		game.Wait(3);
+		Assert.Contains("guitexture timeout_label timeout_label_opponent_texture", Screen());
+	}
+
+	[Fact]
+	public void SputnikBlocksChooseABlockSentWithTheMoveSwapped()
+	{
+		Game game = Battle("403").Run("5:602:1", "6:608:30", "7:601:1").Finish().Run("@click 350 585");
+		Assert.Contains("button [160,565,153,34] actionbutton_left", Screen());
+		Assert.Contains("texture [324,566,53,35] block_left active", Screen());
+		game.Run("@click 200 580", "8:611:1").Finish();
+		Assert.Contains("931:1:3", game.Received);
+		Assert.Contains("texture [426,566,53,35] block_right active", Screen());
+		@params.is_sputnik_battle = false;
+	}
+
+	[Fact]
+	public void FuryDamageAndBackstab()
+	{
+		Game game = Battle().Run("5:607:50", "6:608:30", "7:601:1").Finish();
+		float width = gui.dialogs.fury_width;
+		Assert.InRange(width, 1, 71);
+		game.Wait(0.5f);
+		Assert.InRange(gui.dialogs.fury_width, width + 1, 72);
+		game.Run("@click 400 585", "8:606:25").Wait(0.2f);
+		Assert.Contains("933", game.Received);
+		Assert.Equal(0, gui.dialogs.fury);
+		Assert.Contains(Screen(), l => l.StartsWith("guitext damage") && l != "guitext damage \"25\"");
+		game.Run("9:605:4", "10:600").Finish();
+		Assert.Contains(Screen(), l => l.StartsWith("guitext backstab_percent"));
+		game.Wait(4.5f);
+		Assert.Contains("guitext damage \"25\"", Screen());
+		Assert.Contains("button [428,149,82,83] \"\"", Screen());
+		game.Run("@click 469 190");
+		Assert.Contains("932", game.Received);
+	}
+
+	[Fact]
+	public void WaitingDestroysTheOpponentAndShowsItsWindowOnce()
+	{
+		Game game = Battle().Run("5:600").Finish();
+		Assert.False(assets.enemy);
+		game.Wait(7);
+		Assert.Contains("texture [237,222,326,157] wnd_wait_opponent", Screen());
+		Assert.Equal(new[] { "904:5", "801", "806" }, game.Received);
+		// A backstab pending keeps the wait window away, so the wait for the battle shows.
+		game.Run("6:605:10", "7:603").Finish();
+		Assert.Contains("texture [237,222,326,157] wnd_wait_battle", Screen());
+		Assert.Contains("906:5", game.Received);
+	}
+
+	[Fact]
+	public void MessagesDialogsAndInfoText()
+	{
+		Game game = Battle().Run("5:500:Hello").Wait(0.1f);
+		Assert.Contains("label \"Hello\"", Screen());
+		game.Run("@press Ok", "6:501:Leave?:Leave the battle:k1:cmd77").Wait(0.1f);
+		Assert.DoesNotContain("label \"Hello\"", Screen());
+		Assert.Contains("guitext dialog_label \"Leave the battle\"", Screen());
+		game.Run("@click 340 360", "7:501:t:x:k2").Wait(0.1f).Run("@click 340 360", "8:501:t:x:k3:cmd78").Wait(0.1f).Run("@click 460 360").Wait(0.1f);
+		Assert.Equal(new[] { "cmd77", "934:1:k2", "934:0:k3:cmd78" }, game.Received.Where(r => r != "912"));
+		Assert.DoesNotContain(Screen(), l => l.StartsWith("guitext dialog"));
+		game.Run("9:502:Round two:1").Wait(0.5f);
+		Material text = GameObject.Find("infotext").guiText.material;
+		Assert.Contains("guitext infotext \"Round two\"", Screen());
+		Assert.Equal(1, text.color.a);
+		game.Wait(0.6f);
+		Assert.InRange(text.color.a, 0, 0.9f);
+	}
+
+	[Fact]
+	public void VictoryWindowsStatsButtonLeavesTheBattle()
+	{
+		Game game = Battle().Run("5:604:1").Finish();
+		Assert.True((bool)typeof(battle_camera).GetField("gameover", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(GameObject.Find("battle").GetComponent("battle_camera")));
+		Assert.Contains("texture [237,222,326,157] wnd_victory", Screen());
+		game.Run("@click 360 360").Wait(0.2f);
+		Assert.Equal(new[] { "803", "912", "940" }, game.Received.Where(r => !r.StartsWith("902")));
+		Assert.Contains("page <- unity_hide()", game.Player.Output);
+		GameObject core = GameObject.Find("core");
+		Assert.Equal(new[] { core }, EngineHost.SceneObjects());
+		Assert.NotNull(core.GetComponent("gui_console"));
+	}
+
+	[Fact]
+	public void LeavingReportsTheEndOnlyAsAsked()
+	{
+		// result 0: stats and exit, exit skips the statistics; result 3: one exit button, with them
+		foreach (var (lines, end) in new[] {
+			(new[] { "5:604:0", "@click 460 360" }, "941"),
+			(new[] { "5:604:3", "@screen", "@click 400 360" }, "940"),
+			(new[] { "5:302" }, null), (new[] { "5:303" }, null), (new[] { "5:300" }, "") })
+		{
+			Game game = Battle().Run(lines.Take(1).ToArray()).Finish().Run(lines.Skip(1).ToArray()).Wait(0.2f);
+			Assert.Equal(end, game.Received.FirstOrDefault(r => r == "940" || r == "941") ?? (game.Player.Output.Contains("page <- unity_hide()") ? null : ""));
+			if (end == "940") Assert.Contains("screen: texture [237,222,326,157] wnd_closed", game.Player.Output);
+		}
+		@params.SS_SEND_FINISH_BATTLE = true;
+	}
+
+	[Fact]
+	public void EffectIconsFromThePageShowGroupedAndAnswerClicks()
+	{
+		Serve();
+		const string icon = ":127.0.0.1/icons/1.png:30:art";
+		Game game = Battle().Run("5:504:e1:10" + icon + "5:Shield:sec:Blocks", "6:504:e2:10" + icon + "5:Shield", "7:504:e3:1" + icon + "6:Poison", "8:504:e4:99" + icon + "7:Other").Wait(0.3f);
+		Assert.Equal(new[] { "texture [2,84,32,32] ", "texture [2,105,15,10] black_ac", "label [7,98,30,30] \"2\"", "texture [766,84,32,32] " }, Icons());
+		object[] entry = (object[])((UnityScript.Lang.Array)typeof(gui_icons).GetField("icons", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gui.icons))[0];
+		Assert.Equal(0.7f, ((Texture2D)entry[1]).GetPixel(0, 0).a);
+		game.Run("@mouse 18 100", "@wait 1.5");
+		Assert.Contains("texture [2,100,32,32] cursor_link", Screen());
+		Assert.Contains("box [28,100,156,34] \"Shield\"", Screen());
+		game.Run("@click 18 100", "9:505:e1").Wait(0.2f);
+		Assert.Contains("935:art5", game.Received);
+		Assert.Equal(new[] { "texture [2,84,32,32] ", "texture [766,84,32,32] " }, Icons());
+		game.Run("10:600").Finish();
+		Assert.Equal(new[] { "texture [2,84,32,32] " }, Icons());
+	}
+
+	static string[] Icons()
+	{
+		return Screen().Where(l => l.Contains(",84,") || l.Contains("black_ac") || l.StartsWith("label [7,")).ToArray();
+	}
 }
