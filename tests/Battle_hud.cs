@@ -128,9 +128,9 @@ public class Battle_hud
 	[Fact]
 	public void TurnButtonsShowAfterScenariosAndAClickSendsTheMove()
 	{
-		Game game = Battle().Run("5:608:30", "6:601:1").Finish();
+		Game game = Battle().Run("5:608:30", "6:601:1", "7:602:2").Finish();
 		Assert.Equal(new[] { "904:6", "906:6", "804" }, game.Received);
-		Assert.Contains("button [321,534,158,34] actionbutton_forward", Screen());
+		Assert.Contains("button [321,534,158,34] actionbutton_nextforward", Screen());
 		Assert.Contains("guitext timeout \"00:29\"", Screen());
 		game.Run("@click 400 550", "@wait 0.5");
 		Assert.Equal(new[] { "904:6", "906:6", "804", "912", "930:2", "805" }, game.Received);
