@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.WWW (headless): file:// (and plain paths) read at once but done only from the next frame on,
-// as a real download is; http(s):// through HttpClient in the background.
+// as a real download is; http(s):// through HttpClient, waited for at the first check (so a download from a local
+// test server ends as a file does).
 using System;
 using System.IO;
 using System.Net.Http;
@@ -52,11 +53,11 @@ namespace UnityEngine
 		bool EngineCheck()
 		{
 			if (engineDone) return EngineLoop.Frame >= engineReadyFrame;
-			if (!engineTask.IsCompleted) return false;
+			((IAsyncResult)engineTask).AsyncWaitHandle.WaitOne();
 			if (engineTask.Status == TaskStatus.RanToCompletion) engineBytes = engineTask.Result;
 			else engineError = engineTask.IsCanceled ? "aborted" : (engineTask.Exception.InnerException ?? engineTask.Exception).Message;
 			engineDone = true;
-			return true;
+			return EngineLoop.Frame >= engineReadyFrame;
 		}
 
 		bool IEngineWait.EngineDone { get { return EngineCheck(); } }
