@@ -14,6 +14,8 @@ using UnityEngine;
 /// slowmo(factor) calls Slowmo: game time runs at factor times the game speed (1 is normal).
 /// vibration(force,count,axis,step) calls Vibration: count jolts of force hundredths of a unit,
 /// sideways (axis 1), up and down (axis 0) or both (axis 2), each lasting step seconds.
+/// An arena holding a camera_rotate turns each camera point by its angle (degrees, clockwise seen
+/// from above) around the vertical axis through the point looked at.
 /// GameOverMode, when the player wins: the camera glides in front of the player and circles them.
 /// Each new camera point is recorded in a cameramove_path_gizmos on the camera.
 /// </summary>
@@ -60,6 +62,13 @@ public class battle_camera : MonoBehaviour {
 				target = PartPoint(looked, part);
 			else
 				target = PartPoint(fighter, look == "center" || look == "player" || look == "enemy" ? part : look);
+			UnityEngine.Object[] turns = FindObjectsOfType(typeof(camera_rotate));
+			if (turns.Length > 0) {
+				double a = ((camera_rotate)turns[0]).angle * Math.PI / 180;
+				float cos = (float)Math.Cos(a), sin = (float)Math.Sin(a);
+				Vector3 d = pos - target;
+				pos = target + new Vector3(d.x * cos + d.z * sin, d.y, d.z * cos - d.x * sin);
+			}
 		}
 		from_pos = cam.transform.position;
 		from_look = to_look;
