@@ -90,4 +90,91 @@ public class Battle : IDisposable
 		Assert.Equal(new[] { "904:5", "905:5", "802:11:-30", "906:5", "802:10:-3" }, g.Received.Where(r => r.EndsWith(":5") || r.StartsWith("802:")).Distinct().ToArray());
 		Assert.Empty(g.Errors);
 	}
+
+	[Fact]
+	public void ReactionBitsAndTheBlockFieldPickTheReactionAndItsPopup()
+	{
+		Game g = Fight();
+		GameObject player = assets.player, enemy = assets.enemy;
+		var cases = new (string msg, GameObject target, string anim, string popup, string text)[] {
+			("5:103:10:11:attack:1", enemy, "dodge", "sfx_react_dodge", ""),
+			("6:103:10:11:attack:6:0:-5:0:0:1", enemy, "block", "sfx_react_dmgf", "-5"),
+			("7:103:10:11:attack:6:0:-9", enemy, "damage", "sfx_react_dmgf", "-9"),
+			("8:103:11:10:attack:32:0:20", player, "idle", "sfx_react_hp", "+20"),
+		};
+		foreach (var c in cases)
+		{
+			g.Run(c.msg);
+			Assert.True(Until(g, () => Actions(c.target).currentanimation == c.anim), c.msg);
+			Assert.True(Until(g, () => Popup(c.target, c.popup) != null), c.msg);
+			Assert.Equal(c.text, Popup(c.target, c.popup));
+			g.Finish().Wait(2);
+		}
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void FatalHitKillsAndSinksTheTargetAndASelfHitQueuesItsDeath()
+	{
+		Game g = Fight();
+		GameObject player = assets.player, enemy = assets.enemy;
+		float y = enemy.transform.Find("bones").position.y;
+		g.Run("5:103:10:11:attack:8:0:-100").Finish().Wait(3);
+		Assert.True(Char(enemy).dead);
+		Assert.True(Char(enemy).godown);
+		Assert.Equal(y - 1.8f, enemy.transform.Find("bones").position.y, 1);
+		Assert.False(Char(player).dead);
+
+		g.Run("6:103:10:10:drink:8:0:-20").Finish().Wait(1);
+		Assert.True(Char(player).dead);
+		Assert.True(Char(player).godown);
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void FightersOffTheSceneGetTheCastOrBuffVariantOrOnlyStats()
+	{
+		Game g = Fight();
+		g.Run("5:103:10:77:attack:2:0:-10").Finish();
+		Assert.NotNull(Fx("fx_default(Clone)_cast"));
+		g.Run("6:103:77:11:heal:32:0:15").Finish();
+		Assert.Equal(assets.enemy.transform, Fx("fx_ring(Clone)_heal_buff").transform.parent);
+		g.Clear();
+		g.Run("7:103:77:78:attack:2:5:-10").Finish();
+		Assert.Equal(new[] { "904:7", "802:77:5", "906:7" }, g.Received.ToArray());
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void QueuedMessagesWaitForScenariosAndImmediateOnesForTheActorsIdle()
+	{
+		Game g = Fight();
+		GameObject player = assets.player, enemy = assets.enemy;
+		g.Run("!5:103:10:11:attack:2:0:-30", "6:103:11:10:attack:2:0:-10");
+		Assert.True(Until(g, () => Actions(enemy).currentanimation == "attack"));
+		Assert.Equal("idle", Actions(player).currentanimation);
+		Assert.Contains("802:11:-30", g.Received);
+		g.Finish();
+
+		g.Run("7:103:10:11:attack:2:0:-7");
+		Assert.True(Until(g, () => Actions(player).currentanimation == "attack"));
+		g.Run("!8:103:10:11:attack:2:0:-5");
+		Assert.True(Until(g, () => g.Received.Contains("802:11:-7")));
+		Assert.False(Until(g, () => g.Received.Contains("802:11:-5"), 0.6f));
+		Assert.True(Until(g, () => g.Received.Contains("802:11:-5")));
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void WithoutAdditionalAnimationsTheVariantsFallBackToTheirBase()
+	{
+		Game g = Fight();
+		g.Run("5:103:10:11:attack_force:6:0:-1").Finish();
+		Assert.NotNull(Fx("fx_default(Clone)_force"));
+		Assert.NotNull(Fx("fx_default(Clone)_left"));
+		g.Run("6:207:0", "7:103:10:11:attack_force:2:0:-1").Finish();
+		Assert.Single(GameObject.FindObjectsOfType(typeof(GameObject)), o => o.name == "fx_default(Clone)_force");
+		Assert.Single(GameObject.FindObjectsOfType(typeof(GameObject)), o => o.name == "fx_default(Clone)_left");
+		Assert.Empty(g.Errors);
+	}
 }
