@@ -177,4 +177,101 @@ public class Battle : IDisposable
 		Assert.Single(GameObject.FindObjectsOfType(typeof(GameObject)), o => o.name == "fx_default(Clone)_left");
 		Assert.Empty(g.Errors);
 	}
+
+	static int Count(string name) => GameObject.FindObjectsOfType(typeof(GameObject)).Count(o => o.name == name);
+
+	[Fact]
+	public void ConditionsRandomGroupsNestedScenariosAndBreakSteerAScript()
+	{
+		Game g = Fight();
+		g.Run("5:103:10:11:lang_flow:2");
+		Assert.True(Until(g, () => Fx("fx_default(Clone)_after")));
+		Assert.Equal(1, Count("fx_default(Clone)_sub"));
+		g.Finish().Wait(1);
+		Assert.Equal(2, Count("fx_default(Clone)_sub"));
+		Assert.Equal(2, g.Player.Output.Count(l => l.StartsWith("log: GC = ")));
+		foreach (string taken in new[] { "dmg", "weapon", "r1" })
+		{
+			Assert.NotNull(Fx("fx_default(Clone)_" + taken));
+		}
+		foreach (string skipped in new[] { "notdmg", "notweapon", "r2", "r3", "never" })
+		{
+			Assert.Null(Fx("fx_default(Clone)_" + skipped));
+		}
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void CameraLinesGlideSlowAndShakeTheCameraTurnedByTheArena()
+	{
+		Game g = Fight();
+		Transform cam = GameObject.Find("camera").transform, enemy = assets.enemy.transform;
+		Vector3 home = cam.position, head = Char(assets.enemy).effects.BodyPart("pos_head").position;
+		Vector3 d = enemy.up * 0.5f - enemy.forward;
+		Vector3 point = head + new Vector3(d.z, d.y, -d.x);
+		g.Run("5:103:10:11:lang_cam:2").Wait(0.2f);
+		Assert.True(Vector3.Distance(cam.position, point) > 0.1f);
+		Assert.True(Until(g, () => Vector3.Distance(cam.position, point) < 0.001f));
+		Assert.True(Vector3.Distance(head, cam.position + cam.forward * Vector3.Distance(head, cam.position)) < 0.001f);
+		Assert.True(Until(g, () => Time.timeScale == 0.5f * @params.game_speed));
+		Assert.True(Until(g, () => Vector3.Distance(cam.position, point) > 0.02f, 0.3f));
+		Assert.Contains("920:2", g.Received);
+		Assert.True(Until(g, () => Time.timeScale == 0.5f));
+		g.Finish();
+		Assert.Equal(@params.game_speed, Time.timeScale);
+		Assert.Equal(home, cam.position);
+		Assert.Equal(new object[] { point, home }, ((cameramove_path_gizmos)cam.GetComponent("cameramove_path_gizmos")).points.Cast<object>().ToArray());
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void EffectLinesPlaceTurnAndRemoveEffectsSoundAndFadeTheArenaLight()
+	{
+		Game g = Fight();
+		GameObject player = assets.player;
+		Light light = ((scene_parameters)assets.scene_parameters).MainLight;
+		g.Run("5:103:10:11:lang_fx:2");
+		Assert.True(Until(g, () => Fx("fx_ring(Clone)_9")));
+		Transform ring = Fx("fx_ring(Clone)_9").transform;
+		Assert.Equal(Char(player).effects.BodyPart("pos_head").position + new Vector3(0, 1, 0), ring.position);
+		Assert.Equal(player.transform.eulerAngles.y + 90, ring.eulerAngles.y, 2);
+		Assert.True(((character_scenarios)Char(player).scenarios).weapon_trail);
+		Assert.True(Until(g, () => Fx("One shot audio")));
+		Assert.True(Until(g, () => light.intensity == 0));
+		Assert.True(Until(g, () => light.intensity == 1.2f));
+		g.Finish();
+		Assert.True(!ring);
+		Assert.False(((character_scenarios)Char(player).scenarios).weapon_trail);
+		Assert.Same(assets.berserk_blood, funcs.FindChildByName(player.transform, "sword_6").renderer.sharedMaterials[1]);
+		Assert.Same(assets.berserk_blood, player.transform.Find("torso").renderer.sharedMaterials.Last());
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void BodyLinesAnimateStepMoveTurnGrowAndHideTheFighter()
+	{
+		Game g = Fight();
+		GameObject player = assets.player;
+		Transform t = player.transform;
+		Vector3 center = GameObject.Find("arena_center").transform.position, d = t.position - center;
+		float cos = (float)Math.Cos(Math.PI / 6), sin = (float)Math.Sin(Math.PI / 6);
+		Vector3 stepped = center + new Vector3(d.x * cos + d.z * sin, d.y, d.z * cos - d.x * sin);
+		g.Run("5:103:10:11:lang_body:2:55");
+		Assert.True(Until(g, () => Actions(player).currentanimation.StartsWith("__play_part__attack_0_18_")));
+		Assert.Equal(2f, player.animation[Actions(player).currentanimation].speed);
+		Assert.True(Until(g, () => Actions(player).currentanimation == "step"));
+		Assert.True(Until(g, () => Vector3.Distance(t.position, stepped) < 0.001f));
+		Vector3 forward = t.forward;
+		float yaw = t.eulerAngles.y;
+		Assert.True(Until(g, () => Vector3.Distance(t.position, stepped + forward) < 0.001f));
+		g.Finish();
+		Assert.Equal((yaw + 90) % 360, t.eulerAngles.y, 2);
+		Assert.Equal(1.5f, t.localScale.x, 3);
+		Assert.Contains("802:10:55", g.Received);
+		Assert.Equal(assets.enemy.transform.position, Fx("fx_default(Clone)_foe").transform.position);
+		Assert.Null(funcs.FindChildByName(t, "weapon"));
+		Assert.True(Char(player).hided);
+		Assert.All(player.GetComponentsInChildren(typeof(Renderer)), r => Assert.False(((Renderer)r).enabled));
+		Assert.Empty(g.Errors);
+	}
 }
