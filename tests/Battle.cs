@@ -274,4 +274,97 @@ public class Battle : IDisposable
 		Assert.All(player.GetComponentsInChildren(typeof(Renderer)), r => Assert.False(((Renderer)r).enabled));
 		Assert.Empty(g.Errors);
 	}
+
+	[Fact]
+	public void PetActionsAndNamedEffectsPlayOnTheirFighter()
+	{
+		Game g = Fight("21").Wait(3);
+		GameObject player = assets.player, pet = Char(player).pet;
+		var p = (character_pet)pet.GetComponent("character_pet");
+		g.Run("5:104:10:11:attack:2");
+		Assert.True(Until(g, () => Actions(pet).currentanimation == "attack"));
+		Assert.Equal(3f, p.walk_speed);
+		Assert.Equal(new[] { 2f, 0f, 1f }, new[] { p.offset_x, p.offset_y, p.offset_z });
+		g.Finish().Wait(3);
+		Assert.True(Vector3.Distance(pet.transform.position, player.transform.TransformPoint(-2, 0, 1)) < 0.1f);
+
+		g.Clear();
+		g.Run("6:111:10:heal", "7:110:11:heal:1", "8:110:99:heal", "9:110:10:", "10:111:11:heal").Finish();
+		Assert.Equal(pet.transform, Fx("fx_ring(Clone)_heal").transform.parent);
+		Assert.Equal(assets.enemy.transform, Fx("fx_ring(Clone)_heal_buff").transform.parent);
+		Assert.Equal(new[] { "904:6", "906:6", "904:7", "906:7", "904:8", "906:8", "904:9", "906:9", "904:10", "906:10" }, g.Received.ToArray());
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void InventoryLinesPlaceThePersonAndThePet()
+	{
+		Game g = new Game().Run("1:200:" + Url, "2:400:20:5:1:armor(6#4097):21:").Finish().Wait(3);
+		GameObject player = assets.player, pet = Char(player).pet;
+		Vector3 at = player.transform.position;
+		g.Run("3:110:5:pose", "4:111:5:pet_pose").Finish().Wait(3);
+		Assert.Equal(at + new Vector3(0, 0, 0.5f), player.transform.position);
+		Assert.Equal(1f, ((character_pet)pet.GetComponent("character_pet")).offset_x);
+		Assert.True(Vector3.Distance(pet.transform.position, player.transform.TransformPoint(1, 0, 1)) < 0.1f);
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void CharHpPlaysDeathOrBlockOrShowsTheNumberAndUnknownFightersFinish()
+	{
+		Game g = new Game().Run("1:200:" + Url, "2:105:10:2:-5", "3:102:10").Finish();
+		Assert.Equal(new[] { "904:2", "906:2", "904:3", "906:3" }, g.Received.Where(r => r.StartsWith("90") && r.Length > 3 && r.Length < 6).ToArray());
+
+		g = Fight();
+		GameObject player = assets.player, enemy = assets.enemy;
+		g.Clear();
+		g.Run("5:105:10:2:-3:0:4");
+		Assert.True(Until(g, () => Popup(player, "sfx_react_dmg") != null));
+		Assert.Equal("-3(4)", Popup(player, "sfx_react_dmg"));
+		g.Run("6:105:10:2:-7:0:0:1");
+		Assert.True(Until(g, () => Actions(player).currentanimation == "block"));
+		g.Run("7:105:11:8:-40").Finish();
+		Assert.True(Char(enemy).dead);
+		g.Run("8:105:11:8:-1").Finish();
+		Assert.Equal("904:5 906:5 904:6 802:10:-3 904:6 802:10:-7 905:6 802:10:-7 906:6 904:7 904:7 802:11:-40 905:7 802:11:-40 906:7 904:8 906:8 802:11:-1", string.Join(" ", g.Received));
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void ResurrectionClearsTheDeadFlagThenPlaysOnresurect()
+	{
+		Game g = Fight();
+		GameObject enemy = assets.enemy;
+		g.Run("5:105:11:8:-40").Finish();
+		Assert.True(Char(enemy).dead);
+		g.Run("6:102:11");
+		Assert.True(Until(g, () => !Char(enemy).dead));
+		Assert.Null(Fx("fx_ring(Clone)_resurect"));
+		Assert.True(Until(g, () => Fx("fx_ring(Clone)_resurect")));
+		Assert.Equal(enemy.transform, Fx("fx_ring(Clone)_resurect").transform.parent);
+		Assert.True(Until(g, () => Actions(enemy).currentanimation == "idle"));
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void PlayerHpPulsesTheBloodMaskBelow031AndRampsTheColourAtZero()
+	{
+		Game g = Fight();
+		GUITexture mask = GameObject.Find("fx2d_screenmask").guiTexture;
+		var colour = (ColorCorrectionEffect)GameObject.Find("camera").GetComponent("ColorCorrectionEffect");
+		g.Run("5:106:0.5", "6:105:10:2:-3").Finish().Wait(0.5f);
+		Assert.False(mask.enabled);
+		g.Run("7:106:0.2", "8:105:10:2:-3").Finish().Wait(0.5f);
+		Assert.True(mask.enabled);
+		Assert.Equal(0.3f, mask.color.r, 3);
+		float alpha = mask.color.a;
+		g.Wait(0.5f);
+		Assert.NotEqual(alpha, mask.color.a);
+		Assert.False(colour.enabled);
+		g.Run("9:106:0", "10:105:10:8:-1").Finish().Wait(1);
+		Assert.False(mask.enabled);
+		Assert.True(colour.enabled);
+		Assert.True(colour.rampOffsetR > 0 && colour.rampOffsetG < 0 && colour.rampOffsetB < 0);
+		Assert.Empty(g.Errors);
+	}
 }
