@@ -44,7 +44,7 @@ public class Battle : IDisposable
 	static Game Fight(string pet = "", string opponent = "11")
 	{
 		assets_downloader.assets = new assets_cache_with_priorities();
-		return new Game().Run("1:200:" + Url, "2:402:12_1:10:1:armor(6#4098,6#4097):" + pet).Finish().Run("3:100:11:" + opponent + ":armor(4#2)").Finish();
+		return new Game().Run("1:200:" + Url, "2:402:12_1:10:1:armor(6#4098,6#4097):" + pet, "3:107:1").Finish().Run("4:100:11:" + opponent + ":armor(4#2)").Finish();
 	}
 
 	static character Char(GameObject go) => (character)go.GetComponent("character");
@@ -365,6 +365,85 @@ public class Battle : IDisposable
 		Assert.False(mask.enabled);
 		Assert.True(colour.enabled);
 		Assert.True(colour.rampOffsetR > 0 && colour.rampOffsetG < 0 && colour.rampOffsetB < 0);
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void ManekenShowsTheHpStageFrameNeverStepsBackAndPlaysTheStageScenario()
+	{
+		Game g = Fight(opponent: "31");
+		var dummy = (maneken_impl)assets.enemy.GetComponent("maneken_impl");
+		Assert.Equal(-1f, dummy.frame_no);
+		g.Run("5:107:0.5", "6:103:10:11:attack:2:0:-30").Finish().Wait(0.5f);
+		Assert.Equal(1f, dummy.frame_no);
+		Assert.Equal(1, Count("fx_default(Clone)_stage2"));
+		g.Run("7:107:0.2", "8:103:10:11:attack:2:0:-30").Finish().Wait(0.5f);
+		Assert.Equal(2f, dummy.frame_no);
+		Assert.Equal(1, Count("fx_default(Clone)_stage3"));
+		g.Run("9:107:0.5", "10:103:10:11:attack:2:0:-30").Finish().Wait(0.5f);
+		Assert.Equal(2f, dummy.frame_no);
+		Assert.Equal(1, Count("fx_default(Clone)_stage2"));
+		g.Run("11:107:0", "12:103:10:11:attack:8:0:-50");
+		Assert.True(Until(g, () => Popup(assets.enemy, "sfx_react_dmg") == "-50"));
+		g.Finish().Wait(0.5f);
+		Assert.Equal(3f, dummy.frame_no);
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void BerserkBloodsTheWeaponThenTheBodyAndGrowsTheFighterOnce()
+	{
+		assets_downloader.assets = new assets_cache_with_priorities();
+		Game g = new Game().Run("1:200:" + Url, "2:402:12_1:10:1:armor(6#4098,6#4097)").Finish();
+		g.Run("!3:108:11:2", "4:100:11:11:armor(4#2)", "5:103:11:10:attack:2:0:-5").Finish();
+		GameObject player = assets.player, enemy = assets.enemy;
+		Assert.Same(assets.berserk_blood, enemy.transform.Find("body").renderer.sharedMaterials.Last());
+		Renderer sword = funcs.FindChildByName(player.transform, "sword_6").renderer, torso = player.transform.Find("torso").renderer;
+		g.Run("6:108:10:1", "6:103:10:11:attack:2:0:-5").Finish();
+		Assert.Same(assets.berserk_blood, sword.sharedMaterials[1]);
+		Assert.Single(torso.sharedMaterials);
+		g.Run("7:108:10:3", "8:103:10:11:attack:2:0:-5").Finish().Wait(1);
+		Assert.Same(assets.berserk_blood, torso.sharedMaterials.Last());
+		Assert.Equal(1.2f, player.transform.localScale.x, 3);
+		g.Run("9:103:10:11:attack:2:0:-5");
+		Assert.False(Until(g, () => player.GetComponent(typeof(activity_scale)), 3));
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void StatIndicatorsAppearApartSignedAndTiltedAlternately()
+	{
+		Game g = Fight();
+		GameObject player = assets.player;
+		g.Run("5:109:10:0:5", "6:109:10:1:-3", "7:109:10:4:7");
+		Assert.True(Until(g, () => Popup(player, "sfx_react_buf_DEF") != null));
+		float shown = Time.time;
+		Assert.Equal("+5", Popup(player, "sfx_react_buf_DEF"));
+		Assert.True(Until(g, () => Popup(player, "sfx_react_buf_DEX") != null));
+		Assert.True(Time.time - shown >= 0.43f);
+		Assert.Equal("-3", Popup(player, "sfx_react_buf_DEX"));
+		Assert.True(Until(g, () => Popup(player, "sfx_react_buf_VIT") != null));
+		Assert.Equal("+7", Popup(player, "sfx_react_buf_VIT"));
+		float tan = (float)Math.Tan(Math.PI / 12);
+		var tilts = player.GetComponentsInChildren(typeof(sfx_react)).Cast<sfx_react>().Where(s => s.do_translate).Select(s => Math.Round(s.tan / tan, 3));
+		Assert.Equal(new[] { 1.0, -1.0, 1.0 }, tilts.ToArray());
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void SampledAnimationHoldsTheIdleUntilItsRangeEnds()
+	{
+		Game g = Fight();
+		GameObject player = assets.player;
+		activity_sample_animation.Add(player, 2, 0, 0.5f, player, "attack");
+		g.Wait(0.2f);
+		Assert.Equal("attack", Actions(player).currentanimation);
+		Assert.True(Actions(player).dont_idle);
+		Assert.False(player.animation.isPlaying);
+		g.Wait(0.2f);
+		Assert.False(Actions(player).dont_idle);
+		Assert.Null(player.GetComponent(typeof(activity_sample_animation)));
+		Assert.True(Until(g, () => Actions(player).currentanimation == "idle"));
 		Assert.Empty(g.Errors);
 	}
 }
