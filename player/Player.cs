@@ -112,7 +112,10 @@ public class Player
 				Frame();
 				break;
 			case "type":
-				string[] t = line.Substring(6).Split(' ', 2);
+				// a label with spaces is written in quotes: @type "Scene id" 12_1
+				string rest = line.Substring(6);
+				int q = rest.StartsWith("\"") ? rest.IndexOf('"', 1) : -1;
+				string[] t = q > 0 ? new[] { rest.Substring(1, q - 1), rest.Substring(q + 1).TrimStart() } : rest.Split(' ', 2);
 				EngineHost.Type(t[0], t.Length > 1 ? t[1] : "");
 				Frame();
 				break;

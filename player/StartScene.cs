@@ -23,18 +23,6 @@ public static class StartScene
 		camera.AddComponent("GlowThresholdEffect");
 		camera.AddComponent("ColorCorrectionEffect");
 		GameObject core = new GameObject("core");
-		if (demoScene)
-		{
-			demo d = (demo)core.AddComponent("demo");
-			d.url_assets = "file://stubs/assets/";
-			d.loadscreen = Blank();
-			d.step2wnd = Blank();
-			d.step2skin = new GUISkin();
-			d.step2characters = new Texture[] { Blank(), Blank() };
-			d.step4wnd = Blank();
-			d.step4skin = new GUISkin();
-			d.femaleConfig = "2:armor(7#77777);head(0,0,8,152)";
-		}
 		foreach (string name in coreComponents)
 		{
 			if (demoScene && name == "gui_controlpanel")
@@ -52,12 +40,27 @@ public static class StartScene
 				dialogs.fury_button = new GUIStyle();
 			}
 		}
+		if (demoScene)
+		{
+			// demo's inspector fields as the demo scene sets them; the rest keep demo's own values.
+			// The pictures are blank, sized to the rects demo draws them in.
+			demo d = (demo)core.AddComponent("demo");
+			d.url_assets = "stubs/assets/";
+			d.loadscreen = Blank("loadscreen", 800, 600);
+			d.step2wnd = Blank("step2wnd", 480, 360);
+			d.step2skin = new GUISkin();
+			// male chosen: [0] left, [3] right; female chosen: [1] left, [2] right
+			d.step2characters = new Texture[] { Blank("male_on", 117, 116), Blank("male_off", 117, 116), Blank("female_on", 117, 116), Blank("female_off", 117, 116) };
+			d.step4wnd = Blank("step4wnd", 480, 360);
+			d.step4skin = new GUISkin();
+			d.femaleConfig = "2:armor(7#77777);head(0,0,8,152)";
+		}
 		return core;
 	}
 
 	/// <summary>A blank placeholder for the scene's art.</summary>
-	static Texture Blank()
+	static Texture Blank(string name, int width, int height)
 	{
-		return new Texture2D(16, 16);
+		return new Texture2D(width, height) { name = name };
 	}
 }
