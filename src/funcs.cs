@@ -356,11 +356,20 @@ public class funcs : UnityEngine.MonoBehaviour {
     public static void PrintNeedLog(bool v) {
     }
 
+    /// <summary>
+    /// Adds a line to the end of the console's log, even while logging is paused.
+    /// </summary>
     public static string PrintForce(string msg) {
+        @params.log = @params.log + msg + "\n";
+        MergeLog();
         return string.Empty;
     }
 
+    /// <summary>
+    /// Adds a line to the console's log unless the console's "Stop log" paused it.
+    /// </summary>
     public static string Print(string msg) {
+        if (!pause_logging) PrintForce(msg);
         return string.Empty;
     }
 

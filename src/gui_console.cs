@@ -41,7 +41,8 @@ public class gui_console : UnityEngine.MonoBehaviour
 		console_command = string.Empty;
 		console_command_focus = false;
 		show_log = true;
-		show_console_command = false;
+		// The command line under the log; Update runs its commands only with a control panel.
+		show_console_command = true;
 	}
 
 	public void Start()

@@ -11,6 +11,19 @@ public class Game
 {
 	public readonly Player Player;
 
+	/// <summary>The page's US_GAME_URL: stubs/assets/ as an absolute path, found above the test's folder.</summary>
+	public static readonly string Url = FindAssets();
+
+	static string FindAssets()
+	{
+		var dir = new DirectoryInfo(AppContext.BaseDirectory);
+		while (!File.Exists(Path.Combine(dir.FullName, "game.slnx")))
+		{
+			dir = dir.Parent;
+		}
+		return Path.Combine(dir.FullName, "stubs", "assets") + "/";
+	}
+
 	public Game(bool demoScene = false, bool editor = false, string prefsFile = null)
 	{
 		Player = new Player(demoScene, editor, prefsFile ?? Path.GetTempFileName());

@@ -10,18 +10,7 @@ public class Loading : IDisposable
 {
 	const string Sample = "armor(6#4098,6#4352,6#4104,6#4224,6#4112,6#4097,6#4100);head(0,0,8,152);skin()";
 
-	/// <summary>The page's US_GAME_URL: stubs/assets/ as an absolute path, found above the test's folder.</summary>
-	static readonly string Url = FindAssets();
-
-	static string FindAssets()
-	{
-		var dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (!File.Exists(Path.Combine(dir.FullName, "game.slnx")))
-		{
-			dir = dir.Parent;
-		}
-		return Path.Combine(dir.FullName, "stubs", "assets") + "/";
-	}
+	static readonly string Url = Game.Url;
 
 	/// <summary>Settings that these tests change, back to their defaults before and after each test.</summary>
 	static void Defaults()

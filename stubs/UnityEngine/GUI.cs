@@ -220,6 +220,8 @@ namespace UnityEngine
 
 		public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options)
 		{
+			// typed like a text field (EngineHost.Type), kept within the slider's range
+			if (GUI.EngineTyped(out var typed)) value = System.Math.Max(leftValue, System.Math.Min(rightValue, float.Parse(typed, CultureInfo.InvariantCulture)));
 			GUI.EngineDraw("slider " + value.ToString(CultureInfo.InvariantCulture));
 			return value;
 		}
