@@ -253,6 +253,7 @@ public class Tools : IDisposable
 		Assert.Equal(new[] { "802:2:-8", "802:1:0", "802:2:-17", "802:1:-4", "802:2:0", "802:1:-12", "802:2:0", "802:1:0", "802:2:-9", "802:1:-6", "802:2:0", "802:1:0" },
 			g.Received.Where(r => r.StartsWith("802:")).ToArray());
 		Assert.Equal(-34, gui.dialogs.damage);
+		Assert.True(((character)assets.enemy.GetComponent("character")).dead);
 		Assert.True(Shows("texture [160,120,480,360] step4wnd"));
 		g.Run("@click 300 250");
 		Assert.Contains("page <- opengame()", g.Player.Output);
@@ -264,7 +265,7 @@ public class Tools : IDisposable
 	[Fact]
 	public void DemoRoundTimesOutToAnAttackAndKeepsTheConsoleHidden()
 	{
-		Game g = new Game(demoScene: true).Run("1:200:" + Game.Url, "@click 300 300");
+		Game g = new Game(demoScene: true).Run("1:200:" + Game.Url, "@click 400 200", "@click 200 200", "@click 300 300");
 		AwaitAction(g);
 		Assert.Equal("1", ((character)assets.player.GetComponent("character")).model_id);
 		g.Run("2:608:1", "@click 400 300 2").Wait(5);
