@@ -43,7 +43,8 @@ public static class StartScene
 		if (demoScene)
 		{
 			// demo's inspector fields as the demo scene sets them; the rest keep demo's own values.
-			// The pictures are blank, sized to the rects demo draws them in.
+			// The pictures are blank, sized to the rects demo draws them in. Added after gui_console,
+			// its Update hides the console in the frame a middle click shows it.
 			demo d = (demo)core.AddComponent("demo");
 			d.url_assets = "stubs/assets/";
 			d.loadscreen = Blank("loadscreen", 800, 600);
