@@ -435,6 +435,7 @@ public class character_scenarios : MonoBehaviour	{
 					if (gameObject == assets.enemy && !immediately && (bool)assets.player && !RuntimeServices.ToBool (RuntimeServices.GetProperty (assets.player.GetComponent ("character"), "dead")) && !RuntimeServices.ToBool (RuntimeServices.Invoke (flash.commands, "IsThereActionOff", new object[0])) && !RuntimeServices.ToBool (RuntimeServices.Invoke (flash.commands, "IsThereLoadChar", new object[0]))) {
 						funcs.Print ("Display actions from React script!! BATTLE_ACTION = true");
 						UnityScript.Lang.UnityRuntimeServices.Invoke (gui.dialogs, "SetBattleActionOn", new object[0], typeof (MonoBehaviour));
+						RuntimeServices.SetProperty (gui.dialogs, "action_displayed_from_react", true);
 						UnityScript.Lang.UnityRuntimeServices.Invoke (flash.commands, "DeleteActions", new object[] {
 							"react"
 						}, typeof (MonoBehaviour));

@@ -143,9 +143,9 @@ public class Battle_hud
 		Game game = Battle().Run("5:608:30", "6:601:1", "7:601:0").Finish();
 		Assert.False(gui.dialogs.battle_action);
 		Assert.Equal(new[] { "904:6", "906:6", "804", "904:7", "906:7", "805" }, game.Received);
-		// Nothing in the game raises the buttons "from react"; the flag is set here as that would.
-		game.Run("8:601:1").Finish();
-		gui.dialogs.action_displayed_from_react = true;
+		// The opponent's hit gives the turn back from its react line; the page's next turn is then ignored.
+		game.Run("8:103:1:10:attack:2:0:-10").Finish();
+		Assert.True(gui.dialogs.action_displayed_from_react);
 		game.Run("@click 200 580", "9:601:1").Finish();
 		Assert.Equal(2, game.Received.Count(r => r == "804"));
 		Assert.Contains("930:1", game.Received);

@@ -147,7 +147,7 @@ public class Tools : IDisposable
 		Game g = Panel(prefs).Run("@press Scenarios").Wait(0.1f);
 		Assert.True(Shows("button \"onstart\"") && Shows("button \"PET_onshow\"") && Shows("label \"block (0)\""));
 		g.Run("@type \"Filter \" PET_");
-		Assert.Equal(new[] { "button \"PET_onhide\"", "button \"PET_onshow\"" }, Screen().Where(l => l.StartsWith("button")).ToArray());
+		Assert.Equal(new[] { "button \"PET_attack\"", "button \"PET_onhide\"", "button \"PET_onshow\"" }, Screen().Where(l => l.StartsWith("button")).ToArray());
 		g.Run("@press PET_onshow");
 		Assert.StartsWith("-1:104:10:11:onshow:17:0:-", Queued());
 		g.Finish();
