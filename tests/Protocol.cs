@@ -56,9 +56,9 @@ public class Protocol
 	[Fact]
 	public void SettingsSetWhatTheirHandlersSet()
 	{
-		Game game = new Game().Run("1:200:stubs/assets/", "2:202:2", "3:206:0.5", "4:205:en", "5:201:4", "6:203:2",
+		Game game = new Game().Run("1:200:/srv/assets/", "2:202:2", "3:206:0.5", "4:205:en", "5:201:4", "6:203:2",
 			"7:207:0", "8:208", "9:209:1", "10:210:0.25:0", "11:211:1", "12:204:3", "13:301").Finish();
-		Assert.Equal("stubs/assets/", @params.url_assets);
+		Assert.Equal("/srv/assets/", @params.url_assets);
 		Assert.Equal(2.2f, @params.game_speed, 3);
 		Assert.Equal(0.5f, Time.timeScale, 3);
 		Assert.Equal("en", @params.LANGUAGE);
