@@ -11,7 +11,6 @@ namespace UnityEngine
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool isPlaying { get { return false; } }
 
 		public void Play() { }
 	}
