@@ -17,7 +17,6 @@ namespace UnityEngine
 		}
 
 		public Color color { get { return (Color)engineProps["_Color"]; } set { engineProps["_Color"] = value; } }
-		public Texture mainTexture { get { return engineProps["_MainTex"] as Texture; } set { engineProps["_MainTex"] = value; } }
 		public Vector2 mainTextureOffset { get; set; }
 
 		public void SetColor(string propertyName, Color color) { engineProps[propertyName] = color; }
