@@ -67,7 +67,6 @@ namespace UnityEngine
 		public string error { get { EngineCheck(); return engineError; } }
 		public byte[] bytes { get { return EngineCheck() ? engineBytes : new byte[0]; } }
 		public string data { get { return Encoding.UTF8.GetString(bytes); } }
-		public string text { get { return data; } }
 
 		public AssetBundle assetBundle {
 			get {
