@@ -55,7 +55,5 @@ namespace UnityEngine
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return EngineStore().TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
 		public static void SetInt(string key, int value) { EngineSet(key, value); }
-		public static bool HasKey(string key) { return EngineStore().ContainsKey(key); }
-		public static void Save() { }
 	}
 }
