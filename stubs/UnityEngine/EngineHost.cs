@@ -18,8 +18,6 @@ namespace UnityEngine
 		public static Action<int> LoadLevel;
 		public static Action<string, string, LogType> Log;
 
-		public static int FrameCount { get { return EngineLoop.Frame; } }
-
 		public static void Step() { EngineLoop.Step(); }
 
 		public static void Reset() { EngineLoop.Reset(); }
