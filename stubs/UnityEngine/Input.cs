@@ -6,7 +6,7 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
+		None = 0, Tab = 9, Return = 13, Escape = 27, Space = 32,
 		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
 		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
 		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
@@ -65,9 +65,6 @@ namespace UnityEngine
 			switch (name) {
 				case "space": return KeyCode.Space;
 				case "return": return KeyCode.Return;
-				case "escape": return KeyCode.Escape;
-				case "tab": return KeyCode.Tab;
-				case "backspace": return KeyCode.Backspace;
 				case "left ctrl": return KeyCode.LeftControl;
 				case "right ctrl": return KeyCode.RightControl;
 				case "left alt": return KeyCode.LeftAlt;
