@@ -16,8 +16,6 @@ public static class StartScene
 
 	public static GameObject Build(bool demoScene)
 	{
-		// Loads the game's assembly so components are found by name.
-		System.Type game = typeof(flash_messages);
 		GameObject camera = new GameObject("camera");
 		camera.AddComponent(typeof(Camera));
 		camera.AddComponent("GlowThresholdEffect");
