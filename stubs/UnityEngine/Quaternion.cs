@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Quaternion (headless): public x y z w fields, identity; rotation maths for Transform.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -11,8 +10,6 @@ namespace UnityEngine
 		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
 
 		public static Quaternion identity { get { return new Quaternion(0, 0, 0, 1); } }
-
-		public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
 
 		const float Deg = (float)(180.0 / Math.PI), Rad = (float)(Math.PI / 180.0);
 
