@@ -18,6 +18,7 @@ public class Loading : IDisposable
 		@params.LOAD_LIGHT_ARENA = false;
 		@params.LIGHTMODE = false;
 		@params.LOAD_ARMOR = true;
+		@params.ADDITIONAL_ANIMATIONS = true;
 		@params.ASSETS_CACHE_SIZE = 64 * 1024 * 1024;
 	}
 
@@ -270,6 +271,29 @@ public class Loading : IDisposable
 	}
 
 	[Fact]
+	public void AdditionalAnimationsOffLoadsOnlyTheBattlePack()
+	{
+		Game g = Start().Run("2:207:0", "3:402:12_1:10:1:" + Sample + ":21").Finish().Run("#4:100:11:11:armor(4#2)").Finish();
+		Assert.Contains("901", g.Received);
+		Assert.NotNull(assets.enemy.animation["idle2"]);
+		Assert.Null(assets.enemy.animation["idle3"]);
+		Assert.True(Char(assets.player).pet.animation.GetClipCount() > 0);
+		g.Run("5:100:12:31:armor(4#1022)").Finish();
+		Assert.NotNull(assets.enemy.animation["hit"]);
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
+	public void CustomIdleNamesAreTheIdleOfTheFemaleModel()
+	{
+		Game g = Start().Run("2:402:12_1:10:2:" + Sample, "#3:100:11:11:armor(4#2)", "4:103:10:11:attack:2:0:-30", "5:103:11:10:attack:2:0:-10").Finish();
+		Assert.Equal(new[] { "906:3", "906:4", "906:5" }, g.Received.Where(r => r.StartsWith("906")).ToArray());
+		Assert.Equal("stand", ((character_actions)assets.player.GetComponent("character_actions")).currentanimation);
+		Assert.True(assets.player.animation.IsPlaying("stand"));
+		Assert.Empty(g.Errors);
+	}
+
+	[Fact]
 	public void BundleCacheServesTiersCompressesAndPreloads()
 	{
 		string prefs = Path.GetTempFileName();
@@ -279,6 +303,7 @@ public class Loading : IDisposable
 		Assert.Null(d.GetDownloadedAsset("effects"));
 		d.StartCoroutine(d.AssetDownload("characters/2/2", false));
 		Assert.NotNull(d.GetDownloadedAsset("characters/2/2"));
+		g.Wait(0.2f);
 		var cache = assets_downloader.assets;
 		Assert.NotNull(((assets_cache_array_simple)cache.caches[1]).GetAsset("characters/11/11"));
 		Assert.Null(((assets_cache_array_simple)cache.caches[0]).GetAsset("characters/11/11"));
@@ -290,18 +315,17 @@ public class Loading : IDisposable
 		{
 			d.GetAsset("effects");
 		}
-		d.CompressCache();
+		g.Run("@send CompressCache");
 		Assert.Equal(characters + effects, cache.AssetsTotalSize());
 		Assert.NotNull(d.GetAsset("effects"));
 		Assert.Null(d.GetAsset("sounds"));
 		Assert.Equal(characters, ((assets_cache_array_simple)cache.caches[1]).AssetsTotalSize());
-		d.UnloadAllAssets();
+		g.Run("@send UnloadAllAssets");
 		Assert.Equal(0, cache.AssetsTotalSize());
 
-		g = Start(prefs);
-		assets.downloader.StartCoroutine(assets.downloader.AssetDownloadCached());
-		g.Wait(0.5f);
+		g = Start(prefs).Run("@send AssetDownloadCached").Wait(0.5f);
 		Assert.NotNull(assets.downloader.GetAsset("characters/11/11"));
 		Assert.NotNull(assets.downloader.GetAsset("characters/11/animations/0_2"));
+		Assert.Contains("Load last opponent model: 11", @params.log);
 	}
 }
