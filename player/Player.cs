@@ -14,6 +14,7 @@ public class Player
 	readonly bool demoScene;
 	readonly List<string> pending = new List<string>();
 	bool loadLevel;
+	bool ready;
 
 	public Player(bool demoScene = false, bool editor = false, string prefsFile = null, TextWriter echo = null)
 	{
@@ -21,7 +22,12 @@ public class Player
 		this.echo = echo;
 		EngineHost.IsEditor = editor;
 		EngineHost.PrefsFile = prefsFile;
-		EngineHost.ExternalCall = (name, args) => Write("page <- " + name + "(" + string.Join(", ", Array.ConvertAll(args ?? new object[0], Text)) + ")");
+		EngineHost.ExternalCall = (name, args) =>
+		{
+			string line = "page <- " + name + "(" + string.Join(", ", Array.ConvertAll(args ?? new object[0], Text)) + ")";
+			ready |= line == "page <- unity_receive(" + @params.UR_READY + ")";
+			Write(line);
+		};
 		EngineHost.Log = (condition, stack, type) => Write((type == LogType.Exception ? "error: " : "log: ") + condition);
 		EngineHost.LoadLevel = level => loadLevel = true;
 		EngineHost.Reset();
@@ -55,6 +61,7 @@ public class Player
 		if (loadLevel)
 		{
 			loadLevel = false;
+			ready = false;
 			EngineHost.Reset();
 			StartScene.Build(demoScene);
 		}
@@ -119,6 +126,11 @@ public class Player
 				EngineHost.Type(t[0], t.Length > 1 ? t[1] : "");
 				Frame();
 				break;
+			case "send":
+				// the page's SendMessage("core", NAME, VALUE) on another method than MSG
+				EngineHost.SendMessage("core", w[1], w.Length > 2 ? line.Substring(6 + w[1].Length).Trim() : null);
+				Frame();
+				break;
 			case "screen":
 				foreach (string s in EngineHost.ScreenLines)
 				{
@@ -131,13 +143,13 @@ public class Player
 		}
 	}
 
-	/// <summary>At the end of the script: runs until the message queue is empty and no scenario plays, at most 60 s.</summary>
+	/// <summary>At the end of the script: runs until the page has had UR_READY, the message queue is empty and no scenario plays, at most 60 s.</summary>
 	public void Finish()
 	{
 		for (int i = 0; i < 60 / EngineHost.FrameStep; i++)
 		{
 			Frame();
-			if (pending.Count == 0 && flash_messages.messages.length == 0 && !flash_messages.message_executed && !Playing())
+			if (ready && pending.Count == 0 && flash_messages.messages.length == 0 && !flash_messages.message_executed && !Playing())
 			{
 				break;
 			}

@@ -237,6 +237,8 @@ public class Battle_hud
 		Assert.Equal(1, text.color.a);
 		game.Wait(0.6f);
 		Assert.InRange(text.color.a, 0, 0.9f);
+		game.Wait(1.5f);
+		Assert.DoesNotContain("guitext infotext \"Round two\"", Screen());
 	}
 
 	[Fact]

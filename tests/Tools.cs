@@ -205,7 +205,7 @@ public class Tools : IDisposable
 	[Fact]
 	public void LocalModeWithoutTheKeyLoadsTheSampleBattle()
 	{
-		Game g = Start(editor: true).Wait(1.2f).Finish();
+		Game g = Start(editor: true).Finish();
 		Assert.NotNull(GameObject.Find("12_1"));
 		Assert.Equal("user_10_character", assets.player.name);
 		Assert.Equal("user_11_character", assets.enemy.name);

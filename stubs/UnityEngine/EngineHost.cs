@@ -34,10 +34,11 @@ namespace UnityEngine
 				MethodInfo m = null;
 				for (var t = c.GetType(); m == null && t != null; t = t.BaseType)
 					foreach (var mi in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (mi.Name == methodName && mi.GetParameters().Length == 1 && (value == null || mi.GetParameters()[0].ParameterType.IsInstanceOfType(value))) { m = mi; break; }
+						// as the engine does, a method with no parameters is called too, and the value is dropped
+						if (mi.Name == methodName && (mi.GetParameters().Length == 0 || mi.GetParameters().Length == 1 && (value == null || mi.GetParameters()[0].ParameterType.IsInstanceOfType(value)))) { m = mi; break; }
 				if (m == null) continue;
 				try {
-					if (m.Invoke(c, new[] { value }) is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
+					if (m.Invoke(c, m.GetParameters().Length == 0 ? null : new[] { value }) is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
 				} catch (Exception e) { EngineLoop.LogException(e); }
 			}
 		}

@@ -11,6 +11,7 @@ namespace UnityEngine
 	//   window [r] "title" | button "text" | label "text" | toggle [x] "text" / toggle [ ] "text"
 	//   textfield "value" | textarea "value" | toolbar "a" *"b" "c" (* = selected) | slider <value>
 	//   then the active GUIText / GUITexture objects: guitext <object> "text" | guitexture <object> <texture name>
+	//   (a GUIText whose material colour has faded to alpha 0 is not shown)
 	public static class GUI
 	{
 		public delegate void WindowFunction(int id);
@@ -43,7 +44,7 @@ namespace UnityEngine
 			foreach (var go in EngineLoop.Scene)
 				if (go && go.EngineActive)
 					foreach (var c in go.EngineComponents) {
-						if (c is GUIText t && t.enabled) engineDrawing.Add("guitext " + go.name + " " + EngineQuote(t.text));
+						if (c is GUIText t && t.enabled && !(t.material && t.material.color.a <= 0)) engineDrawing.Add("guitext " + go.name + " " + EngineQuote(t.text));
 						else if (c is GUITexture x && x.enabled) engineDrawing.Add("guitexture " + go.name + " " + (x.texture ? x.texture.name : "null"));
 					}
 			EngineScreen.Clear();
