@@ -21,6 +21,8 @@ public class Player
 		this.demoScene = demoScene;
 		this.echo = echo;
 		EngineHost.IsEditor = editor;
+		// the game is loaded from here: downloads start at the stand-in asset server until US_GAME_URL
+		@params.url_assets = "stubs/assets/";
 		EngineHost.PrefsFile = prefsFile;
 		EngineHost.ExternalCall = (name, args) =>
 		{

@@ -109,10 +109,7 @@ public static class @params {
 	public const int REACT_BLOCK = 16;
 	public const int REACT_HEAL = 32;
 
-	/// <summary>
-	/// Base of every download until US_GAME_URL sets it: the stand-in asset server beside the player.
-	/// </summary>
-	public static string url_assets = "stubs/assets/";
+	public static string url_assets = string.Empty;
 	/// <summary>
 	/// Battle time scale; US_GAME_INIT_SPEED stores its value times 1.1.
 	/// </summary>

@@ -323,7 +323,7 @@ public class Loading : IDisposable
 		g.Run("@send UnloadAllAssets");
 		Assert.Equal(0, cache.AssetsTotalSize());
 
-		g = Start(prefs).Run("@send AssetDownloadCached").Wait(0.5f);
+		g = Start(prefs).Wait(0.05f).Run("@send AssetDownloadCached").Wait(0.5f);
 		Assert.NotNull(assets.downloader.GetAsset("characters/11/11"));
 		Assert.NotNull(assets.downloader.GetAsset("characters/11/animations/0_2"));
 		Assert.Contains("Load last opponent model: 11", @params.log);
