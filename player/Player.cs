@@ -104,6 +104,10 @@ public class Player
 				EngineHost.MouseButton(button, false);
 				Frame();
 				break;
+			case "wheel":
+				EngineHost.Wheel(Number(w[1]));
+				Frame();
+				break;
 			case "key":
 				EngineHost.Key(Key(w[1]), true);
 				Frame();

@@ -82,6 +82,13 @@ public class Loading : IDisposable
 		Assert.Equal(0.8f, inv.cam_zoom_to_y_max);
 		Assert.True(inv.cam_zoom_to_y_changed);
 		GameObject player = assets.player;
+		// the wheel moves the camera toward the character, at most scroll_max from where it began
+		GameObject cam = Find("camera");
+		Vector3 from = cam.transform.position;
+		g.Run("@wheel 0.5");
+		Assert.Equal(Distance(player, from) - 0.5f, Distance(player, cam.transform.position), 3);
+		g.Run("@wheel 5");
+		Assert.Equal(2f, Distance(cam, from), 3);
 		Assert.Null(player.transform.Find("helm_6"));
 		Assert.NotNull(Child(player, "bones/weapon/sword_6"));
 		Assert.NotNull(Child(player, "bones/head/face"));
