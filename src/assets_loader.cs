@@ -137,7 +137,7 @@ public class assets_loader : MonoBehaviour
 		yield return colors;
 		// The error shows only if colors is still null; a failed request leaves any earlier value
 		// in place.
-		if( colors.isDone )
+		if( colors.error == null )
 			assets.colors = colors.data;
 		if( assets.colors == null )
 			flash.Progress( "Error: can't load colors file" );
@@ -157,7 +157,7 @@ public class assets_loader : MonoBehaviour
 		var url_assets_gs = @params.url_assets + "characters/global.scenarios";
 		var gs = new UnityEngine.WWW( url_assets_gs );
 		yield return gs;
-		if( gs.isDone )
+		if( gs.error == null )
 		{
 			assets.scenarios = gs.data;
 			// The scenarios cache is built once; a later reload replaces the text but keeps the

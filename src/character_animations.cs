@@ -86,7 +86,7 @@ public class character_animations : MonoBehaviour{
 					      }
 					      while (gameObject.animation.GetClipCount()>1) {
 					        foreach (AnimationState animations_ in gameObject.animation) {
-					            if (animations_.clip.name != idle_clone.name) {
+					            if (idle_clone == null || animations_.clip.name != idle_clone.name) {
 					              gameObject.animation.RemoveClip(animations_.clip);
 					            }
 					            yield return null;

@@ -60,7 +60,7 @@ public class character_armor : MonoBehaviour
 								if(mesh != null && good_model.ReplaceBodyMaterial != null) mesh.material = good_model.ReplaceBodyMaterial;
 								Destroy((asset as UnityEngine.Object));
 								asset = _asset;
-							}
+							}else par = good_model;
 							Destroy((_asset as UnityEngine.Object));
 						}
 						Material bodyMaterial = par.ReplaceBodyMaterial;

@@ -212,7 +212,7 @@ public class character_body : UnityEngine.MonoBehaviour
 				UnityRuntimeServices.Invoke(this.armor, "Clean", new object[0], typeof(UnityEngine.MonoBehaviour));
 				// Ghost look is used outside the inventory, when armor loading is off and the
 				// character's model_id is shorter than two characters.
-				if (!@params.LOAD_ARMOR && !UnityEngine.GameObject.Find("inventory") && RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", RuntimeServices.GetProperty(RuntimeServices.GetProperty(this.GetComponent("character"), "model_id"), "length"), 2)))
+				if (!@params.LOAD_ARMOR && !UnityEngine.GameObject.Find("inventory") && RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", RuntimeServices.GetProperty(RuntimeServices.GetProperty(this.character, "model_id"), "length"), 2)))
 				{
 					this.GhostMode(0.5f, 0.5f, 1f);
 				}
@@ -502,6 +502,7 @@ public class character_body : UnityEngine.MonoBehaviour
 			{
 				UnityEngine.Object.Destroy(this.hairs);
 			}
+			this.hairs_filename = string.Empty;
 		}
 		else if (hairs_id != "0" && !this.hairs_off)
 		{
@@ -559,6 +560,7 @@ public class character_body : UnityEngine.MonoBehaviour
 			{
 				UnityEngine.Object.Destroy(this.face);
 			}
+			this.face_filename = string.Empty;
 		}
 		else if (face_id != "0" && !this.face_off)
 		{

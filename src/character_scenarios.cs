@@ -733,7 +733,7 @@ public class character_scenarios : MonoBehaviour	{
 		string url = @params.url_assets + path + "/" + model_id + "/" + model_id + ".scenarios";
 		WWW request = new WWW (url);
 		yield return request;
-		if (request.isDone) {
+		if (request.error == null) {
 			file = request.data;
 			// The cache is created lazily and reused, so reloading adds to the same list.
 			if (scenarios_cache == null)

@@ -75,14 +75,14 @@ public class maneken_impl : MonoBehaviour
         //хп выше 1
         if (health >= 1)
         {
-            //начальное состояние
-            anim_state.time = 0;
             // Once a stage frame has been reached, full health does not reset the pose.
             if (frame_no >= 0)
             {
                 /*мертвые воскресают*/
                 return;
             }
+            //начальное состояние
+            anim_state.time = 0;
 
             frame_no_set(-1, "h>=1 " + health + " " + @params.opponent_hp_stage);
             //чтоб не было проверок в других местах - возвращаем трупики 

@@ -387,6 +387,12 @@ public class Battle : IDisposable
 		Assert.True(Until(g, () => Popup(assets.enemy, "sfx_react_dmg") == "-50"));
 		g.Finish().Wait(0.5f);
 		Assert.Equal(3f, dummy.frame_no);
+		// full health again keeps the last stage's pose
+		AnimationState hit = assets.enemy.animation["hit"];
+		float pose = hit.time;
+		g.Run("13:107:1", "14:103:10:11:attack:2:0:-30").Finish().Wait(0.5f);
+		Assert.Equal(3f, dummy.frame_no);
+		Assert.Equal(pose, hit.time);
 		Assert.Empty(g.Errors);
 	}
 

@@ -32,12 +32,28 @@ public class Loading : IDisposable
 		Defaults();
 	}
 
-	/// <summary>A new start scene with an empty bundle cache, pointed at the asset server.</summary>
-	static Game Start(string prefs = null)
+	/// <summary>A new start scene with an empty bundle cache, pointed at the asset server (or another folder).</summary>
+	static Game Start(string prefs = null, string url = null)
 	{
 		assets_downloader.assets = new assets_cache_with_priorities();
-		return new Game(prefsFile: prefs).Run("1:200:" + Url);
+		return new Game(prefsFile: prefs).Run("1:200:" + (url ?? Url));
 	}
+
+	/// <summary>A copy of the asset server's files in a new folder, changed by the given step; its path with a trailing slash.</summary>
+	static string AssetsCopy(Action<string> change)
+	{
+		string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName()) + "/";
+		foreach (string file in Directory.GetFiles(Url, "*", SearchOption.AllDirectories))
+		{
+			string to = dir + Path.GetRelativePath(Url, file);
+			Directory.CreateDirectory(Path.GetDirectoryName(to));
+			File.Copy(file, to);
+		}
+		change(dir);
+		return dir;
+	}
+
+	static void Edit(string file, string from, string to) => File.WriteAllText(file, File.ReadAllText(file).Replace(from, to));
 
 	static Game Battle(string body = Sample, string pet = "")
 	{
@@ -120,6 +136,14 @@ public class Loading : IDisposable
 		Assert.True(Distance(assets.player, new Vector3(0, 100, @params.CHARACTERS_DISTANCE)) < 0.01f);
 		Assert.False(@params.is_sputnik_battle);
 		Assert.Empty(g.Errors);
+
+		// files missing on a later load are reported, and the colors loaded before are kept
+		string colors = assets.colors;
+		string dir = AssetsCopy(d => Array.ForEach(new[] { "colors.list", "global.scenarios", "11/11.scenarios" }, f => File.Delete(d + "characters/" + f)));
+		g.Run("3:200:" + dir, "4:402:12_1:10:1:" + Sample, "#5:100:11:11:armor(4#2)").Finish();
+		Assert.Contains("903:Error: can't load global scenarios file", g.Received);
+		Assert.Equal(colors, assets.colors);
+		Assert.Contains("902:Failed to load scenarios", g.Received);
 	}
 
 	[Fact]
@@ -211,6 +235,23 @@ public class Loading : IDisposable
 		Assert.Equal("ForceFieldMat", p.BodyTorso.renderer.sharedMaterial.name);
 		Assert.Equal(new Color(1, 0, 0), p.BodyTorso.renderer.sharedMaterial.color);
 		Assert.Empty(g.Errors);
+
+		// hair and face removed with -2 come back when the same ones are asked for again
+		g = Battle("armor(6#4097);head(3,3,8,152)");
+		player = assets.player;
+		g.Run("3:101:10:armor(6#4097);head(-2,3,-2,152)").Finish();
+		Assert.Null(player.transform.Find("hairs"));
+		Assert.Null(Child(player, "bones/head/face"));
+		g.Run("4:101:10:armor(6#4097);head(3,3,8,152)").Finish();
+		Assert.NotNull(player.transform.Find("hairs"));
+		Assert.NotNull(Child(player, "bones/head/face"));
+		Assert.Empty(g.Errors);
+
+		// boots whose model file has no armor parameters keep the item's own
+		string dir = AssetsCopy(d => Edit(d + "characters/1/armors/6_8m.unity3d", "  component armor_parameters\n    Armor = @6_8m/boots_6\n    ArmorType = boots\n", ""));
+		g = Start(url: dir).Run("2:402:12_1:10:1:armor(6#4352,6#4097)").Finish();
+		Assert.Equal("sounds1", ((character_effects)Char(assets.player).effects).localsounds.name);
+		Assert.Empty(g.Errors);
 	}
 
 	[Fact]
@@ -219,8 +260,9 @@ public class Loading : IDisposable
 		Game g = Start().Run("2:402:12_1:10:2:armor(6#1)").Finish();
 		Assert.True(Vector3.Distance(new Vector3(0, 0.05f, 0), Child(assets.player, "bones/weapon/sword_6").localPosition) < 0.001f);
 
-		g = Start().Run("2:208:1", "3:402:12_1:10:1:armor(6#3)").Finish();
+		g = Start().Run("2:208:1", "3:402:12_1:10:1:armor(6#3):21:armor(6#4098)").Finish().Wait(2);
 		GameObject player = assets.player;
+		Assert.True(Char(player).pet.animation.GetClipCount() > 0);
 		Assert.Null(player.transform.Find("helm_6"));
 		Assert.NotNull(Child(player, "bones/weapon/sword_6"));
 		Assert.Equal("ForceFieldMat", ((character_parameters)Char(player).parameters).BodyHead.renderer.sharedMaterial.name);
@@ -274,6 +316,12 @@ public class Loading : IDisposable
 			varied = enemy.IsPlaying("idle2") || enemy.IsPlaying("idle3");
 		}
 		Assert.True(varied);
+		Assert.Empty(g.Errors);
+
+		// a model whose own clips hold no idle still swaps in the weapon's pack
+		string dir = AssetsCopy(d => Edit(d + "characters/1/1.unity3d", "  component Animation\n", "  component Animation\n    clip walk 1\n    clip roar 1\n"));
+		g = Start(url: dir).Run("2:402:12_1:10:1:armor(6#4097)").Finish();
+		Assert.NotNull(assets.player.animation["slash"]);
 		Assert.Empty(g.Errors);
 	}
 
