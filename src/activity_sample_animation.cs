@@ -32,7 +32,7 @@ public class activity_sample_animation : MonoBehaviour{
 		clip_length = clip_state.clip.length;
 		clip_state.wrapMode = WrapMode.Once;
 		time = start_time*clip_length;
-		gameObject.SampleAnimation(clip_state.clip, clip_length * time);
+		gameObject.SampleAnimation(clip_state.clip, time);
 
 		var char_ = GetComponent(typeof(character_actions)) as character_actions;
 		if (char_) {

@@ -71,6 +71,8 @@ public class assets_downloader : MonoBehaviour
 					bundle = www.assetBundle;
 					assets.Add(filename, bundle, www.bytes.Length);
 				}
+				else
+					bundle = (UnityEngine.AssetBundle)RuntimeServices.Coerce(GetAsset(filename), typeof(UnityEngine.AssetBundle));
 			}
 			else
 			{
@@ -251,7 +253,7 @@ public class assets_downloader : MonoBehaviour
 	{
 		if (downloads.length > 0)
 		{
-			for (int i = 0; i < downloads.length; i++)
+			for (int i = downloads.length - 1; i >= 0; i--)
 			{
 				if (RuntimeServices.EqualityOperator(RuntimeServices.GetSlice(downloads[i], string.Empty, new object[] {1}), filename))
 				{

@@ -25,6 +25,7 @@ public class character_pet : MonoBehaviour
 	private Transform target_transform;
 	private bool dead;
 	private bool hided;
+	private bool walking;
 	private bool display_helm;
 	public string idle_name = "idle";
 	public string idle2_name = "idle2";
@@ -118,8 +119,8 @@ public class character_pet : MonoBehaviour
 		target_transform.eulerAngles = character.transform.eulerAngles;
 		target_transform.parent = character.transform;
 		
-		// SetOffset already starts a Walk, and the last line starts another, so more than one walk
-		// coroutine can run at once.
+		// SetOffset already starts a Walk; the later starts find the pet walking, and that walk
+		// follows the target wherever the last offset put it.
 		SetOffset("1.2", "0", "0.6");
 		
 		transform.position = character.transform.position;
@@ -152,8 +153,9 @@ public class character_pet : MonoBehaviour
 	public IEnumerator WaitThenWalk (float wait)
 	{
 		// Without an Animation component the pet neither moves nor goes idle.
-		if(animation)
+		if(animation && !walking)
 		{
+			walking = true;
 			yield return new WaitForSeconds(wait);
 		
 			if(!animation["walk"])
@@ -184,6 +186,7 @@ public class character_pet : MonoBehaviour
 			Call(actions, "idle");
 		
 			transform.eulerAngles = target_transform.eulerAngles;
+			walking = false;
 		}
 	}
 	

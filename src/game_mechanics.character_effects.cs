@@ -492,7 +492,7 @@ public class character_effects : MonoBehaviour
 
 	public virtual IEnumerator LoadLocalEffects()
 	{
-		yield return StartCoroutine_Auto(LoadLocalEffectsInPath(RuntimeServices.GetProperty(GetComponent("character"), "model_id").ToString(), "characters"));
+		yield return StartCoroutine_Auto(LoadLocalEffectsInPath(RuntimeServices.GetProperty(character, "model_id").ToString(), "characters"));
 	}
 
 	public virtual IEnumerator LoadLocalEffectsInPath(string model_id, string path)
