@@ -104,10 +104,8 @@ public class flash_commands : MonoBehaviour {
         // removed, so a repeated token needs repeated calls.
         int a = body_parameters.IndexOf(type);
         if (!(a == -1)) {
-            // Walks back from the token to the nearest "," or "(". Position 0 is never examined
-            // because the loop stops at b > 0, so a "(" at index 0 is never found and nothing is
-            // removed.
-            for (int b = a; b > 0; b--) {
+            // Walks back from the token to the nearest "," or "(", position 0 included.
+            for (int b = a; b >= 0; b--) {
                 string c = body_parameters.Substring(b, 1);
                 if (c == "," || c == "(") {
                     // Examples: "(a,#4128,b)" gives "(a,b)" and "(a,#4128)" gives "(a)", with the

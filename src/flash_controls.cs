@@ -80,7 +80,6 @@ public class flash_controls : MonoBehaviour {
 			this.GetKeyPress("b", "b");
 			this.GetKeyPress("n", "n");
 			this.GetKeyPress("m", "m");
-			this.GetKeyPress("m", "m");
 			this.GetKeyPress("f1", "f1");
 			this.GetKeyPress("f2", "f2");
 			this.GetKeyPress("f3", "f3");

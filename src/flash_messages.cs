@@ -626,9 +626,9 @@ public class flash_messages : MonoBehaviour
                 {
                     if (assets.player != null)
                     {
-                        // Slot 1 here is compared with user_id; the default "1" applies only when
-                        // the part is missing.
-                        string str4 = funcs.Part(msg, 1, "1");
+                        // Slot 2, the actor, is compared with user_id; the default "1" applies only
+                        // when the part is missing.
+                        string str4 = funcs.Part(msg, 2, "1");
                         object property = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
                         if (!RuntimeServices.EqualityOperator(str4, property))
                         {

@@ -45,7 +45,7 @@ public class funcs : UnityEngine.MonoBehaviour {
         }
 
         if (x == 1 && retval != "999") retval = x + retval;
-        else if (x == 0 && retval == "999") retval = "0";
+        else if (x == 0 && retval == string.Empty) retval = "0";
         else if (retval == "999") retval = "1";
         while (retval.Length % 4 != 0) retval = "0" + retval;
         return retval;
@@ -336,9 +336,8 @@ public class funcs : UnityEngine.MonoBehaviour {
         if (char_pl != null && !char_pl.dead && char_pl.scenarios.playing && char_pl.name == caller.name)
             result_name = char_pl.scenarios.playing_name;
 
-        // result_name starts as String.Empty and is never set to null here, so this branch only
-        // runs if the player's scenario itself reports a null playing_name.
-        if (result_name == null) {
+        // The enemy is looked at only when the player plays no scenario for this caller.
+        if (result_name == String.Empty) {
             if (assets.enemy) char_en = assets.enemy_character_cache;
             if (char_en != null && !char_en.dead && char_en.scenarios.playing && char_en.name == caller.name)
                 result_name = char_en.scenarios.playing_name;

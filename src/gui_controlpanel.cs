@@ -427,6 +427,8 @@ public class gui_controlpanel : MonoBehaviour
 		if (Boo.Lang.Runtime.RuntimeServices.ToBool(objchar))
 		{
 			object script = RuntimeServices.Invoke(objchar, "GetComponent", new object[]{ "character" });
+			if (!Boo.Lang.Runtime.RuntimeServices.ToBool(script))
+				script = RuntimeServices.Invoke(objchar, "GetComponent", new object[]{ "character_pet" });
 			// SortedList keeps the keys in order, so buttons are drawn alphabetically. A pet key
 			// gets the "PET_" prefix and so cannot overwrite a character key of the same name.
 			System.Collections.SortedList list = new System.Collections.SortedList();

@@ -63,8 +63,8 @@ public class Battle_hud
 	{
 		Game game = new Game();
 		game.Clear();
-		game.Run("@mouse 400 300", "@mouse 410 300", "@click 410 300 1", "@key Return", "@key RightControl", "@key A", "@mouse -5 300");
-		Assert.Equal(new[] { "913", "912", "915:enter", "916:enter", "915:control", "916:control", "915:a", "916:a", "914" }, game.Received);
+		game.Run("@mouse 400 300", "@mouse 410 300", "@click 410 300 1", "@key Return", "@key RightControl", "@key A", "@key M", "@mouse -5 300");
+		Assert.Equal(new[] { "913", "912", "915:enter", "916:enter", "915:control", "916:control", "915:a", "916:a", "915:m", "916:m", "914" }, game.Received);
 	}
 
 	[Fact]
@@ -154,6 +154,11 @@ public class Battle_hud
 		Assert.True(gui.dialogs.battle_action);
 		game.Run("@click 200 580", "11:609:20").Finish();
 		Assert.False(gui.dialogs.action_ignore_next_message);
+		// the player's own magic attack, as it is queued, takes the turn at once
+		game.Run("12:601:1").Finish();
+		Assert.True(gui.dialogs.battle_action);
+		game.Run("13:609:20", "14:103:10:1:magic_fire:2:0:0:5").Wait(0.1f);
+		Assert.False(gui.dialogs.battle_action);
 	}
 
 	[Fact]

@@ -158,6 +158,12 @@ public class Tools : IDisposable
 		g.Finish().Run("@key Return", "@press Exec", "@press Execute");
 		Assert.StartsWith("-1:103:10:11:onstart:8:0:-", Queued());
 		g.Finish();
+		// with the pet chosen the list holds the pet's own scenarios, sent for the pet
+		g.Run("@key Return", "@press List", "@press pet").Wait(0.1f);
+		Assert.False(Shows("button \"onstart\""));
+		g.Run("@press attack");
+		Assert.StartsWith("-1:104:10:11:attack:8:0:-", Queued());
+		g.Finish();
 		Assert.Empty(g.Errors);
 	}
 
