@@ -54,6 +54,7 @@ public class flash_controls : MonoBehaviour {
 			this.GetKeyPress("6", "num_6");
 			this.GetKeyPress("7", "num_7");
 			this.GetKeyPress("8", "num_8");
+			this.GetKeyPress("9", "num_9");
 			this.GetKeyPress("q", "q");
 			this.GetKeyPress("w", "w");
 			this.GetKeyPress("e", "e");

@@ -86,6 +86,8 @@ public class gui_console : UnityEngine.MonoBehaviour
 		if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Escape))
 		{
 			display = false;
+			@params.CONSOLE_VISIBLE = display;
+			funcs.PrintNeedLog(display);
 		}
 		if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.F))
 		{

@@ -567,7 +567,7 @@ public class  gui_dialogs : MonoBehaviour {
                 string text = percent + "%";
                 gui_battle.backstab_percent.guiText.text = text;
                 float new_color_bg;
-                float current_color_bg = gui_battle.backstab_bg.guiTexture.color.r;
+                float current_color_bg = gui_battle.backstab_bg.guiTexture.color.a;
                 // The background alpha eases 10% per frame toward 0.1 + 0.005 * percent, which
                 // runs from 0.1 at 0% to 0.6 at 100%.
                 new_color_bg = Mathf.Lerp(current_color_bg, 0.1f + (0.005f * percent), 0.1f);

@@ -185,7 +185,7 @@ public class gui_icons : MonoBehaviour
 		icons.Add(new object[]{is_my_icon, texture, Time.time, remain_time, artikulId, alt, lng_sec, effect_id, user_id, description, 1});
 		WWW www = new WWW("http://"+url);
 		yield return www;
-		if(www.isDone)texture = www.texture;
+		if(www.isDone && www.error == null)texture = www.texture;
 		// Every pixel gets alpha 0.7 so icons are translucent; Apply uploads the changes.
 		if(texture)for (int y = 0; y < texture.height; y++)  {
 			for (int x = 0; x < texture.width; x++)  {
