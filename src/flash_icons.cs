@@ -74,7 +74,7 @@ public class flash_icons : MonoBehaviour {
 		WWW request = new WWW(("http://" + url));
 		yield return request;
 		if (request.isDone) {
-			if (((bool) request.texture)) {
+			if (request.error == null && ((bool) request.texture)) {
 				this.icon = request.texture;
 				int y = 0;
 				while (y < this.icon.height) {
