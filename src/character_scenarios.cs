@@ -22,9 +22,9 @@ public class character_scenarios : MonoBehaviour	{
 		playing_name = string.Empty;
 		current = string.Empty;
 		weapon_trail = false;
-		maneken_actions = (UnityScript.Lang.Array)(new object[] {
+		maneken_actions = new object[] {
 			
-		});
+		};
 	}
 
 	/// <summary>
@@ -102,7 +102,7 @@ public class character_scenarios : MonoBehaviour	{
 		bool skip_ifweapon = false;
 		bool skip_ifnotweapon = false;
 		bool skip_random = false;
-		UnityScript.Lang.Array random_used = (UnityScript.Lang.Array)(new object[0]);
+		UnityScript.Lang.Array random_used = new object[0];
 		bool stop = false;
 		// StrSeparate returns null past the last ";" item. The counter is only a hard cap of
 		// 100000 lines.
@@ -547,7 +547,7 @@ public class character_scenarios : MonoBehaviour	{
 					int roll = UnityEngine.Random.Range (0, 99);
 					if (roll < int.Parse (funcs.SubPartParam (line, 0, "0"))) {
 						if (funcs.SubPartParam (line, 1, "0") != "0")
-							random_used.Add ((object)funcs.SubPartParam (line, 1, "0"));
+							random_used.Add (funcs.SubPartParam (line, 1, "0"));
 					} else
 						skip_random = true;
 				} else
@@ -656,19 +656,19 @@ public class character_scenarios : MonoBehaviour	{
 	
 	[Boo.Lang.DuckTyped()]
 	public object GetReceiver (string type)	{
-		object receiver = ((MonoBehaviour)this).GetComponent ("character");
+		object receiver = GetComponent ("character");
 		if (!RuntimeServices.ToBool (receiver))
-			receiver = ((MonoBehaviour)this).GetComponent ("character_pet");
-		object tmp40 = default (object);
+			receiver = GetComponent ("character_pet");
+		object opponent = default (object);
 		// "enemy" resolves to the opposite side's character. If this object is neither the player
 		// nor the enemy, the result is null. Without an enemy, or for any other type, the result
 		// is this object's own character, or its character_pet.
 		if ((bool)assets.enemy && RuntimeServices.EqualityOperator (type, "enemy")) {
 			if (this.gameObject == assets.player)
-				tmp40 = assets.enemy.GetComponent ("character");
+				opponent = assets.enemy.GetComponent ("character");
 			if (this.gameObject == assets.enemy)
-				tmp40 = assets.player.GetComponent ("character");
-			receiver = tmp40;
+				opponent = assets.player.GetComponent ("character");
+			receiver = opponent;
 		}
 		return receiver;
 	}
@@ -699,7 +699,7 @@ public class character_scenarios : MonoBehaviour	{
 			reactValue = "react_heal";
 		else
 			reactValue = string.Empty;
-		funcs.Print (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition ("GetReactionName ", caller), " "), ((UnityEngine.Object)this).name), " "), reaction), " "), direction), " -> "), reactValue));
+		funcs.Print (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition (RuntimeServices.op_Addition ("GetReactionName ", caller), " "), name), " "), reaction), " "), direction), " -> "), reactValue));
 		return reactValue;
 	}
 	
@@ -707,12 +707,11 @@ public class character_scenarios : MonoBehaviour	{
 	/// The block bit outranks every other reaction bit.
 	/// </summary>
 	public string GetReactionName (string caller, string reaction, string direction)	{
-		character_scenarios self_ = this;
 		string reactValue = null;
 		if (((int.Parse (reaction) & @params.REACT_BLOCK) != 0))
 			reactValue = "react_block";
 		else
-			reactValue = self_.GetReactionNameIgnoreBlock (caller, reaction, direction);
+			reactValue = GetReactionNameIgnoreBlock (caller, reaction, direction);
 		return reactValue;
 	}
 	
@@ -747,7 +746,7 @@ public class character_scenarios : MonoBehaviour	{
 	/// Each entry is a two-element array of stage and name, in the order delivered.
 	/// </summary>
 	public void ManekenActionsAdd (object stage, object name)	{
-		this.maneken_actions.Add ((object)new object[] {
+		this.maneken_actions.Add (new object[] {
 			stage,
 			name
 		});
@@ -760,10 +759,10 @@ public class character_scenarios : MonoBehaviour	{
 		// the name is missing.
 		if ((name.Length > 5) && RuntimeServices.EqualityOperator (name.Substring (0, 6), "global"))
 			cache_slot = assets.scenarios_cache;
-		object tmp39 = default (object);
+		object scenario_text = default (object);
 		if ((cache_slot != null) && cache_slot.ContainsKey (name))
-			tmp39 = cache_slot [name];
-		return tmp39;
+			scenario_text = cache_slot [name];
+		return scenario_text;
 	}
 	
 	/// <summary>
@@ -887,14 +886,14 @@ public class character_scenarios : MonoBehaviour	{
 	[Boo.Lang.DuckTyped()]
 	public object ShowBaf (string type, string value, object bafs, object deviated)	{
 		string sfx_id = RuntimeServices.op_Addition ("sfx_react_buf_", type);
-		object sfx = UnityScript.Lang.UnityRuntimeServices.Invoke (((object)(RuntimeServices.GetProperty (((MonoBehaviour)this).GetComponent ("character"), "effects"))), "sfx", new object[] {
+		object sfx = UnityScript.Lang.UnityRuntimeServices.Invoke (RuntimeServices.GetProperty (GetComponent ("character"), "effects"), "sfx", new object[] {
 		sfx_id
 		}, typeof (MonoBehaviour));
 		if (RuntimeServices.ToBool (sfx)) {
-			object baf_sfx = UnityScript.Lang.UnityRuntimeServices.Invoke (((object)(sfx)), "GetComponent", new object[] {
+			object baf_sfx = UnityScript.Lang.UnityRuntimeServices.Invoke (sfx, "GetComponent", new object[] {
 			"sfx_react"
 			}, typeof (MonoBehaviour));
-			RuntimeServices.SetProperty ((baf_sfx), "text", value);
+			RuntimeServices.SetProperty (baf_sfx, "text", value);
 			if (RuntimeServices.ToBool ((RuntimeServices.Invoke (sfx, "GetComponent", new object[] {
 			"asset_billboard"
 			}))) && RuntimeServices.ToBool ((RuntimeServices.Invoke (RuntimeServices.GetProperty (sfx, "name"), "StartsWith", new object[] {
@@ -904,7 +903,7 @@ public class character_scenarios : MonoBehaviour	{
 				// leave it alone.
 				if ((RuntimeServices.EqualityOperator (RuntimeServices.GetProperty (baf_sfx, "do_translate"), false)) && RuntimeServices.ToBool (deviated)) {
 					RuntimeServices.SetProperty (baf_sfx, "do_translate", true);
-					UnityScript.Lang.UnityRuntimeServices.Invoke (((object)(baf_sfx)), "SetDeviationAngle", new object[] {
+					UnityScript.Lang.UnityRuntimeServices.Invoke (baf_sfx, "SetDeviationAngle", new object[] {
 					RuntimeServices.Invoke (bafs, "GetDeviationAngle", new object[0])
 					}, typeof (MonoBehaviour));
 				}
@@ -917,7 +916,7 @@ public class character_scenarios : MonoBehaviour	{
 	[Boo.Lang.DuckTyped()]
 	public object CanShowBaf (string type, string value, object bafs, object deviated)	{
 		string sfx_id = RuntimeServices.op_Addition ("sfx_react_buf_", type);
-		return RuntimeServices.Invoke (((object)(RuntimeServices.GetProperty (((MonoBehaviour)this).GetComponent ("character"), "effects"))), "has_sfx", new object[] {
+		return RuntimeServices.Invoke (RuntimeServices.GetProperty (GetComponent ("character"), "effects"), "has_sfx", new object[] {
 		sfx_id
 		});
 	}
