@@ -40,7 +40,7 @@ public class character_body : UnityEngine.MonoBehaviour
 	public character_body()
 	{
 		this.maxdata = 5;
-		this.powers = (UnityScript.Lang.Array)(System.Array) new int[5]
+		this.powers = new int[5]
 		{
 			0,
 			0,
@@ -64,29 +64,29 @@ public class character_body : UnityEngine.MonoBehaviour
 		this.size_init = base.transform.localScale;
 		// Falls back to character_pet, so pets share this loader. The other methods still look up
 		// "character" directly.
-		this.character = (object)((UnityEngine.Component)(object)this).GetComponent("character");
+		this.character = this.GetComponent("character");
 		if (!RuntimeServices.ToBool(this.character))
 		{
-			this.character = (object)((UnityEngine.Component)(object)this).GetComponent("character_pet");
+			this.character = this.GetComponent("character_pet");
 		}
-		this.armor = (object)((UnityEngine.Component)(object)base.gameObject.AddComponent("character_armor"));
-		this.animations = (object)((UnityEngine.Component)(object)base.gameObject.AddComponent("character_animations"));
+		this.armor = base.gameObject.AddComponent("character_armor");
+		this.animations = base.gameObject.AddComponent("character_animations");
 		// Shadows are turned off and off-screen updates forced on the renderers that exist at
 		// Start. Parts added later are not changed.
-		object obj = (object)base.gameObject.GetComponentsInChildren(typeof(UnityEngine.SkinnedMeshRenderer));
-		if (!RuntimeServices.ToBool(obj))
+		object renderers = base.gameObject.GetComponentsInChildren(typeof(UnityEngine.SkinnedMeshRenderer));
+		if (!RuntimeServices.ToBool(renderers))
 		{
 			return;
 		}
-		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(obj);
+		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(renderers);
 		try
 		{
 			while (enumerator.MoveNext())
 			{
 				object current = enumerator.Current;
-				RuntimeServices.SetProperty(current, "receiveShadows", (object)false);
+				RuntimeServices.SetProperty(current, "receiveShadows", false);
 				UnityRuntimeServices.Update(enumerator, current);
-				RuntimeServices.SetProperty(current, "updateWhenOffscreen", (object)true);
+				RuntimeServices.SetProperty(current, "updateWhenOffscreen", true);
 				UnityRuntimeServices.Update(enumerator, current);
 			}
 		}
@@ -269,16 +269,16 @@ public class character_body : UnityEngine.MonoBehaviour
 		{
 			// Unlike DoScale, this multiplies the pet's current scale, so each call compounds. Two
 			// calls with 2 give 4 times the size.
-			object obj = RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.GetProperty(RuntimeServices.GetProperty(RuntimeServices.GetProperty(this.character, "pet"), "transform"), "localScale"), s);
-			object obj2 = RuntimeServices.GetProperty(this.character, "pet");
-			object obj3 = RuntimeServices.GetProperty(obj2, "transform");
-			RuntimeServices.SetProperty(obj3, "localScale", obj);
+			object scale = RuntimeServices.InvokeBinaryOperator("op_Multiply", RuntimeServices.GetProperty(RuntimeServices.GetProperty(RuntimeServices.GetProperty(this.character, "pet"), "transform"), "localScale"), s);
+			object pet = RuntimeServices.GetProperty(this.character, "pet");
+			object pet_transform = RuntimeServices.GetProperty(pet, "transform");
+			RuntimeServices.SetProperty(pet_transform, "localScale", scale);
 			// Writes the changed transform back through pet into character, so the dynamic
 			// property chain sees the new value.
 			UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[2]
 			{
-				new UnityRuntimeServices.MemberValueTypeChange(obj2, "transform", obj3),
-				new UnityRuntimeServices.MemberValueTypeChange(this.character, "pet", obj2)
+				new UnityRuntimeServices.MemberValueTypeChange(pet, "transform", pet_transform),
+				new UnityRuntimeServices.MemberValueTypeChange(this.character, "pet", pet)
 			});
 		}
 	}
@@ -645,8 +645,8 @@ public class character_body : UnityEngine.MonoBehaviour
 			color = new UnityEngine.Color(0f, 0.5f, 1f);
 		}
 		UnityEngine.Material material = (UnityEngine.Material)UnityEngine.Resources.Load("shaders/Materials/ForceField/ForceFieldMat");
-		object obj = ((UnityEngine.Component)(object)this).GetComponentsInChildren(typeof(UnityEngine.Renderer));
-		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(obj);
+		object renderers = this.GetComponentsInChildren(typeof(UnityEngine.Renderer));
+		System.Collections.IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(renderers);
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
@@ -657,7 +657,7 @@ public class character_body : UnityEngine.MonoBehaviour
 			}
 			// Every material slot gets the same shared ForceField material. Setting color on that
 			// shared material tints it for every ghost that uses it, so the last colour set wins.
-			object obj2 = UnityRuntimeServices.Invoke(typeof(Boo.Lang.Builtins), "array", new object[2]
+			object materials = UnityRuntimeServices.Invoke(typeof(Boo.Lang.Builtins), "array", new object[2]
 			{
 				typeof(UnityEngine.Material),
 				RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "sharedMaterials"), "length")
@@ -665,10 +665,10 @@ public class character_body : UnityEngine.MonoBehaviour
 			UnityRuntimeServices.Update(enumerator, current);
 			for (int i = 0; RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "sharedMaterials"), "length"))); i++)
 			{
-				RuntimeServices.SetSlice(obj2, string.Empty, new object[2] { i, material });
-				RuntimeServices.SetProperty(RuntimeServices.GetSlice(obj2, string.Empty, new object[1] { i }), "color", color);
+				RuntimeServices.SetSlice(materials, string.Empty, new object[2] { i, material });
+				RuntimeServices.SetProperty(RuntimeServices.GetSlice(materials, string.Empty, new object[1] { i }), "color", color);
 			}
-			RuntimeServices.SetProperty(current, "sharedMaterials", obj2);
+			RuntimeServices.SetProperty(current, "sharedMaterials", materials);
 			UnityRuntimeServices.Update(enumerator, current);
 			// A ShieldUvAnimation is added on each call, so calling GhostMode again adds more of
 			// them.
