@@ -38,12 +38,12 @@ public class character_armor : MonoBehaviour
 				dynamic asset = ((dynamic)assets.downloader).AssetCreate(filename);
 				if(asset != null){					dynamic par = asset.GetComponent("armor_parameters");
 					if(par != null){						dynamic good_model = null;
-						if((par.Armor == null && par.ModelFile != null && par.ModelFile != string.Empty)){							string loadPath = System.IO.Path.GetFileName(filename);
+						if((par.Armor == null && par.ModelFile != null && par.ModelFile != string.Empty)){							string loadedFileName = System.IO.Path.GetFileName(filename);
 							string newArmor = par.ModelFile;
 							// Strips the file name off filename so ModelFile resolves in the same
 							// folder, e.g. "items/weapons/a.unity3d" with ModelFile "b.unity3d"
 							// gives "items/weapons/b.unity3d".
-							newArmor = (((filename.Remove(((filename.Length - loadPath.Length)))) as object) +  newArmor);
+							newArmor = filename.Remove(filename.Length - loadedFileName.Length) + newArmor;
 							yield return ((dynamic)assets.downloader).AssetDownloadWhileExists(gameObject,newArmor,false);
 							dynamic _asset = ((dynamic)assets.downloader).AssetCreate(newArmor);
 							// If the referenced model fails to load, the whole load stops and the
@@ -68,8 +68,8 @@ public class character_armor : MonoBehaviour
 						if((bodyMaterial && bodyMaterial2)){
 						GameObject _body = (character.parameters.GetBodyByArmorType(par.ArmorType) as GameObject);
 						if((_body)){
-								Material[] mg = new Material[]{bodyMaterial,bodyMaterial2};
-								_body.renderer.materials = mg;
+								Material[] materials = new Material[]{bodyMaterial,bodyMaterial2};
+								_body.renderer.materials = materials;
 							}
 							}else if((bodyMaterial)){
 						GameObject _body = character.parameters.GetBodyByArmorType(par.ArmorType);
@@ -100,14 +100,14 @@ public class character_armor : MonoBehaviour
 								if(((good_model != null && good_model.BodyPositions != null) && (good_model.BodyPositions.length > 0))){
 									int i = 0;
 									while((i < good_model.BodyPositions.length)){
-										var _bpos = good_model.BodyPositions[i];
-										Transform _trans = (character.parameters.GetPosByType(_bpos.BodyPosition) as Transform);
-										if((_trans != null && _bpos.AddChildrenToBodyPosition != null)){
-											_bpos.AddChildrenToBodyPosition.transform.parent = _trans;
-											_bpos.AddChildrenToBodyPosition.transform.localPosition = Vector3.zero;
-											_bpos.AddChildrenToBodyPosition.transform.localEulerAngles = Vector3.zero;
+										var positionItem = good_model.BodyPositions[i];
+										Transform position = (character.parameters.GetPosByType(positionItem.BodyPosition) as Transform);
+										if((position != null && positionItem.AddChildrenToBodyPosition != null)){
+											positionItem.AddChildrenToBodyPosition.transform.parent = position;
+											positionItem.AddChildrenToBodyPosition.transform.localPosition = Vector3.zero;
+											positionItem.AddChildrenToBodyPosition.transform.localEulerAngles = Vector3.zero;
 										}
-										else if((_trans != null && _bpos.ReplaceEffect != null)) Effects.Add(new object[]{_trans,_bpos.ReplaceEffect});
+										else if((position != null && positionItem.ReplaceEffect != null)) Effects.Add(new object[]{position,positionItem.ReplaceEffect});
 										i++;
 									}
 								}
@@ -133,13 +133,13 @@ public class character_armor : MonoBehaviour
 							if(((bool)par.AddSkinMaterial && body)){
 								// Received material comes first, then the skin material, as a
 								// second material slot on the armour renderer.
-								Material[] mg = new Material[]{received.renderer.material,body.renderer.material};
-								received.renderer.sharedMaterials = mg;
+								Material[] materials = new Material[]{received.renderer.material,body.renderer.material};
+								received.renderer.sharedMaterials = materials;
 							}
-						AnimationTypes Type;
-						Type = (AnimationTypes)par.WeaponAnimationType;
-							if((Type != AnimationTypes.none)){
-							character.body.animations.type = Type;
+						AnimationTypes weaponType;
+						weaponType = (AnimationTypes)par.WeaponAnimationType;
+							if((weaponType != AnimationTypes.none)){
+							character.body.animations.type = weaponType;
 							}							
 							// Model id "2" uses ArmorTranslateWoman instead of ArmorTranslate; a
 							// zero vector means no offset.
@@ -160,18 +160,18 @@ public class character_armor : MonoBehaviour
 								}else{
 									character.body.face_off = false;
 								}
-							}							if(received){dynamic _tmp = received.AddComponent("armor_parameters");
-								_tmp.Armor = par.Armor;
-								_tmp.ArmorType = par.ArmorType;
-								_tmp.BodyPosition = par.BodyPosition;
-								_tmp.AddChildrenToBodyPosition = par.AddChildrenToBodyPosition;
-								_tmp.ArmorTranslate = par.ArmorTranslate;
-								_tmp.ArmorTranslateWoman = par.ArmorTranslateWoman;
-								_tmp.AddSkinMaterial = par.AddSkinMaterial;
-								_tmp.ReplaceBodyMaterial = par.ReplaceBodyMaterial;
-								_tmp.WeaponAnimationType = par.WeaponAnimationType;
-								_tmp.HelmHairsOff = par.HelmHairsOff;
-								_tmp.HelmFaceOff = par.HelmFaceOff;
+							}							if(received){dynamic receivedPar = received.AddComponent("armor_parameters");
+								receivedPar.Armor = par.Armor;
+								receivedPar.ArmorType = par.ArmorType;
+								receivedPar.BodyPosition = par.BodyPosition;
+								receivedPar.AddChildrenToBodyPosition = par.AddChildrenToBodyPosition;
+								receivedPar.ArmorTranslate = par.ArmorTranslate;
+								receivedPar.ArmorTranslateWoman = par.ArmorTranslateWoman;
+								receivedPar.AddSkinMaterial = par.AddSkinMaterial;
+								receivedPar.ReplaceBodyMaterial = par.ReplaceBodyMaterial;
+								receivedPar.WeaponAnimationType = par.WeaponAnimationType;
+								receivedPar.HelmHairsOff = par.HelmHairsOff;
+								receivedPar.HelmFaceOff = par.HelmFaceOff;
 									// SetNewArmor destroys whatever object the slot held before
 									// storing received.
 									SetNewArmor((object)par.ArmorType,filename,received);
@@ -331,15 +331,15 @@ public class character_armor : MonoBehaviour
 			skinnedObject.transform.parent = transform;
 			skinnedObject.transform.localPosition = new Vector3(0f, 0f, 0f);
 			SkinnedMeshRenderer skin = skinnedObject.AddComponent(typeof(SkinnedMeshRenderer)) as SkinnedMeshRenderer;
-			Transform[] bn;
+			Transform[] bones;
 			int i = 0;
-			bn = new Transform[(smr.bones.Length)];
+			bones = new Transform[(smr.bones.Length)];
 			while ((i < smr.bones.Length)){
 				// A bone name missing on the character leaves a null entry in the bone array.
-				bn[i] = funcs.FindChildByName(transform, smr.bones[i].name);
+				bones[i] = funcs.FindChildByName(transform, smr.bones[i].name);
 				i++;
 			}
-			skin.bones = bn;
+			skin.bones = bones;
 			skin.sharedMesh = smr.sharedMesh;
 			skin.materials = smr.materials;
 			skin.receiveShadows = false;  // speed up
