@@ -64,7 +64,7 @@ public class character : MonoBehaviour {
 		// Only ids longer than one character are saved as the last opponent, so a single-character
 		// id leaves the stored value as it was.
 		if (model_id.Length > 1)
-			PlayerPrefs.SetString("lastopponent", model_id.ToString());
+			PlayerPrefs.SetString("lastopponent", model_id);
 
 		if (!RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(parameters, "UseAssetsOfOtherModel"), 0))
 			model_id = RuntimeServices.GetProperty(parameters, "UseAssetsOfOtherModel").ToString();
@@ -179,7 +179,7 @@ public class character : MonoBehaviour {
 			UnityRuntimeServices.Invoke(pet.GetComponent("character_pet"), "DestroyPet", new object[0], typeof(MonoBehaviour));
 		}
 		funcs.PrintForce("DestroyCharacter2 "+context);
-		flash.Send(@params.UCB_UNLOAD_CHAR.ToString());
+		flash.Send(@params.UCB_UNLOAD_CHAR);
 		funcs.PrintForce("DestroyCharacter3 "+context);
 		if (assets.enemy == gameObject) {
 			funcs.PrintForce("DestroyCharacter4 "+context);
@@ -198,10 +198,10 @@ public class character : MonoBehaviour {
 	public void HideAllChildAndDestroyAllEffects() {
 		// Only renderers are turned off. Effects and components stay active despite the method's
 		// name.
-		var r = GetComponentsInChildren(typeof(Renderer));
-		if (r != null) {
-			for(var i = 0; i < r.Length; i++) {
-				var renderer = (Renderer)r[i];
+		var renderers = GetComponentsInChildren(typeof(Renderer));
+		if (renderers != null) {
+			for(var i = 0; i < renderers.Length; i++) {
+				var renderer = (Renderer)renderers[i];
 				renderer.enabled = false;
 			}
 		}
