@@ -33,35 +33,35 @@ public class bafs : MonoBehaviour {
 		} else if (dir == "4") {
 			dir = "VIT";
 		}
-		string BL = funcs.Part(msg, 3, "34");
+		string value = funcs.Part(msg, 3, "34");
 		// Values without a minus sign get an explicit "+", so "34" becomes "+34".
-		if (!BL.Contains("-")) BL = "+" + BL;
+		if (!value.Contains("-")) value = "+" + value;
 		
-		object cx = funcs.GetUserOrEnemyCharacterScript(target);
-		if (Boo.Lang.Runtime.RuntimeServices.ToBool(cx)) {
+		object receiver = funcs.GetUserOrEnemyCharacterScript(target);
+		if (Boo.Lang.Runtime.RuntimeServices.ToBool(receiver)) {
 		
-			BafInfo bi = null;
+			BafInfo last_baf = null;
 			
 			if (atl.length > 0) {
-				bi = (BafInfo)atl[atl.length-1];
+				last_baf = (BafInfo)atl[atl.length-1];
 			} else if (bafs_live.length > 0) {
-				bi = (BafInfo)bafs_live[bafs_live.length-1];
+				last_baf = (BafInfo)bafs_live[bafs_live.length-1];
 			}
 			
-			var tfx = bi==null ? null : bi.sfx_react;
+			var last_react = last_baf==null ? null : last_baf.sfx_react;
 			// Tilt applies only when the previous indicator appeared within deviation_time
 			// seconds.
-			var canDeviation = bi!=null && Time.time-bi.create_time < deviation_time;
+			var canDeviation = last_baf!=null && Time.time-last_baf.create_time < deviation_time;
 			
-			if (canDeviation && tfx) {
-				if (!tfx.do_translate) {
-					tfx.do_translate = true;
-					tfx.SetDeviationAngle(GetDeviationAngle());
+			if (canDeviation && last_react) {
+				if (!last_react.do_translate) {
+					last_react.do_translate = true;
+					last_react.SetDeviationAngle(GetDeviationAngle());
 				}
 			}
 			
 			
-			atl.push( new BafInfo(id, dir, BL, false));
+			atl.push( new BafInfo(id, dir, value, false));
 			// Waits until bafs_delta has passed since the last shown indicator; concurrent calls
 			// each poll here.
 			while(Time.time - bafs_time_last < bafs_delta)
@@ -70,10 +70,10 @@ public class bafs : MonoBehaviour {
 			if (0 < atl.length) {
 				bafs_time_last = Time.time;
 				var baf = (BafInfo)atl.shift();
-				baf.Show(cx, this, canDeviation);
+				baf.Show(receiver, this, canDeviation);
 				bafs_live.push(baf);
 				
-				if (bi!=null && canDeviation && baf.sfx_react!=null) {
+				if (last_baf!=null && canDeviation && baf.sfx_react!=null) {
 					// A zero tan means no angle was set yet, so only then is one assigned.
 					if (baf.sfx_react.tan==0) baf.sfx_react.SetDeviationAngle(GetDeviationAngle());
 					baf.sfx_react.do_translate = true;
