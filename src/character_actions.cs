@@ -132,10 +132,10 @@ public class character_actions : MonoBehaviour {
 	
 	public IEnumerator play_part (string calledFrom, string animationname, string speed, string start, string end) {
 		Animation anim = AnimatorAnimation();
-		AnimationState play_animation_title = anim[animationname];
+		AnimationState play_animation_state = anim[animationname];
 		int play_animation_start = int.Parse(start);
 		int play_animation_end = int.Parse(end);
-		string play_animation_name_unique = activity_play_part.ClipNameFromCache(animator, play_animation_title.clip, play_animation_start, play_animation_end);
+		string play_animation_name_unique = activity_play_part.ClipNameFromCache(animator, play_animation_state.clip, play_animation_start, play_animation_end);
 		AnimationState play_animation_name_unique_props = anim[play_animation_name_unique];
 		play_animation_name_unique_props.speed = funcs.StrToFloat(speed);
 		funcs.PrintDetailed("\tPlay animation of " + gameObject.name + " named " + play_animation_name_unique);
@@ -151,13 +151,13 @@ public class character_actions : MonoBehaviour {
 	
 	public IEnumerator step (string direction, string rotate_direction, string animate, string stepspeed) {
 		Animation anim = AnimatorAnimation();
-		float number = 30;
-		float stepsound = 2;
+		float angle = 30;
+		float move_speed = 2;
 		// Default movement speed is derived from the step clip length; a nonzero stepspeed
 		// overrides it.
-		if (anim["step"]) stepsound = anim["step"].length / 1.15f;
-		if (stepspeed != "0") stepsound = funcs.StrToFloat(stepspeed);
-		if (rotate_direction == "-1") number *= -1;
+		if (anim["step"]) move_speed = anim["step"].length / 1.15f;
+		if (stepspeed != "0") move_speed = funcs.StrToFloat(stepspeed);
+		if (rotate_direction == "-1") angle *= -1;
 		if (animate == "1" && anim["step"]) {
 			if (direction == "1") anim["step"].speed = 1.0f;
 			else anim["step"].speed = 1.0f * -1;
@@ -166,24 +166,24 @@ public class character_actions : MonoBehaviour {
 			anim["step"].wrapMode = WrapMode.Loop;
 			anim.CrossFade("step");
 		}
-		GameObject target = GameObject.Find("arena_center");
+		GameObject arena_center = GameObject.Find("arena_center");
 		GameObject move_helper = new GameObject("helper");
 		GameObject move_target = new GameObject("target");
 		move_target.transform.position = transform.position;
 		// The destination is this position swung 30 degrees (or -30 when rotate_direction is "-1")
 		// about the vertical axis through "arena_center"; Find returns null if no such object
 		// exists.
-		move_target.transform.RotateAround(target.transform.position, new Vector3(0, 1, 0), number);
-		object other_char = funcs.GetPetCharacterScript(GetCacheValue("user_id") as string);
-		if (IsSet(other_char)) InvokeScript(other_char, "WaitThenWalk", 0.25f);
+		move_target.transform.RotateAround(arena_center.transform.position, new Vector3(0, 1, 0), angle);
+		object pet = funcs.GetPetCharacterScript(GetCacheValue("user_id") as string);
+		if (IsSet(pet)) InvokeScript(pet, "WaitThenWalk", 0.25f);
 		// The loop ends only within 0.1 of the target; a speed of zero never gets there and the
 		// helper objects are never destroyed.
 		while (Vector3.Distance(transform.position, move_target.transform.position) > 0.1f) {
 			move_helper.transform.position = transform.position;
 			move_helper.transform.LookAt(move_target.transform.position);
-			move_helper.transform.Translate(0, 0, Time.deltaTime * stepsound);
+			move_helper.transform.Translate(0, 0, Time.deltaTime * move_speed);
 			transform.position = move_helper.transform.position;
-			transform.LookAt(target.transform.position, new Vector3(0, 1, 0));
+			transform.LookAt(arena_center.transform.position, new Vector3(0, 1, 0));
 			Quaternion rotation = transform.rotation;
 			// Zeroing z and then x on the raw quaternion without renormalising keeps the character
 			// upright while it faces the arena centre.
