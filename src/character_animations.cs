@@ -21,7 +21,7 @@ public class character_animations : MonoBehaviour{
 
 	public IEnumerator LoadInPath(string path , int max_pack_id ) {
       int i;
-      int j = 0;
+      int weapon_index = 0;
       object character = GetComponent("character");
 
       var animationtouse = "idle";
@@ -35,17 +35,17 @@ public class character_animations : MonoBehaviour{
         if (RuntimeServices.ToBool(GetComponent("character_pet")) || !funcs.IsPlayerModel(RuntimeServices.Coerce(RuntimeServices.GetProperty(character, "model_id"), typeof (string)) as string))
           type = AnimationTypes.none;
         if (type == AnimationTypes.none)
-          j = 0;
+          weapon_index = 0;
         else if (type == AnimationTypes.Hands)
-          j = 0;
+          weapon_index = 0;
         else if (type == AnimationTypes.OneHanded)
-          j = 1;
+          weapon_index = 1;
         else if (type == AnimationTypes.TwoHanded)
-          j = 2;
+          weapon_index = 2;
         else if (type == AnimationTypes.Hammer)
-          j = 3;
+          weapon_index = 3;
         else if (type == AnimationTypes.Glaive)
-          j = 4;      
+          weapon_index = 4;      
 	
 		int start_index;
 		if (GameObject.Find("inventory")) {
@@ -60,23 +60,23 @@ public class character_animations : MonoBehaviour{
 		var rename_animation=true;
 		var idle_clone=null as AnimationClip;
 		for (i = start_index; i <= max_pack_id; i += 1) {
-		      string bundle_path = path + "/" + RuntimeServices.GetProperty(character, "model_id").ToString() + "/animations/" + j.ToString() + "_" + i.ToString();
+		      string bundle_path = path + "/" + RuntimeServices.GetProperty(character, "model_id").ToString() + "/animations/" + weapon_index.ToString() + "_" + i.ToString();
 		      yield return UnityRuntimeServices.Invoke(assets.downloader, "AssetDownloadWhileExists", new object[] {gameObject, bundle_path, false}, typeof(MonoBehaviour));
-		      var animationsbundlex = UnityRuntimeServices.Invoke(assets.downloader, "GetAsset", new object[] {bundle_path}, typeof(MonoBehaviour)) as AssetBundle;
+		      var bundle = UnityRuntimeServices.Invoke(assets.downloader, "GetAsset", new object[] {bundle_path}, typeof(MonoBehaviour)) as AssetBundle;
 		      GameObject animations = null;
-		      if (animationsbundlex) {
-		        var animationsbundle = animationsbundlex.LoadAsync(animationsbundlex.mainAsset.name, typeof (object));
-		        yield return animationsbundle;
-		        animations = Instantiate(animationsbundle.asset, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
+		      if (bundle) {
+		        var bundle_request = bundle.LoadAsync(bundle.mainAsset.name, typeof (object));
+		        yield return bundle_request;
+		        animations = Instantiate(bundle_request.asset, new Vector3(0, 1000, 0), Quaternion.identity) as GameObject;
 		      }
 		      yield return null;
 		      if (animations) {
 							// firstly, we need to rename idle animation
 							if (rename_animation) {
 								if (idle_clone==null) {
-					        foreach (AnimationState animation_ in gameObject.animation) {
-					          if (animation_.clip.name == animationtouse) {
-					            idle_clone = animation_.clip;
+					        foreach (AnimationState state in gameObject.animation) {
+					          if (state.clip.name == animationtouse) {
+					            idle_clone = state.clip;
 					            idle_clone = Instantiate(idle_clone) as AnimationClip;
 					            idle_clone.name = "old_idle";
 					            gameObject.animation.AddClip(idle_clone, idle_clone.name);
@@ -85,9 +85,9 @@ public class character_animations : MonoBehaviour{
 					        }
 					      }
 					      while (gameObject.animation.GetClipCount()>1) {
-					        foreach (AnimationState animations_ in gameObject.animation) {
-					            if (idle_clone == null || animations_.clip.name != idle_clone.name) {
-					              gameObject.animation.RemoveClip(animations_.clip);
+					        foreach (AnimationState state in gameObject.animation) {
+					            if (idle_clone == null || state.clip.name != idle_clone.name) {
+					              gameObject.animation.RemoveClip(state.clip);
 					            }
 					            yield return null;
 					        }
@@ -96,8 +96,8 @@ public class character_animations : MonoBehaviour{
 					      rename_animation=false;
 							}
 
-		          foreach (AnimationState animation_ in animations.animation) {
-		              gameObject.animation.AddClip(animation_.clip, animation_.name);
+		          foreach (AnimationState state in animations.animation) {
+		              gameObject.animation.AddClip(state.clip, state.name);
 		            }
 		            Destroy(animations);
 		      } else {
