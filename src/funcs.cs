@@ -411,14 +411,14 @@ public class funcs : UnityEngine.MonoBehaviour {
 
     public static void ArrayForEach(UnityScript.Lang.Array array, dynamic action) {
         if (array != null) {
-            var numEntries = (int) array.length;
+            var numEntries = array.length;
             for (var i = 0; i < numEntries; i++) action(array[i]);
         }
     }
 
     public static bool ArrayContains(UnityScript.Lang.Array array, dynamic el) {
         if (array != null) {
-            var numEntries = (int) array.length;
+            var numEntries = array.length;
             for (var i = 0; i < numEntries; i++) if (array[i] == el) return true;
         }
 
@@ -428,7 +428,7 @@ public class funcs : UnityEngine.MonoBehaviour {
     public static string ArrayToString(UnityScript.Lang.Array array) {
         var retval = new StringBuilder("[");
         if (array != null) {
-            var numEntries = (int) array.length;
+            var numEntries = array.length;
             for (var i = 0; i < numEntries; i++) {
                 retval.Append(ValueToString(array[i]));
                 if (i != numEntries - 1) retval.Append(";");
