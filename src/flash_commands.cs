@@ -167,7 +167,7 @@ public class flash_commands : MonoBehaviour {
                 RuntimeServices.SetProperty(l, "hairs_off", false);
             }
         }
-        flash.Send(@params.UR_LOAD_COMPLETE.ToString());
+        flash.Send(@params.UR_LOAD_COMPLETE);
         Application.ExternalCall("unity_callback_loaded");
         flash.Progress(string.Empty);
         yield break;
@@ -198,7 +198,7 @@ public class flash_commands : MonoBehaviour {
         i.AddComponent("inventory");
         flash.Progress("5");
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { b, c, d, e, f, "1" }, typeof(MonoBehaviour));
-        flash.Send(@params.UR_LOAD_COMPLETE.ToString());
+        flash.Send(@params.UR_LOAD_COMPLETE);
         Application.ExternalCall("unity_callback_loaded");
         flash.Progress(string.Empty);
         yield break;
@@ -252,7 +252,7 @@ public class flash_commands : MonoBehaviour {
         h.AddComponent("battle");
         // One frame passes before load complete is reported to the page.
         yield return null;
-        flash.Send(@params.UR_LOAD_COMPLETE.ToString());
+        flash.Send(@params.UR_LOAD_COMPLETE);
         funcs.Print("\tSTART BATTLE");
         flash.Progress(string.Empty);
         yield break;
@@ -284,7 +284,7 @@ public class flash_commands : MonoBehaviour {
         demo.loadscreen_text = "LOAD BATTLE MODE";
         GameObject a = new GameObject("battle");
         a.AddComponent("battle");
-        flash.Send(@params.UR_LOAD_COMPLETE.ToString());
+        flash.Send(@params.UR_LOAD_COMPLETE);
         demo.show_loadscreen = false;
         yield return new WaitForSeconds(0.2f);
         yield break;
@@ -327,7 +327,7 @@ public class flash_commands : MonoBehaviour {
             if ((bool) i) h = true;
             yield return null;
         }
-        if (callback) flash.Send(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.UCB_LOAD_CHAR.ToString(), ":"), a));
+        if (callback) flash.Send(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.UCB_LOAD_CHAR, ":"), a));
         @params.SendToFlashProcessFinish(msg_id);
         funcs.PrintTemp("US_LOAD_CHAR battle_wait_opponent = false");
         // Finishes the process id that US_WAIT_OPPONENT left open, then marks it spent with "-1".
@@ -709,7 +709,7 @@ public class flash_commands : MonoBehaviour {
         if (RuntimeServices.ToBool(RuntimeServices.GetProperty(RuntimeServices.GetProperty(flash.messages, "messages"), "length"))) {
             int a = 0;
             while (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", a, RuntimeServices.GetProperty(RuntimeServices.GetProperty(flash.messages, "messages"), "length")))) {
-                if (RuntimeServices.ToBool(RuntimeServices.Invoke(RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { a }), string.Empty, new object[] { 0 }), "Contains", new object[] { RuntimeServices.op_Addition(@params.US_ACTION.ToString(), ":") }))) {
+                if (RuntimeServices.ToBool(RuntimeServices.Invoke(RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { a }), string.Empty, new object[] { 0 }), "Contains", new object[] { RuntimeServices.op_Addition(@params.US_ACTION, ":") }))) {
                     funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "REMOVE US_ACTION ", reason), " "), RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { a }), string.Empty, new object[] { 0 })), typeof(string)));
                     UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(flash.messages, "messages"), "RemoveAt", new object[] { a }, typeof(MonoBehaviour));
                     continue;
@@ -726,7 +726,7 @@ public class flash_commands : MonoBehaviour {
         if (RuntimeServices.ToBool(RuntimeServices.GetProperty(RuntimeServices.GetProperty(flash.messages, "messages"), "length"))) {
             int i = 0;
             while (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, RuntimeServices.GetProperty(RuntimeServices.GetProperty(flash.messages, "messages"), "length")))) {
-                if (RuntimeServices.ToBool(RuntimeServices.Invoke(RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { i }), string.Empty, new object[] { 0 }), "Contains", new object[] { RuntimeServices.op_Addition(@params.US_ACTION.ToString(), ":0") }))) {
+                if (RuntimeServices.ToBool(RuntimeServices.Invoke(RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { i }), string.Empty, new object[] { 0 }), "Contains", new object[] { RuntimeServices.op_Addition(@params.US_ACTION, ":0") }))) {
                     return true;
                 }
 
@@ -742,7 +742,7 @@ public class flash_commands : MonoBehaviour {
         if (RuntimeServices.ToBool(RuntimeServices.GetProperty(RuntimeServices.GetProperty(flash.messages, "messages"), "length"))) {
             int i = 0;
             while (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", i, RuntimeServices.GetProperty(RuntimeServices.GetProperty(flash.messages, "messages"), "length")))) {
-                if (funcs.Part((string) RuntimeServices.Coerce(RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { i }), string.Empty, new object[] { 0 }), typeof(string)), 1, string.Empty) == @params.US_LOAD_CHAR.ToString()) {
+                if (funcs.Part((string) RuntimeServices.Coerce(RuntimeServices.GetSlice(RuntimeServices.GetSlice(flash.messages, "messages", new object[] { i }), string.Empty, new object[] { 0 }), typeof(string)), 1, string.Empty) == @params.US_LOAD_CHAR) {
                     return true;
                 }
 
@@ -770,7 +770,7 @@ public class flash_commands : MonoBehaviour {
         int a = int.Parse(funcs.Part(msg, 1, "0"));
         RuntimeServices.SetProperty(gui.dialogs, "battle_finish", a);
         if (a == 1 && (bool) assets.player && !RuntimeServices.ToBool(RuntimeServices.GetProperty(assets.player.GetComponent("character"), "dead"))) UnityRuntimeServices.Invoke(GameObject.Find("battle").GetComponent("battle_camera"), "GameOverMode", new object[0], typeof(MonoBehaviour));
-        flash.Send(@params.UCB_FINISH_BATTLE.ToString());
+        flash.Send(@params.UCB_FINISH_BATTLE);
         yield break;
     }
     /// <summary>
@@ -920,9 +920,9 @@ public class flash_commands : MonoBehaviour {
             c = b == "1";
         }
         @params.SOUND_ENABLED = c;
-        funcs.PrintTemp(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SOUND_ENABLED = ", (object) @params.SOUND_ENABLED), " "), (object) a));
+        funcs.PrintTemp(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SOUND_ENABLED = ", @params.SOUND_ENABLED), " "), a));
         if (assets.sounds != null && !(assets.sounds.sound_volume == a)) {
-            funcs.PrintTemp(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SOUND VOLUME APPLY ", (object) assets.sounds.sound_volume), " "), (object) a));
+            funcs.PrintTemp(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SOUND VOLUME APPLY ", assets.sounds.sound_volume), " "), a));
             assets.sounds.sound_volume = a;
             assets.sounds.SetVolume();
         }

@@ -25,17 +25,17 @@ public class flash_controls : MonoBehaviour {
 		if (funcs.MouseAboveUnity()) {
 			// Left and right buttons both produce the same single mouse-down message.
 			if (UnityEngine.Input.GetMouseButtonDown(0) || UnityEngine.Input.GetMouseButtonDown(1)) {
-				flash.Send(@params.UR_MOUSE_DOWN.ToString());
+				flash.Send(@params.UR_MOUSE_DOWN);
 			}
 			// The over message goes out once per entry, and out only after an over; the flag stops
 			// a message every frame.
 			if (!this.mouse_overunity) {
-				flash.Send(@params.UR_MOUSE_OVER.ToString());
+				flash.Send(@params.UR_MOUSE_OVER);
 				this.mouse_overunity = true;
 			}
 		}
 		else if (this.mouse_overunity) {
-			flash.Send(@params.UR_MOUSE_OUT.ToString());
+			flash.Send(@params.UR_MOUSE_OUT);
 			this.mouse_overunity = false;
 		}
 		return;
@@ -109,10 +109,10 @@ public class flash_controls : MonoBehaviour {
 	/// </summary>
 	public void GetKeyPress(string key, string returnkey) {
 		if (UnityEngine.Input.GetKeyDown(key)) {
-			flash.Send(((@params.UR_KEYDOWN.ToString() + ":") + returnkey));
+			flash.Send(@params.UR_KEYDOWN + ":" + returnkey);
 		}
 		if (UnityEngine.Input.GetKeyUp(key)) {
-			flash.Send(((@params.UR_KEYUP.ToString() + ":") + returnkey));
+			flash.Send(@params.UR_KEYUP + ":" + returnkey);
 		}
 		return;
 	}
@@ -123,10 +123,10 @@ public class flash_controls : MonoBehaviour {
 	/// </summary>
 	public void GetKeyLRPress(string key, string returnkey) {
 		if ((UnityEngine.Input.GetKeyDown(("left " + key)) || UnityEngine.Input.GetKeyDown(("right " + key)))) {
-			flash.Send(((@params.UR_KEYDOWN.ToString() + ":") + returnkey));
+			flash.Send(@params.UR_KEYDOWN + ":" + returnkey);
 		}
 		if ((UnityEngine.Input.GetKeyUp(("left " + key)) || UnityEngine.Input.GetKeyUp(("right " + key)))) {
-			flash.Send(((@params.UR_KEYUP.ToString() + ":") + returnkey));
+			flash.Send(@params.UR_KEYUP + ":" + returnkey);
 		}
 		return;
 	}

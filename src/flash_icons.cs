@@ -41,12 +41,12 @@ public class flash_icons : MonoBehaviour {
 				this.icon_display = true;
 				if (UnityEngine.Input.GetMouseButtonUp(0)) {
 					UnityEngine.Object.Destroy(this.icon);
-					UnityEngine.Application.ExternalCall("unity_receive", @params.UR_MOUSE_UP.ToString());
+					UnityEngine.Application.ExternalCall("unity_receive", @params.UR_MOUSE_UP);
 				}
 				// Position is sent only when it changed since the last frame, compared against
 				// whole pixels.
 				if (((this.mouse_lastx != UnityEngine.Input.mousePosition.x) || (this.mouse_lasty != UnityEngine.Input.mousePosition.y))) {
-					UnityEngine.Application.ExternalCall("unity_receive", ((((@params.UR_MOUSE_XY.ToString() + ":") + UnityEngine.Input.mousePosition.x) + ":") + UnityEngine.Input.mousePosition.y));
+					UnityEngine.Application.ExternalCall("unity_receive", @params.UR_MOUSE_XY + ":" + UnityEngine.Input.mousePosition.x + ":" + UnityEngine.Input.mousePosition.y);
 				}
 				this.mouse_lastx = ((int) UnityEngine.Input.mousePosition.x);
 				this.mouse_lasty = ((int) UnityEngine.Input.mousePosition.y);

@@ -47,11 +47,11 @@ public class flash_quit : UnityEngine.MonoBehaviour
 			funcs.SendFlashLog("unity fq start 2a");
 			if (@params.SS_FINISH_BATTLE_SHOW_STAT)
 			{
-				UnityEngine.Application.ExternalCall("unity_receive", @params.UR_FINISH_BATTLE.ToString());
+				UnityEngine.Application.ExternalCall("unity_receive", @params.UR_FINISH_BATTLE);
 			}
 			else
 			{
-				UnityEngine.Application.ExternalCall("unity_receive", @params.UR_FINISH_BATTLE_SKIP_STATISTIC.ToString());
+				UnityEngine.Application.ExternalCall("unity_receive", @params.UR_FINISH_BATTLE_SKIP_STATISTIC);
 			}
 		}
 		// Destroy takes effect at the end of the frame, so waiting one frame lets the old scene
@@ -68,7 +68,7 @@ public class flash_quit : UnityEngine.MonoBehaviour
 
 	public void MSG(string data)
 	{
-		if (funcs.Part(data, 0, string.Empty) == "msg" && funcs.Part(data, 2, string.Empty) == @params.US_UNITY_RESTART.ToString())
+		if (funcs.Part(data, 0, string.Empty) == "msg" && funcs.Part(data, 2, string.Empty) == @params.US_UNITY_RESTART)
 		{
 			funcs.SendFlashLog("UNITY RESTART");
 			funcs.Print("=====================\n\n\t\t\tRESTART GAME \n\n----------------------------------------------");
