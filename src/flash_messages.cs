@@ -68,7 +68,7 @@ public class flash_messages : MonoBehaviour
                 // With no key held, feeds two sample messages through the normal queue. The first
                 // has no msg id, so InternalMSG prefixes "-1:".
                 InternalMSG(RuntimeServices.op_Addition(@params.US_LOAD_BATTLE, ":12_1:10:1:armor(6#4098,6#4352,6#4104,6#4224,6#4112,6#4097,6#4100);head(0,0,8,152);skin()"));
-                InternalMSG("100:11:1:armor(4#4098,4#4352,4#4160,4#4104,4#4224,4#4112,4#4097,6#4100,green);head(3,155,2,155);skin()");
+                InternalMSG(@params.US_LOAD_CHAR + ":11:1:armor(4#4098,4#4352,4#4160,4#4104,4#4224,4#4112,4#4097,6#4100,green);head(3,155,2,155);skin()");
             }
         }
         // Clears the busy flag so the queue starts from a known state before the page is told the
@@ -86,8 +86,7 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public void Update()
     {
-        flash_messages flashMessage = this;
-        flashMessage.MSG_ITERATOR();
+        MSG_ITERATOR();
     }
 
     /// <summary>
@@ -95,14 +94,12 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public void InternalMSG(string msg)
     {
-        flash_messages flashMessage = this;
-        flashMessage.MSG(RuntimeServices.op_Addition("-1:", msg));
+        MSG(RuntimeServices.op_Addition("-1:", msg));
     }
 
     public void InternalMSGWithMsgId(string msg_id, string msg)
     {
-        flash_messages flashMessage = this;
-        flashMessage.MSG(RuntimeServices.op_Addition(RuntimeServices.op_Addition(msg_id, ":"), msg));
+        MSG(RuntimeServices.op_Addition(RuntimeServices.op_Addition(msg_id, ":"), msg));
     }
 
     /// <summary>
@@ -110,8 +107,7 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public void InternalImmMSG(string msg)
     {
-        flash_messages flashMessage = this;
-        flashMessage.MSG(RuntimeServices.op_Addition("!1:", msg));
+        MSG(RuntimeServices.op_Addition("!1:", msg));
     }
 
     public void OnEnable()
@@ -183,7 +179,6 @@ public class flash_messages : MonoBehaviour
     [Boo.Lang.DuckTyped]
     public object GetDependedMSG(string msg_id, string cmd_id)
     {
-        flash_messages flashMessage = this;
         int i = 0;
         object s = null;
         object result = null;
@@ -196,8 +191,8 @@ public class flash_messages : MonoBehaviour
             else
             {
                 s = RuntimeServices.GetSlice(dependedMessages[i], string.Empty, new object[] { 1 });
-                s = flashMessage.DeleteTriggers((string)RuntimeServices.Coerce(s, typeof(string)));
-                s = flashMessage.DeleteMsgId((string)RuntimeServices.Coerce(s, typeof(string)));
+                s = DeleteTriggers((string)RuntimeServices.Coerce(s, typeof(string)));
+                s = DeleteMsgId((string)RuntimeServices.Coerce(s, typeof(string)));
                 if (funcs.Part((string)RuntimeServices.Coerce(s, typeof(string)), 0, string.Empty) != cmd_id)
                 {
                     i = checked(i + 1);
@@ -218,15 +213,14 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public void MSG(string msg)
     {
-        flash_messages flashMessage = this;
         // Drops every "msg:" wherever it appears, not only at the start.
         msg = msg.Replace("msg:", string.Empty);
-        string str = flashMessage.DeleteTriggers(msg);
+        string plain_msg = DeleteTriggers(msg);
         // Both parts default to "-1" when missing; slot 1 is the command word used by
         // DependedMSGOnly.
-        string str1 = funcs.Part(str, 0, "-1");
-        string str2 = funcs.Part(str, 1, "-1");
-        if (flashMessage.IsDepended(msg))
+        string msg_id = funcs.Part(plain_msg, 0, "-1");
+        string command = funcs.Part(plain_msg, 1, "-1");
+        if (IsDepended(msg))
         {
             if (@params.DETAILED_LOG)
             {
@@ -234,11 +228,11 @@ public class flash_messages : MonoBehaviour
             }
             // Stores the message with its triggers so MSG_EXECUTE can still see "~" and treat it
             // as dependent.
-            flash_messages.dependedMessages.Add(new string[] { str1, msg, str2 });
+            flash_messages.dependedMessages.Add(new string[] { msg_id, msg, command });
         }
-        else if (flashMessage.IsImmediately(msg) || flashMessage.IsImmediatelyScenario(msg))
+        else if (IsImmediately(msg) || IsImmediatelyScenario(msg))
         {
-            StartCoroutine_Auto(flashMessage.MSG_EXECUTE(msg, true, Time.realtimeSinceStartup));
+            StartCoroutine_Auto(MSG_EXECUTE(msg, true, Time.realtimeSinceStartup));
         }
         else
         {
@@ -248,14 +242,14 @@ public class flash_messages : MonoBehaviour
             }
             // The finish flag is set when the message is queued, not when it runs, so code can see
             // a pending battle end before it arrives.
-            if (flashMessage.IsMsgFinishBattle(msg))
+            if (IsMsgFinishBattle(msg))
             {
                 funcs.Print("params.is_msg_finish_battle = true");
                 @params.is_msg_finish_battle = true;
             }
             // A queued magic attack by the local player clears battle_action at once, ahead of its
             // turn in the queue.
-            if (flashMessage.IsMagicAttackScenario(msg))
+            if (IsMagicAttackScenario(msg))
             {
                 funcs.Print("Display actions from MSG!! BATTLE_ACTION = false");
                 RuntimeServices.SetProperty(gui.dialogs, "battle_action", false);
@@ -270,28 +264,27 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public void MSG_ITERATOR()
     {
-        flash_messages flashMessage = this;
         // Antifreeze: if a message has held the flag for more than 15 seconds, the queue is
         // unblocked even though that coroutine may still be running.
-        if (flashMessage.message_timer > 15f)
+        if (message_timer > 15f)
         {
             flash_messages.message_executed = false;
             funcs.Print("Antifreeze");
         }
         if (flash_messages.message_executed)
         {
-            flashMessage.message_timer = flashMessage.message_timer + Time.deltaTime;
+            message_timer = message_timer + Time.deltaTime;
         }
         else
         {
-            flashMessage.message_timer = 0f;
+            message_timer = 0f;
         }
         if (!flash_messages.message_executed && flash_messages.messages.length != 0)
         {
             object item = flash_messages.messages[0];
             // Immediate is false, so MSG_EXECUTE sets message_executed before its first yield and
             // holds the queue until it finishes.
-            StartCoroutine_Auto(flashMessage.MSG_EXECUTE((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(item, string.Empty, new object[] { 0 }), typeof(string)), false, RuntimeServices.UnboxSingle(RuntimeServices.GetSlice(item, string.Empty, new object[] { 1 }))));
+            StartCoroutine_Auto(MSG_EXECUTE((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(item, string.Empty, new object[] { 0 }), typeof(string)), false, RuntimeServices.UnboxSingle(RuntimeServices.GetSlice(item, string.Empty, new object[] { 1 }))));
             // Shifts only if the head is still the same message, so a head replaced while the
             // coroutine started is not dropped.
             if (RuntimeServices.EqualityOperator(RuntimeServices.GetSlice(item, string.Empty, new object[] { 0 }), RuntimeServices.GetSlice(flash_messages.messages[0], string.Empty, new object[] { 0 })))
@@ -588,8 +581,7 @@ public class flash_messages : MonoBehaviour
 
     public bool IsMsgFinishBattle(string msg)
     {
-        flash_messages flashMessage = this;
-        msg = flashMessage.DeleteTriggers(msg);
+        msg = DeleteTriggers(msg);
         // Slot 1 after the triggers are stripped is the command word, since slot 0 is the msg id.
         return funcs.Part(msg, 1, "-1") == @params.US_FINISH_BATTLE;
     }
@@ -605,32 +597,32 @@ public class flash_messages : MonoBehaviour
         // messages never count.
         if (!(!(msg.Length > 6) || !msg.Contains(":magic_")))
         {
-            string str = msg.Substring(0, 1);
-            if (!(!(str == "!") && !(str == "#") && !(str == "~")))
+            string trigger = msg.Substring(0, 1);
+            if (!(!(trigger == "!") && !(trigger == "#") && !(trigger == "~")))
             {
                 return false;
             }
-            str = msg.Substring(1, 2);
-            if (!(!(str == "!") && !(str == "#") && !(str == "~")))
+            trigger = msg.Substring(1, 2);
+            if (!(!(trigger == "!") && !(trigger == "#") && !(trigger == "~")))
             {
                 return false;
             }
             msg = DeleteTriggers(msg);
-            string str1 = funcs.Part(msg, 1, "-1");
-            if (str1 == @params.US_CHAR_SCENARIO)
+            string command = funcs.Part(msg, 1, "-1");
+            if (command == @params.US_CHAR_SCENARIO)
             {
-                string str2 = funcs.Part(msg, 4, string.Empty);
+                string scenario = funcs.Part(msg, 4, string.Empty);
                 // Slot 8 defaults to "0", so a message without it never counts.
-                string str3 = funcs.Part(msg, 8, "0");
-                if (str2.Length > 4 && str2.Substring(0, 5) == "magic" && str3 != "0" && str3 != "1")
+                string dmgtype = funcs.Part(msg, 8, "0");
+                if (scenario.Length > 4 && scenario.Substring(0, 5) == "magic" && dmgtype != "0" && dmgtype != "1")
                 {
                     if (assets.player != null)
                     {
                         // Slot 2, the actor, is compared with user_id; the default "1" applies only
                         // when the part is missing.
-                        string str4 = funcs.Part(msg, 2, "1");
-                        object property = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
-                        if (!RuntimeServices.EqualityOperator(str4, property))
+                        string actor_id = funcs.Part(msg, 2, "1");
+                        object player_id = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
+                        if (!RuntimeServices.EqualityOperator(actor_id, player_id))
                         {
                             return false;
                         }
@@ -674,16 +666,15 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public string DeleteTriggers(string msg)
     {
-        flash_messages flashMessage = this;
-        if (flashMessage.IsImmediately(msg))
+        if (IsImmediately(msg))
         {
             msg = msg.Substring(1, checked(msg.Length - 1));
         }
-        if (flashMessage.IsCallback(msg))
+        if (IsCallback(msg))
         {
             msg = msg.Substring(1, checked(msg.Length - 1));
         }
-        if (flashMessage.IsDepended(msg))
+        if (IsDepended(msg))
         {
             msg = msg.Substring(1, checked(msg.Length - 1));
         }
@@ -721,21 +712,15 @@ public class flash_messages : MonoBehaviour
         {
             return false;
         }
-        object property = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
+        object player_id = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
         // Only the first match is checked; a later magic message from the same user is not seen if
         // an earlier scenario matches.
-        int num = flash_messages.messagesContains((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), property), typeof(string)));
-        bool flag = num >= 0;
-        object obj;
-        if (!flag)
+        int index = flash_messages.messagesContains((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), player_id), typeof(string)));
+        if (index < 0)
         {
-            obj = flag;
+            return false;
         }
-        else
-        {
-            obj = RuntimeServices.Invoke(RuntimeServices.GetSlice(flash_messages.messages[num], string.Empty, new object[] { 0 }), "Contains", new object[] { "magic" });
-        }
-        return RuntimeServices.UnboxBoolean(obj);
+        return RuntimeServices.UnboxBoolean(RuntimeServices.Invoke(RuntimeServices.GetSlice(flash_messages.messages[index], string.Empty, new object[] { 0 }), "Contains", new object[] { "magic" }));
     }
 
     /// <summary>
@@ -743,18 +728,12 @@ public class flash_messages : MonoBehaviour
     /// </summary>
     public static bool messagesContainsMagic()
     {
-        int num = flash_messages.messagesContains(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"));
-        bool flag = num >= 0;
-        object obj;
-        if (!flag)
+        int index = flash_messages.messagesContains(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"));
+        if (index < 0)
         {
-            obj = flag;
+            return false;
         }
-        else
-        {
-            obj = RuntimeServices.Invoke(RuntimeServices.GetSlice(flash_messages.messages[num], string.Empty, new object[] { 0 }), "Contains", new object[] { "magic" });
-        }
-        return RuntimeServices.UnboxBoolean(obj);
+        return RuntimeServices.UnboxBoolean(RuntimeServices.Invoke(RuntimeServices.GetSlice(flash_messages.messages[index], string.Empty, new object[] { 0 }), "Contains", new object[] { "magic" }));
     }
 
     /// <summary>
