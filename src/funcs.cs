@@ -56,14 +56,14 @@ public class funcs : UnityEngine.MonoBehaviour {
     /// character past each match, so overlapping matches count: "aaa" holds "aa" at 0 and 1.
     /// </summary>
     public static int StringNIndexOf(string text, string find, int n) {
-        var zoIndex = -1;
+        var match = -1;
         var currIndex = 0;
         while (true) {
-            var iIndex = text.IndexOf(find, currIndex);
-            if (iIndex != -1) {
-                zoIndex++;
-                if (zoIndex == n) return iIndex;
-                currIndex = iIndex + 1;
+            var found_at = text.IndexOf(find, currIndex);
+            if (found_at != -1) {
+                match++;
+                if (match == n) return found_at;
+                currIndex = found_at + 1;
             }
             else {
                 break;
@@ -105,10 +105,10 @@ public class funcs : UnityEngine.MonoBehaviour {
                 // After the cpos++ above, a field that starts exactly at the end of the text would
                 // fail Substring; this bound keeps that case returning null instead.
                 if (cpos + (end_data_cpos - cpos) - 1 < text.Length) {
-                    var w1 = text.Substring(cpos, end_data_cpos - cpos);
+                    var field = text.Substring(cpos, end_data_cpos - cpos);
                     // A trailing separator with nothing after it is also reported as "0".
-                    if (w1 == separator) w1 = "0";
-                    str = w1;
+                    if (field == separator) field = "0";
+                    str = field;
                     break;
                 }
             }
@@ -181,16 +181,16 @@ public class funcs : UnityEngine.MonoBehaviour {
     /// the parameter exists and is empty; SubPartParamInt then throws on that null.
     /// </summary>
     public static string SubPartParam(string part, int id, string defaultvalue) {
-        var params1 = SubPartParams(part);
+        var param_list = SubPartParams(part);
         string s = null;
-        if (params1 != null) {
-            s = StrSeparate(params1, id, ",");
+        if (param_list != null) {
+            s = StrSeparate(param_list, id, ",");
             if (s != null && s != string.Empty) {
                 return s;
             }
         }
 
-        if (params1 == null || s == null) return defaultvalue;
+        if (param_list == null || s == null) return defaultvalue;
         return null;
     }
 
@@ -307,8 +307,8 @@ public class funcs : UnityEngine.MonoBehaviour {
         if (assets.player) char_pl = (character) assets.player_character_cache;
         if (char_pl && !char_pl.dead) {
             if (((dynamic) char_pl.scenarios).playing) result = true;
-            string char_pl_idle_name = ((dynamic) char_pl.actions).currentanimation;
-            if (char_pl_idle_name != char_pl.idle_name && char_pl_idle_name != char_pl.idle2_name) result = true;
+            string char_pl_anim = ((dynamic) char_pl.actions).currentanimation;
+            if (char_pl_anim != char_pl.idle_name && char_pl_anim != char_pl.idle2_name) result = true;
         }
 
         if (result == false) {
@@ -316,8 +316,8 @@ public class funcs : UnityEngine.MonoBehaviour {
             if (assets.enemy) char_en = (character) assets.enemy_character_cache;
             if (char_en && !char_en.dead) {
                 if (((dynamic) char_en.scenarios).playing) result = true;
-                string char_en_idle_name = ((dynamic) char_en.actions).currentanimation;
-                if (char_en_idle_name != char_en.idle_name && char_en_idle_name != char_en.idle2_name) result = true;
+                string char_en_anim = ((dynamic) char_en.actions).currentanimation;
+                if (char_en_anim != char_en.idle_name && char_en_anim != char_en.idle2_name) result = true;
             }
         }
 
@@ -502,9 +502,9 @@ public class funcs : UnityEngine.MonoBehaviour {
         var t = go.transform;
         if (t.root != null) go = t.root.gameObject;
         var result = -1000000f;
-        foreach (UnityEngine.Renderer childr in go.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
-            var tmp_max = childr.bounds.max.y;
-            if (tmp_max > result) result = tmp_max;
+        foreach (UnityEngine.Renderer renderer in go.GetComponentsInChildren(typeof(UnityEngine.Renderer))) {
+            var top = renderer.bounds.max.y;
+            if (top > result) result = top;
         }
 
         return result;
@@ -565,8 +565,8 @@ public class funcs : UnityEngine.MonoBehaviour {
         // after adding it, before its Start runs.
         var gm = new UnityEngine.GameObject("core");
         gm.AddComponent("flash_quit");
-        dynamic qs = gm.GetComponent("flash_quit");
-        qs.dont_call_finish_battle = true;
+        dynamic quit = gm.GetComponent("flash_quit");
+        quit.dont_call_finish_battle = true;
         SendFlashLog("DoQuitGame ok");
     }
 
@@ -618,8 +618,8 @@ public class funcs : UnityEngine.MonoBehaviour {
             // Removes "pet_size(" (9 chars), the value and the ")"; a comma right after is removed
             // too so no empty field is left behind. A missing ")" makes i2 -1 and the Substring
             // throws.
-            var devnull_l = 9 + pet_size.Length + 1;
-            armor_data = armor_data.Remove(i, devnull_l);
+            var removed_length = 9 + pet_size.Length + 1;
+            armor_data = armor_data.Remove(i, removed_length);
             if (armor_data.Length > i && armor_data.Substring(i, 1) == ",") armor_data = armor_data.Remove(i, 1);
             return new string[] { armor_data, pet_parameters };
         }
