@@ -19,8 +19,8 @@ public class flash_commands : MonoBehaviour {
     /// timeScale and as a multiplier on their waits.
     /// </summary>
     public void US_GAME_INIT_SPEED(string msg, bool immediately, bool callback, bool depended) {
-        float a = funcs.StrToFloat(funcs.Part(msg, 1, "1"));
-        @params.game_speed = a * 1.1f;
+        float speed = funcs.StrToFloat(funcs.Part(msg, 1, "1"));
+        @params.game_speed = speed * 1.1f;
     }
     /// <summary>
     /// "0"–"5" select quality levels from lowest to highest. Levels 4 and 5 turn glow on, and
@@ -29,39 +29,38 @@ public class flash_commands : MonoBehaviour {
     /// </summary>
     public void US_GRAPHICS_QUALITY(string msg, bool immediately, bool callback, bool depended) {
         funcs.SendFlashLog("US_GRAPHICS_QUALITY>");
-        string a = funcs.Part(msg, 1, string.Empty);
-        object b = null;
-        object c = null;
-        string d = a;
-        if (d == "0") {
-            c = QualityLevel.Fastest;
-            b = false;
+        string level = funcs.Part(msg, 1, string.Empty);
+        object glow = null;
+        object quality = null;
+        if (level == "0") {
+            quality = QualityLevel.Fastest;
+            glow = false;
             @params.LOAD_LIGHT_ARENA = true;
-        } else if (d == "1") {
-            c = QualityLevel.Fast;
-            b = false;
+        } else if (level == "1") {
+            quality = QualityLevel.Fast;
+            glow = false;
             @params.LOAD_LIGHT_ARENA = true;
-        } else if (d == "2") {
-            c = QualityLevel.Simple;
-            b = false;
+        } else if (level == "2") {
+            quality = QualityLevel.Simple;
+            glow = false;
             @params.LOAD_LIGHT_ARENA = false;
-        } else if (d == "3") {
-            c = QualityLevel.Good;
-            b = false;
+        } else if (level == "3") {
+            quality = QualityLevel.Good;
+            glow = false;
             @params.LOAD_LIGHT_ARENA = false;
-        } else if (d == "4") {
-            c = QualityLevel.Beautiful;
-            b = true;
+        } else if (level == "4") {
+            quality = QualityLevel.Beautiful;
+            glow = true;
             @params.LOAD_LIGHT_ARENA = false;
-        } else if (d == "5") {
-            c = QualityLevel.Fantastic;
-            b = true;
+        } else if (level == "5") {
+            quality = QualityLevel.Fantastic;
+            glow = true;
             @params.LOAD_LIGHT_ARENA = false;
         }
-        if (!RuntimeServices.EqualityOperator(c, null)) QualitySettings.currentLevel = (QualityLevel) c;
-        if (a == "10") b = true; else if (a == "11") b = false;
+        if (!RuntimeServices.EqualityOperator(quality, null)) QualitySettings.currentLevel = (QualityLevel) quality;
+        if (level == "10") glow = true; else if (level == "11") glow = false;
         // The camera object must exist at this point. If it does not, the lookup fails.
-        if (!RuntimeServices.EqualityOperator(b, null)) RuntimeServices.SetProperty(GameObject.Find("camera").GetComponent("GlowThresholdEffect"), "enabled", b);
+        if (!RuntimeServices.EqualityOperator(glow, null)) RuntimeServices.SetProperty(GameObject.Find("camera").GetComponent("GlowThresholdEffect"), "enabled", glow);
         funcs.SendFlashLog("US_GRAPHICS_QUALITY");
     }
     public void US_CAMERA_MODE(string msg, bool immediately, bool callback, bool depended) => @params.CAMERA_MODE = int.Parse(funcs.Part(msg, 1, "0"));
@@ -73,7 +72,6 @@ public class flash_commands : MonoBehaviour {
     public void US_QUIT_GAME(string msg, bool immediately, bool callback, bool depended) {
         // Clears the flag before quitting, so quitting here does not report a battle finish.
         @params.SS_SEND_FINISH_BATTLE = false;
-        bool a = true;
         UnityRuntimeServices.Invoke(this.GetComponent("flash"), "QuitGame", new object[0], typeof(MonoBehaviour));
     }
     public void US_DESTROY_ALL(string msg, bool immediately, bool callback, bool depended) => funcs.DoQuitGame();
@@ -592,13 +590,13 @@ public class flash_commands : MonoBehaviour {
         } else @params.SendToFlashProcessFinish(msg_id);
     }
     public void US_UPDATE_HP(string msg, bool immediately, bool callback, bool depended) {
-        GameObject a = GameObject.Find("battle");
-        float b = funcs.StrToFloat(funcs.Part(msg, 1, "1"));
-        if ((bool) a) UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(a.GetComponent("battle"), "fx"), "BloodScreen", new object[] { b }, typeof(MonoBehaviour));
+        GameObject battle = GameObject.Find("battle");
+        float amount = funcs.StrToFloat(funcs.Part(msg, 1, "1"));
+        if ((bool) battle) UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(battle.GetComponent("battle"), "fx"), "BloodScreen", new object[] { amount }, typeof(MonoBehaviour));
     }
     public void US_UPDATE_OPPONENT_HP(string msg, bool immediately, bool callback, bool depended) {
-        float a = funcs.StrToFloat(funcs.Part(msg, 1, "1"));
-        @params.opponent_updated_hp_set("US_UPDATE_OPPONENT_HP", a);
+        float hp = funcs.StrToFloat(funcs.Part(msg, 1, "1"));
+        @params.opponent_updated_hp_set("US_UPDATE_OPPONENT_HP", hp);
     }
     /// <summary>
     /// Waits without limit for a loaded model (model_id not "0") with this user id before applying.
@@ -651,7 +649,7 @@ public class flash_commands : MonoBehaviour {
     /// </summary>
     public IEnumerator US_WAIT_OPPONENT(string msg, bool immediately, bool callback, bool depended, string msg_id) {
         @params.SendToFlashProcessStart(msg_id);
-        GameObject a = assets.enemy;
+        GameObject old_enemy = assets.enemy;
         if ((bool) assets.player && (bool) assets.enemy) {
             while (funcs.IsScenariosPlaying()) {
                 yield return null;
@@ -661,7 +659,7 @@ public class flash_commands : MonoBehaviour {
         RuntimeServices.SetProperty(gui.dialogs, "battle_wait_opponent", true);
         // The id stays open and is finished by US_LOAD_CHAR once the next opponent has loaded.
         RuntimeServices.SetProperty(gui.dialogs, "battle_wait_opponent_msg", msg_id);
-        if ((bool) assets.enemy && assets.enemy == a) {
+        if ((bool) assets.enemy && assets.enemy == old_enemy) {
             yield return UnityRuntimeServices.Invoke(assets.enemy.GetComponent("character"), "DestroyCharacter", new object[] { "waitopponent" }, typeof(MonoBehaviour));
         }
         UnityRuntimeServices.Invoke(gui.dialogs, "EnableBackstab", new object[0], typeof(MonoBehaviour));
@@ -767,9 +765,9 @@ public class flash_commands : MonoBehaviour {
             yield return null;
         }
         funcs.PrintTemp("US_FINISH_BATTLE ex");
-        int a = int.Parse(funcs.Part(msg, 1, "0"));
-        RuntimeServices.SetProperty(gui.dialogs, "battle_finish", a);
-        if (a == 1 && (bool) assets.player && !RuntimeServices.ToBool(RuntimeServices.GetProperty(assets.player.GetComponent("character"), "dead"))) UnityRuntimeServices.Invoke(GameObject.Find("battle").GetComponent("battle_camera"), "GameOverMode", new object[0], typeof(MonoBehaviour));
+        int result = int.Parse(funcs.Part(msg, 1, "0"));
+        RuntimeServices.SetProperty(gui.dialogs, "battle_finish", result);
+        if (result == 1 && (bool) assets.player && !RuntimeServices.ToBool(RuntimeServices.GetProperty(assets.player.GetComponent("character"), "dead"))) UnityRuntimeServices.Invoke(GameObject.Find("battle").GetComponent("battle_camera"), "GameOverMode", new object[0], typeof(MonoBehaviour));
         flash.Send(@params.UCB_FINISH_BATTLE);
         yield break;
     }
@@ -799,13 +797,13 @@ public class flash_commands : MonoBehaviour {
     /// 30 received 0.4 s earlier becomes 29.6. The result is floored at 0.
     /// </summary>
     public void US_TIMEOUT(string msg, bool immediately, bool callback, bool depended, float receiveTime) {
-        object a = RuntimeServices.GetProperty(gui.dialogs, "timeout");
+        object old_timeout = RuntimeServices.GetProperty(gui.dialogs, "timeout");
         RuntimeServices.SetProperty(gui.dialogs, "timeout", int.Parse(funcs.Part(msg, 1, "0")));
         RuntimeServices.SetProperty(gui.dialogs, "timeout", RuntimeServices.InvokeBinaryOperator("op_Subtraction", RuntimeServices.GetProperty(gui.dialogs, "timeout"), Time.realtimeSinceStartup - receiveTime));
         if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThan", RuntimeServices.GetProperty(gui.dialogs, "timeout"), 0))) RuntimeServices.SetProperty(gui.dialogs, "timeout", 0);
         // During the player's own turn, the block selection is cleared.
         if (RuntimeServices.ToBool(RuntimeServices.GetProperty(gui.dialogs, "battle_action"))) RuntimeServices.SetProperty(gui.dialogs, "block_active_index", -1);
-        funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "*** US_TIMEOUT ", RuntimeServices.GetProperty(gui.dialogs, "timeout")), " "), a), " "), RuntimeServices.GetProperty(gui.dialogs, "battle_action")), typeof(string)));
+        funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "*** US_TIMEOUT ", RuntimeServices.GetProperty(gui.dialogs, "timeout")), " "), old_timeout), " "), RuntimeServices.GetProperty(gui.dialogs, "battle_action")), typeof(string)));
     }
     /// <summary>
     /// Applied half a scaled second late. The player's timeout is reduced by the whole delay since
@@ -827,9 +825,9 @@ public class flash_commands : MonoBehaviour {
     /// US_WAIT_OPPONENT left it. Any other value disables it.
     /// </summary>
     public void US_DEFENSE_TIMEOUT(string msg, bool immediately, bool callback, bool depended) {
-        int a = int.Parse(funcs.Part(msg, 1, "0"));
-        if (!(a > 0) && RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(gui.dialogs, "battle_wait_opponent"), true)) funcs.Print("US_DEFENSE_TIMEOUT skip DisableBackstab"); else UnityRuntimeServices.Invoke(gui.dialogs, "DisableBackstab", new object[0], typeof(MonoBehaviour));
-        RuntimeServices.SetProperty(gui.dialogs, "defense_timeout", a);
+        int timeout = int.Parse(funcs.Part(msg, 1, "0"));
+        if (!(timeout > 0) && RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(gui.dialogs, "battle_wait_opponent"), true)) funcs.Print("US_DEFENSE_TIMEOUT skip DisableBackstab"); else UnityRuntimeServices.Invoke(gui.dialogs, "DisableBackstab", new object[0], typeof(MonoBehaviour));
+        RuntimeServices.SetProperty(gui.dialogs, "defense_timeout", timeout);
         funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", "US_DEFENSE_TIMEOUT ", RuntimeServices.GetProperty(gui.dialogs, "defense_timeout")), typeof(string)));
     }
     public void US_START_DRAG(string msg, bool immediately, bool callback, bool depended) => UnityRuntimeServices.Invoke(flash.icons, "IconLoad", new object[] { funcs.Part(msg, 1, string.Empty), funcs.Part(msg, 2, string.Empty) }, typeof(MonoBehaviour));
