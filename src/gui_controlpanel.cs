@@ -157,9 +157,9 @@ public class gui_controlpanel : MonoBehaviour
 		// The battle camera is looked up lazily and stays cached once found.
 		if (!(bool)this.bcamera && (bool)Camera.main)
 		{
-			GameObject obj = GameObject.Find("battle") as GameObject;
-			if ((bool)obj)
-				this.bcamera = (battle_camera)obj.GetComponent("battle_camera");
+			GameObject battle = GameObject.Find("battle") as GameObject;
+			if ((bool)battle)
+				this.bcamera = (battle_camera)battle.GetComponent("battle_camera");
 		}		
 		switch (WndTab)
 		{
@@ -245,13 +245,13 @@ public class gui_controlpanel : MonoBehaviour
 			// The maneken entries are read only when the selected character has a maneken_impl
 			// component.
 			string node = this.GetCharacterType();
-			object sc = RuntimeServices.Invoke(assets.GetCharOfType(node), "GetComponent", new object[]{ "character" });
-			if (RuntimeServices.ToBool(sc))
+			object script = RuntimeServices.Invoke(assets.GetCharOfType(node), "GetComponent", new object[]{ "character" });
+			if (RuntimeServices.ToBool(script))
 			{
-				maneken_impl m = RuntimeServices.Invoke(sc, "GetComponent", new object[]{ typeof(maneken_impl) }) as maneken_impl;
-				if ((bool)m)
+				maneken_impl maneken = RuntimeServices.Invoke(script, "GetComponent", new object[]{ typeof(maneken_impl) }) as maneken_impl;
+				if ((bool)maneken)
 				{
-					bool flag = false;
+					bool maneken_listed = false;
 					if (this.scenarios_list != null)
 					{
 						foreach (object desc in scenarios_list)
@@ -286,7 +286,7 @@ public class gui_controlpanel : MonoBehaviour
 								if (scenarios_filter != "")
 									if (!Boo.Lang.Runtime.RuntimeServices.ToBool(RuntimeServices.Invoke(label, "Contains", new object[]{ scenarios_filter })))
 										continue;
-								flag = true;
+								maneken_listed = true;
 								if (RuntimeServices.ToBool(RuntimeServices.Invoke(typeof(GUILayout), "Button", new object[] { label, RuntimeServices.GetProperty(this.gui, "styleControlpanelList") })))
 									@params.opponent_hp_stage = hp;
 							}
@@ -294,7 +294,7 @@ public class gui_controlpanel : MonoBehaviour
 					}
 					// The reset button appears only when at least one maneken entry was listed. It
 					// sets the stage back to 0.
-					if (flag && GUILayout.Button("No manekens", (GUIStyle)RuntimeServices.GetProperty(this.gui, "styleControlpanelList")))
+					if (maneken_listed && GUILayout.Button("No manekens", (GUIStyle)RuntimeServices.GetProperty(this.gui, "styleControlpanelList")))
 						@params.opponent_hp_stage = 0f;
 				}
 			}
@@ -332,8 +332,8 @@ public class gui_controlpanel : MonoBehaviour
 		// the Exec area goes out as one line.
 		scenario = scenario.Replace("\n", string.Empty);
 		scenario = scenario.Replace(" ", string.Empty);
-		string str;
-		object char1;
+		string user_id;
+		object opponent_id;
 		// "PET_" keys come from ScenariosUpdate. The prefix is cut off and the pet's scenario is
 		// sent for the pet found by GetPet. When no pet is found, nothing is sent, but the panel
 		// still closes.
@@ -344,43 +344,43 @@ public class gui_controlpanel : MonoBehaviour
 			UnityEngine.GameObject pet = GetPet();
 			if ((bool)pet)
 			{
-				str = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(pet.GetComponent("character_pet"), "user_id"), typeof(string));
-				char1 = "";
+				user_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(pet.GetComponent("character_pet"), "user_id"), typeof(string));
+				opponent_id = "";
 				// The second id is the opposing side's character. A pet whose name matches neither
 				// case sends an empty second field.
 				if (pet.name == "pet_player")
-					char1 = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("enemy"), "GetComponent", new object[] {"character"}), "user_id"), typeof(string));
+					opponent_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("enemy"), "GetComponent", new object[] {"character"}), "user_id"), typeof(string));
 				if (pet.name == "pet_enemy")
-					char1 = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("player"), "GetComponent", new object[] {"character"}), "user_id"), typeof(string));
+					opponent_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("player"), "GetComponent", new object[] {"character"}), "user_id"), typeof(string));
 				UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{
-					@params.US_PET_SCENARIO + ":" + str + ":" + char1 + ":" + scenario + ":" + 
+					@params.US_PET_SCENARIO + ":" + user_id + ":" + opponent_id + ":" + scenario + ":" + 
 					this.ScenariosReaction() + ":0:" + Mathf.Ceil(UnityEngine.Random.Range(-100, -12)).ToString()
 				}, typeof(MonoBehaviour));
 			}
 		}
 		else if (Boo.Lang.Runtime.RuntimeServices.ToBool(RuntimeServices.Invoke(assets.GetCharOfType(GetCharacterType()), "GetComponent", new object[]{ "character" })))
 		{
-			str = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType(GetCharacterType()), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
-			char1 = "";
+			user_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType(GetCharacterType()), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
+			opponent_id = "";
 			if (this.GetCharacterType() == "player")
-				char1 = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("enemy"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
+				opponent_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("enemy"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
 			if (this.GetCharacterType() == "enemy")
-				char1 = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("player"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));			
+				opponent_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("player"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));			
 			UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{
-				@params.US_CHAR_SCENARIO + ":" + str + ":" + char1 + ":" + scenario + ":" + 
+				@params.US_CHAR_SCENARIO + ":" + user_id + ":" + opponent_id + ":" + scenario + ":" + 
 				this.ScenariosReaction() + ":0:" + Mathf.Ceil(UnityEngine.Random.Range(-100, -12)).ToString()
 			}, typeof(MonoBehaviour));
 		}
 		else
 		{
-			str = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType(GetCharacterType()), "GetComponent", new object[]{ "character_pet" }), "user_id"), typeof(string));
-			char1 = "";
+			user_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType(GetCharacterType()), "GetComponent", new object[]{ "character_pet" }), "user_id"), typeof(string));
+			opponent_id = "";
 			if (this.GetCharacterType() == "playerpet")
-				char1 = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("enemy"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
+				opponent_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("enemy"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
 			if (this.GetCharacterType() == "enemypet")
-				char1 = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("player"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
+				opponent_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(RuntimeServices.Invoke(assets.GetCharOfType("player"), "GetComponent", new object[]{ "character" }), "user_id"), typeof(string));
 			UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{
-				@params.US_PET_SCENARIO + ":" + str + ":" + char1 + ":" + scenario + ":" + 
+				@params.US_PET_SCENARIO + ":" + user_id + ":" + opponent_id + ":" + scenario + ":" + 
 				this.ScenariosReaction() + ":0:" + Mathf.Ceil(UnityEngine.Random.Range(-100, -12)).ToString()
 			}, typeof(MonoBehaviour));
 		}
@@ -432,8 +432,8 @@ public class gui_controlpanel : MonoBehaviour
 			// SortedList keeps the keys in order, so buttons are drawn alphabetically. A pet key
 			// gets the "PET_" prefix and so cannot overwrite a character key of the same name.
 			System.Collections.SortedList list = new System.Collections.SortedList();
-			foreach (object k in (IEnumerable)RuntimeServices.GetProperty(RuntimeServices.GetProperty(script, "scenarios"), "scenarios_cache"))
-				list[RuntimeServices.GetProperty(k, "Key")] = RuntimeServices.GetProperty(k, "Value");
+			foreach (object entry in (IEnumerable)RuntimeServices.GetProperty(RuntimeServices.GetProperty(script, "scenarios"), "scenarios_cache"))
+				list[RuntimeServices.GetProperty(entry, "Key")] = RuntimeServices.GetProperty(entry, "Value");
 			this.infoText = "id: " + RuntimeServices.GetProperty(script, "user_id") + ", model: " + RuntimeServices.GetProperty(script, "model_id");
 			UnityEngine.GameObject pet = this.GetPet();
 			if ((bool)pet)
@@ -441,8 +441,8 @@ public class gui_controlpanel : MonoBehaviour
 				script = pet.GetComponent("character_pet");
 				if (Boo.Lang.Runtime.RuntimeServices.ToBool(script))
 				{
-					foreach (object i in (IEnumerable)RuntimeServices.GetProperty(RuntimeServices.GetProperty(script, "scenarios"), "scenarios_cache"))
-						list["PET_" + RuntimeServices.GetProperty(i, "Key")] = RuntimeServices.GetProperty(i, "Value");
+					foreach (object entry in (IEnumerable)RuntimeServices.GetProperty(RuntimeServices.GetProperty(script, "scenarios"), "scenarios_cache"))
+						list["PET_" + RuntimeServices.GetProperty(entry, "Key")] = RuntimeServices.GetProperty(entry, "Value");
 				}
 			}
 			// The list is swapped in only after it is built in full. If no character is found, the
@@ -767,7 +767,7 @@ public class gui_controlpanel : MonoBehaviour
 				user_id = RuntimeServices.GetProperty(assets.enemy.GetComponent("character"), "user_id");
 			else if ((bool)assets.player)
 				user_id = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
-			object load_cmd_1;
+			object load_cmd;
 			// A model id that differs from the character's model_original_id sends a full load
 			// with the new model. An empty or unchanged model sends only the appearance
 			// parameters.
@@ -780,16 +780,16 @@ public class gui_controlpanel : MonoBehaviour
 				if (!Boo.Lang.Runtime.RuntimeServices.ToBool(this.customize_pet_parameters))
 					this.customize_pet_parameters = string.Empty;
 				UnityEngine.Debug.Log(this.customize_pet + ":" + this.customize_pet_parameters);
-				load_cmd_1 = @params.US_LOAD_CHAR + ":" + user_id + ":" + this.customize_model + ":" + str_char + 
+				load_cmd = @params.US_LOAD_CHAR + ":" + user_id + ":" + this.customize_model + ":" + str_char + 
 							 ":" + this.customize_pet + ":" + this.customize_pet_parameters;
-				UnityEngine.Debug.Log(load_cmd_1);
+				UnityEngine.Debug.Log(load_cmd);
 			}
 			else
 			{
-				load_cmd_1 = @params.US_CHAR_PARAMS + ":" + user_id + ":" + str_char + 
+				load_cmd = @params.US_CHAR_PARAMS + ":" + user_id + ":" + str_char + 
 							 ":" + this.customize_pet + ":" + this.customize_pet_parameters;
 			}
-			UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{ load_cmd_1}, typeof(MonoBehaviour));
+			UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{ load_cmd}, typeof(MonoBehaviour));
 			// The fields are saved after sending, so the set id cleared above is stored as empty.
 			this.CustomizeSave();
 		}
@@ -801,23 +801,23 @@ public class gui_controlpanel : MonoBehaviour
 	/// </summary>
 	public string GetCharacterType()
 	{
-		string ct = null;
+		string character_type = null;
 		if(this.pet) 
 		{
-			ct = "enemypet";
+			character_type = "enemypet";
 			if(this.WndEnemy) 
-				ct = "enemypet"; 
+				character_type = "enemypet"; 
 			else 
-				ct = "playerpet";
+				character_type = "playerpet";
 		} 
 		else 
 		{
 			if(this.WndEnemy) 
-				ct = "enemy"; 
+				character_type = "enemy"; 
 			else 
-				ct = "player";
+				character_type = "player";
 		}
-		return ct;
+		return character_type;
 	}
 
 	public void Main()
