@@ -44,8 +44,8 @@ public class gui_icons : MonoBehaviour
 		int y_pos_enemy = 0;
 		int y_pos_player = 0;
 		string t_tooltip = null;
-		float mp = Input.mousePosition.x;
-		float mya = Screen.height-Input.mousePosition.y;
+		float mouse_x = Input.mousePosition.x;
+		float mouse_y = Screen.height-Input.mousePosition.y;
 		if(icons.length == 0)return;
 		object enemy_user_id = funcs.GetEnemyUserId();
 		object player_user_id = funcs.GetPlayerUserId();
@@ -55,14 +55,14 @@ public class gui_icons : MonoBehaviour
 			object[] entry = (object[])icons[i];
 			string id = (string)entry[5];
 			string uid = (string)entry[8];
-			object[] c = (object[])hash[id];
-			if(c == null)
+			object[] counts = (object[])hash[id];
+			if(counts == null)
 			{
 				// Each group holds player count, enemy count and a drawn flag; any uid that is not
 				// the player's counts as enemy.
 				if(Equals(uid, player_user_id))hash[id] = new object[]{1, 0, false}; else hash[id] = new object[]{0, 1, false};
 			}
-			else if(Equals(uid, player_user_id))c[0] = (int)c[0] + 1; else c[1] = (int)c[1] + 1;
+			else if(Equals(uid, player_user_id))counts[0] = (int)counts[0] + 1; else counts[1] = (int)counts[1] + 1;
 		}
 		for (int i = 0; i < icons.length; i++)
 		{
@@ -70,10 +70,10 @@ public class gui_icons : MonoBehaviour
 			Texture icon = (Texture)entry[1];
 			string artikulId = (string)entry[4];
 			string unicalID = (string)entry[5];
-			object[] c = (object[])hash[unicalID];
-			int left = 0;
-			int cc = 0;
-			if(c == null)
+			object[] counts = (object[])hash[unicalID];
+			int enemy_count = 0;
+			int player_count = 0;
+			if(counts == null)
 			{
 				continue;
 			}
@@ -81,29 +81,29 @@ public class gui_icons : MonoBehaviour
 			{
 				// Set after the first entry of a group is drawn, so later entries with the same
 				// key are skipped.
-				if(Equals(c[2], true))
+				if(Equals(counts[2], true))
 				{
 					continue;
 				}
 				else
 				{
-					cc = (int)c[0];
-					left = (int)c[1];
-					// A new array is stored rather than mutating c, so the counts read above stay
+					player_count = (int)counts[0];
+					enemy_count = (int)counts[1];
+					// A new array is stored rather than mutating counts, so the counts read above stay
 					// the same for this frame.
-					hash[unicalID] = new object[]{c[0], c[1], true};
+					hash[unicalID] = new object[]{counts[0], counts[1], true};
 				}
 			}
 			float mx = posXBorder;
 			float my = 0;
-			if(cc > 0)
+			if(player_count > 0)
 			{
 				y_pos_player++;
 				// The counter is raised before use, so the first icon sits one step below posY: 50
 				// + 34 = 84.
 				my = posY + (size.y + posYBorder)*y_pos_player;
-				DrawIcon(icon, cc, mx, my, size.x, size.y);
-				if(mp > mx && mp < mx+size.x && mya > my && mya < my+size.y)
+				DrawIcon(icon, player_count, mx, my, size.x, size.y);
+				if(mouse_x > mx && mouse_x < mx+size.x && mouse_y > my && mouse_y < my+size.y)
 				{
 					// The tooltip key is entry[5], the same value used for grouping.
 					t_tooltip = unicalID;
@@ -115,15 +115,15 @@ public class gui_icons : MonoBehaviour
 					}
 				}
 			}
-			if(left > 0)
+			if(enemy_count > 0)
 			{
 				y_pos_enemy++;
 				// Enemy icons form a column against the right screen edge, mirroring the player
 				// column on the left.
 				mx = Screen.width - size.x - posXBorder;
 				my = posY + (size.y + posYBorder)*y_pos_enemy;
-				DrawIcon(icon, left, mx, my, size.x, size.y);
-				if(mp > mx && mp < mx+size.x && mya > my && mya < my+size.y)
+				DrawIcon(icon, enemy_count, mx, my, size.x, size.y);
+				if(mouse_x > mx && mouse_x < mx+size.x && mouse_y > my && mouse_y < my+size.y)
 				{
 					t_tooltip = unicalID;
 					if(pressed <= 0 && Input.GetMouseButtonDown(0))
@@ -153,10 +153,10 @@ public class gui_icons : MonoBehaviour
 		if(Convert.ToSingle(count) > 1)
 		{
 			GUI.DrawTexture(new Rect(x, y + (h/2) + 5, 15, 10), assets.black_ac);
-			GUIContent gu = new GUIContent();
-			gu.text = count.ToString();
-			if(gu.text.Length==1)GUI.Label(new Rect(x + 5, y + (h/2) - 2, 30, 30), gu);
-			else GUI.Label(new Rect(x, y + (h/2) - 2, 30, 30), gu);
+			GUIContent content = new GUIContent();
+			content.text = count.ToString();
+			if(content.text.Length==1)GUI.Label(new Rect(x + 5, y + (h/2) - 2, 30, 30), content);
+			else GUI.Label(new Rect(x, y + (h/2) - 2, 30, 30), content);
 		}
 	}
 	public IEnumerator AddIcon(string user_id, string url, float remain_time, string artikulId, string alt, string lng_sec, string effect_id, string description)
@@ -189,8 +189,7 @@ public class gui_icons : MonoBehaviour
 		// Every pixel gets alpha 0.7 so icons are translucent; Apply uploads the changes.
 		if(texture)for (int y = 0; y < texture.height; y++)  {
 			for (int x = 0; x < texture.width; x++)  {
-				Color color = new Color();
-				color = texture.GetPixel(x, y);
+				Color color = texture.GetPixel(x, y);
 				color.a = 0.7f;
 				texture.SetPixel(x,y,color);
 			}
