@@ -54,7 +54,6 @@ public class gui_console : UnityEngine.MonoBehaviour
 
 	public void Update()
 	{
-		bool flag = true;
 		// RegisterLogCallback keeps a single handler, so registering every frame puts HandleLog
 		// back if other code replaced it.
 		UnityEngine.Application.RegisterLogCallback(HandleLog);
@@ -68,17 +67,17 @@ public class gui_console : UnityEngine.MonoBehaviour
 				console_command_focus = false;
 			}
 		}
-		if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Return) && UnityEngine.GUI.GetNameOfFocusedControl() == "command" && Boo.Lang.Runtime.RuntimeServices.ToBool(gui.controlpanel) && show_console_command == flag)
+		if (UnityEngine.Input.GetKeyDown(UnityEngine.KeyCode.Return) && UnityEngine.GUI.GetNameOfFocusedControl() == "command" && Boo.Lang.Runtime.RuntimeServices.ToBool(gui.controlpanel) && show_console_command)
 		{
 			// Only zero-length pieces are dropped: "a; ;b" gives three commands, the middle one
 			// empty after Trim.
-			string[] array = console_command.Split(new string[1]
+			string[] commands = console_command.Split(new string[1]
 			{
 				";"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			for (int i = 0; i < array.Length; i = checked(i + 1))
+			for (int i = 0; i < commands.Length; i = checked(i + 1))
 			{
-				UnityScript.Lang.UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[] { array[i].Trim() }, typeof(UnityEngine.MonoBehaviour));
+				UnityScript.Lang.UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[] { commands[i].Trim() }, typeof(UnityEngine.MonoBehaviour));
 			}
 			// Saved so Start restores the last command next session.
 			UnityEngine.PlayerPrefs.SetString("console_command", console_command);
@@ -180,9 +179,9 @@ public class gui_console : UnityEngine.MonoBehaviour
 
 	public void SendLog()
 	{
-		string a = @params.log;
-		a = a.Replace("\n", "<br>");
-		flash.Send(@params.UR_LOG + ":" + a);
+		string log = @params.log;
+		log = log.Replace("\n", "<br>");
+		flash.Send(@params.UR_LOG + ":" + log);
 	}
 
 	public void SaveLog()

@@ -13,8 +13,8 @@ public class gui_cursor : MonoBehaviour
 
     public void Start()
     {
-        var d = this.gui = ((Component)this).GetComponent("gui");
-        cursor = (Texture)RuntimeServices.Coerce(RuntimeServices.GetProperty(d, "cursor_default"), typeof(Texture));
+        gui = GetComponent("gui");
+        cursor = (Texture)RuntimeServices.Coerce(RuntimeServices.GetProperty(gui, "cursor_default"), typeof(Texture));
     }
 
     public void OnGUI()

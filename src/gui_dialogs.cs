@@ -564,16 +564,15 @@ public class  gui_dialogs : MonoBehaviour {
                 // backstab 20 and backstab_current 5 give 100 - 5 / 0.2 = 75%.
                 int percent = (int)Mathf.Ceil(100 - backstab_current / (backstab / 100));
                 gui_battle.backstab_percent.active = true;
-                string text = percent + "%";
-                gui_battle.backstab_percent.guiText.text = text;
-                float new_color_bg;
-                float current_color_bg = gui_battle.backstab_bg.guiTexture.color.a;
+                gui_battle.backstab_percent.guiText.text = percent + "%";
+                float new_alpha_bg;
+                float current_alpha_bg = gui_battle.backstab_bg.guiTexture.color.a;
                 // The background alpha eases 10% per frame toward 0.1 + 0.005 * percent, which
                 // runs from 0.1 at 0% to 0.6 at 100%.
-                new_color_bg = Mathf.Lerp(current_color_bg, 0.1f + (0.005f * percent), 0.1f);
-                Color new_ccolor_bg = gui_battle.backstab_bg.guiTexture.color;
-                new_ccolor_bg.a = new_color_bg;
-                gui_battle.backstab_bg.guiTexture.color = new_ccolor_bg;
+                new_alpha_bg = Mathf.Lerp(current_alpha_bg, 0.1f + (0.005f * percent), 0.1f);
+                Color new_color_bg = gui_battle.backstab_bg.guiTexture.color;
+                new_color_bg.a = new_alpha_bg;
+                gui_battle.backstab_bg.guiTexture.color = new_color_bg;
             } else {
                 // The style is fetched lazily, so on the first frame it is loaded and the button
                 // appears from the next frame on.
@@ -638,8 +637,7 @@ public class  gui_dialogs : MonoBehaviour {
         // A fresh player timeout clears the previous block choice, so each turn starts with no
         // block selected.
         if(timeout > 0){
-            int index = -1;
-            block_active_index = index;
+            block_active_index = -1;
         }
     }
 }

@@ -12,8 +12,8 @@ public class gui_local : MonoBehaviour
 	public void Start()
 	{
 		// Only inventory mode is remembered across runs; atelye and battle both save as 0.
-		int coupe_mode = PlayerPrefs.GetInt("loader_mode", 0);
-		if(coupe_mode == 1)inventory_mode = true;
+		int loader_mode = PlayerPrefs.GetInt("loader_mode", 0);
+		if(loader_mode == 1)inventory_mode = true;
 		else inventory_mode = false;
 		scene_id = PlayerPrefs.GetString("loader_scene", "1");
 	}
