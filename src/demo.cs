@@ -67,7 +67,7 @@ public class demo : UnityEngine.MonoBehaviour {
 			GUI.skin = step2skin;
 			// Centres the window using integer division. Example: a screen 1024 wide with a
 			// texture 624 wide gives x = 200.
-			GUI.DrawTexture(new Rect((float)(checked((int)Screen.width / 2) - checked((int)step2wnd.width / 2)), (float)(checked((int)Screen.height / 2) - checked((int)step2wnd.height / 2)), (float)(step2wnd.width), (float)(step2wnd.height)), step2wnd);
+			GUI.DrawTexture(new Rect(Screen.width / 2 - step2wnd.width / 2, Screen.height / 2 - step2wnd.height / 2, step2wnd.width, step2wnd.height), step2wnd);
 			Texture selectDialogMain;
 			Texture selectDialogRight;
 			// gender 0 shows step2characters 0 and 3; gender 1 shows 1 and 2. The left picture
@@ -80,31 +80,31 @@ public class demo : UnityEngine.MonoBehaviour {
 				selectDialogRight = step2characters[2];
 			}
 			// These rects are absolute screen coordinates, not offsets inside the centred window.
-			if (GUI.Button(new Rect((float)(160), (float)(145), (float)(117), (float)(116)), selectDialogMain, new GUIStyle(GUI.skin.label))) {
+			if (GUI.Button(new Rect(160, 145, 117, 116), selectDialogMain, new GUIStyle(GUI.skin.label))) {
 				gender = 0;
 			}
-			if (GUI.Button(new Rect((float)(347), (float)(145), (float)(117), (float)(116)), selectDialogRight, new GUIStyle(GUI.skin.label))) {
+			if (GUI.Button(new Rect(347, 145, 117, 116), selectDialogRight, new GUIStyle(GUI.skin.label))) {
 				gender = 1;
 			}
 			// Clearing show_dialog first means the button is drawn no more, so StartDemo starts
 			// only once.
-			if (GUI.Button(new Rect((float)(224), (float)(287), (float)(176), (float)(32)), "   ")) {
+			if (GUI.Button(new Rect(224, 287, 176, 32), "   ")) {
 				show_dialog = false;
 				show_loadscreen = true;
 				this.StartCoroutine_Auto(StartDemo());
 			}
 		}
 		if (show_loadscreen) {
-			GUI.DrawTexture(new Rect((float)(0), (float)(0), (float)(Screen.width), (float)(Screen.height)), loadscreen);
-			GUI.Label(new Rect((float)(10), (float)(10), (float)(200), (float)(100)), loadscreen_text);
+			GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), loadscreen);
+			GUI.Label(new Rect(10, 10, 200, 100), loadscreen_text);
 		}
 		if (show_endscreen) {
 			GUI.skin = step4skin;
-			GUI.DrawTexture(new Rect((float)(checked((int)Screen.width / 2) - checked((int)step4wnd.width / 2)), (float)(checked((int)Screen.height / 2) - checked((int)step4wnd.height / 2)), (float)(step4wnd.width), (float)(step4wnd.height)), step4wnd);
-			if (GUI.Button(new Rect((float)(256), (float)(200), (float)(111), (float)(18)), System.String.Empty, GUI.skin.GetStyle("button_small"))) {
+			GUI.DrawTexture(new Rect(Screen.width / 2 - step4wnd.width / 2, Screen.height / 2 - step4wnd.height / 2, step4wnd.width, step4wnd.height), step4wnd);
+			if (GUI.Button(new Rect(256, 200, 111, 18), System.String.Empty, GUI.skin.GetStyle("button_small"))) {
 				Application.LoadLevel(0);
 			}
-			if (GUI.Button(new Rect((float)(193), (float)(240), (float)(238), (float)(36)), System.String.Empty)) {
+			if (GUI.Button(new Rect(193, 240, 238, 36), System.String.Empty)) {
 				this.StartCoroutine_Auto(WWWStat(stat_button_url));
 				Application.ExternalCall("opengame", new object[]{});
 			}
@@ -120,7 +120,7 @@ public class demo : UnityEngine.MonoBehaviour {
 		}
 		// Sends "US_LOAD_DEMO:arenaId:config:opponentConfig". With the defaults that is
 		// ":1:1:armor(7#77777);head(0,0,8,152):15" after the code.
-		yield return UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_LOAD_DEMO.ToString(), ":"), arenaId), ":"), config), ":"), opponentConfig)}, typeof(MonoBehaviour));
+		yield return UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_LOAD_DEMO, ":"), arenaId), ":"), config), ":"), opponentConfig)}, typeof(MonoBehaviour));
 		while (demo.show_loadscreen) {
 			yield return null;
 		}
@@ -133,7 +133,7 @@ public class demo : UnityEngine.MonoBehaviour {
 	/// unchanged.
 	/// </summary>
 	public IEnumerator DemoScenario() {
-		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(@params.US_ACTION.ToString(), ":1")}, typeof(MonoBehaviour));
+		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(@params.US_ACTION, ":1")}, typeof(MonoBehaviour));
 		yield return this.StartCoroutine_Auto(WaitAction());
 		yield return this.StartCoroutine_Auto(PlayerAction("2", "-8"));
 		yield return this.StartCoroutine_Auto(OpponentAction("attack", "17", "0", "1"));
@@ -153,7 +153,7 @@ public class demo : UnityEngine.MonoBehaviour {
 		yield return this.StartCoroutine_Auto(PlayerAction("1", "0"));
 		yield return this.StartCoroutine_Auto(OpponentAction("magic_aoe", "17", "0", "0,1"));
 		yield return this.StartCoroutine_Auto(WaitAction());
-		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO.ToString(), ":1:2:fatality1:0:0:0")}, typeof(MonoBehaviour));
+		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":1:2:fatality1:0:0:0")}, typeof(MonoBehaviour));
 		// Allows 5 seconds for the finishing scenario before the end screen replaces the load
 		// screen.
 		yield return new WaitForSeconds(5);
@@ -198,14 +198,14 @@ public class demo : UnityEngine.MonoBehaviour {
 			}
 		}
 		// The side order ":1:2:" is reversed in OpponentAction as ":2:1:".
-		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO.ToString(), ":1:2:"), action), ":"), react), ":0:"), hp)}, typeof(MonoBehaviour));
+		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":1:2:"), action), ":"), react), ":0:"), hp)}, typeof(MonoBehaviour));
 	}
 	
 	public IEnumerator OpponentAction(string action, string react, string hp, string playerhp) {
 		// The HP update is sent one frame before the opponent's action message.
-		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_UPDATE_HP.ToString(), ":"), playerhp)}, typeof(MonoBehaviour));
+		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_UPDATE_HP, ":"), playerhp)}, typeof(MonoBehaviour));
 		yield return null;
-		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO.ToString(), ":2:1:"), action), ":"), react), ":0:"), hp)}, typeof(MonoBehaviour));
+		UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[]{RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":2:1:"), action), ":"), react), ":0:"), hp)}, typeof(MonoBehaviour));
 	}
 	
 	/// <summary>

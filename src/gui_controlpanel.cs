@@ -157,7 +157,7 @@ public class gui_controlpanel : MonoBehaviour
 		// The battle camera is looked up lazily and stays cached once found.
 		if (!(bool)this.bcamera && (bool)Camera.main)
 		{
-			GameObject battle = GameObject.Find("battle") as GameObject;
+			GameObject battle = GameObject.Find("battle");
 			if ((bool)battle)
 				this.bcamera = (battle_camera)battle.GetComponent("battle_camera");
 		}		
@@ -323,7 +323,7 @@ public class gui_controlpanel : MonoBehaviour
 		GUILayout.Label (reaction_label + " (" + this.scenarios_reaction + ")");
 		// Ceil snaps the slider up to the next whole step, so a drag to 0.1 already selects 1. The
 		// result always stays within 0..5.
-		this.scenarios_reaction = (int)Mathf.Ceil(GUILayout.HorizontalSlider((float)this.scenarios_reaction, 0f, 5f));
+		this.scenarios_reaction = (int)Mathf.Ceil(GUILayout.HorizontalSlider(this.scenarios_reaction, 0f, 5f));
 	}
 
 	public void ScenariosSend(string scenario)
@@ -455,7 +455,7 @@ public class gui_controlpanel : MonoBehaviour
 	{
 		// The name comes from PetName with the negated opponent flag. Which pet that gives depends
 		// on funcs.PetName.
-		return GameObject.Find(funcs.PetName(!this.WndEnemy)) as UnityEngine.GameObject;
+		return GameObject.Find(funcs.PetName(!this.WndEnemy));
 	}
 
 	public void CustomizeInit()
@@ -540,10 +540,10 @@ public class gui_controlpanel : MonoBehaviour
 	{
 		if (!this.updatePetCoord)
 			return;
-		UnityEngine.GameObject pet = this.GetPet() as UnityEngine.GameObject;
+		UnityEngine.GameObject pet = this.GetPet();
 		if ((bool)pet)
 		{
-			character_pet script = (character_pet)((object)pet.GetComponent("character_pet"));
+			character_pet script = (character_pet)pet.GetComponent("character_pet");
 			this.customize_pet_coords_x = script.offset_x.ToString();
 			this.customize_pet_coords_y = script.offset_y.ToString();
 			this.customize_pet_coords_z = script.offset_z.ToString();

@@ -132,7 +132,7 @@ public class  gui_dialogs : MonoBehaviour {
                 // The wait-opponent notice goes to the page once per waiting period, and the flag
                 // is re-armed only when waiting stops.
                 if (battle_wait_opponent_callback) {
-                    flash.Send(@params.UCB_WAIT_OPPONENT.ToString());
+                    flash.Send(@params.UCB_WAIT_OPPONENT);
                     battle_wait_opponent_callback = false;
                 }
                 GUI.DrawTexture(new Rect(Screen.width / 2 - gui_battle.wnd_wait_opponent.width / 2, Screen.height / 2 - gui_battle.wnd_wait_opponent.height / 2, 326, 157), gui_battle.wnd_wait_opponent);
@@ -194,7 +194,7 @@ public class  gui_dialogs : MonoBehaviour {
             if(!action_displayed){
                 action_displayed = true;
                 action_hided = false;
-                flash.Send(@params.UCB_DISPLAY_ACTION.ToString());
+                flash.Send(@params.UCB_DISPLAY_ACTION);
             }
 
             GUI.skin = gui_battle.skin;
@@ -212,7 +212,7 @@ public class  gui_dialogs : MonoBehaviour {
             if(!@params.is_sputnik_battle) if(funcs.MouseAboveUnity()){
                 if(fury > 0){
                     if(GUI.Button(fury_rect, String.Empty, new GUIStyle(fury_button))){
-                        flash.Send(@params.UR_FURY.ToString());
+                        flash.Send(@params.UR_FURY);
                         fury = 0;
                     }
                 }else{
@@ -291,7 +291,7 @@ public class  gui_dialogs : MonoBehaviour {
             if(!action_hided){
                 action_displayed = false;
                 action_hided = true;
-                flash.Send(@params.UCB_HIDE_ACTION.ToString());
+                flash.Send(@params.UCB_HIDE_ACTION);
             }
             DisplayTimeouts();
         }
@@ -392,7 +392,7 @@ public class  gui_dialogs : MonoBehaviour {
         else{
             // The message is the action code followed by the button index: 1 for left, 2 for
             // forward, 3 for right.
-            flash.Send(@params.UR_ACTION.ToString() + ':' + action.ToString());
+            flash.Send(@params.UR_ACTION + ':' + action.ToString());
             funcs.Print("ActionButtonPressed BATTLE_ACTION = false "+action);
             battle_action = false;
             funcs.Print("*** gui.dialogs.battle_action = false 9");
@@ -415,7 +415,7 @@ public class  gui_dialogs : MonoBehaviour {
         else if(block == 3) block = 1;
         funcs.Print("SputnikActionButtonPressed BATTLE_ACTION = false "+action+" "+block);
         funcs.PrintForce("SputnikActionButtonPressed BATTLE_ACTION = false "+action+" "+block);
-        flash.Send(@params.UR_SPUTNIK_ACTION.ToString() + ':' + action.ToString() + ':' + (block == -1 ? String.Empty : block.ToString()));
+        flash.Send(@params.UR_SPUTNIK_ACTION + ':' + action.ToString() + ':' + (block == -1 ? String.Empty : block.ToString()));
         battle_action = false;
         funcs.Print("*** gui.dialogs.battle_action = false 10");
         action_next = "0";
@@ -513,14 +513,14 @@ public class  gui_dialogs : MonoBehaviour {
                 // Yes sends the stored command as is when one exists, or otherwise the dialog
                 // handler with 1 and the key. No always sends 0, the key and the command.
                 if (dialog_command != String.Empty) flash.Send(dialog_command);
-                else flash.Send(@params.UR_DIALOG_HANDLER.ToString() + ":1:" + dialog_key);
+                else flash.Send(@params.UR_DIALOG_HANDLER + ":1:" + dialog_key);
                 dialog = String.Empty;
                 dialog_key = String.Empty;
                 dialog_command = String.Empty;
             }
             GUI.DrawTexture(new Rect(Screen.width / 2 - 64, Screen.height / 2 + 58, 13, 9), gui_battle.btn_text_yes);
             if (GUI.Button(new Rect(Screen.width / 2 + 30, Screen.height / 2 + 53, 66, 18), String.Empty)) {
-                flash.Send(@params.UR_DIALOG_HANDLER.ToString() + ":0:" + dialog_key + ":" + dialog_command);
+                flash.Send(@params.UR_DIALOG_HANDLER + ":0:" + dialog_key + ":" + dialog_command);
                 dialog = String.Empty;
                 dialog_key = String.Empty;
                 dialog_command = String.Empty;
@@ -578,7 +578,7 @@ public class  gui_dialogs : MonoBehaviour {
                 // appears from the next frame on.
                 if (backstab_style != null) {
                     if (GUI.Button(new Rect(428, 149, 82, 83), String.Empty, backstab_style)) {
-                        flash.Send(@params.UR_BACK_STAB.ToString());
+                        flash.Send(@params.UR_BACK_STAB);
                         funcs.Print("backstab = -1");
                         // After the backstab is sent, both values return to -1, which hides the
                         // whole backstab overlay on the next frame.
