@@ -69,7 +69,7 @@ public class gui_local : MonoBehaviour
 			else
 			{
 				((dynamic)flash.messages).InternalMSG(""+@params.US_LOAD_BATTLE+":"+scene_id+":1:"+model);
-				((dynamic)flash.messages).InternalMSG("100:2:2:");
+				((dynamic)flash.messages).InternalMSG(@params.US_LOAD_CHAR+":2:2:");
 			}
 			if(inventory_mode)PlayerPrefs.SetInt("loader_mode", 1);
 			else PlayerPrefs.SetInt("loader_mode", 0);
