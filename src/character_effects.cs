@@ -28,7 +28,7 @@ public class character_effects : MonoBehaviour
 
 	public character_effects()
 	{
-		effects_list = (Array)(new object[0]);
+		effects_list = new object[0];
 	}
 
 	public virtual void Awake()
@@ -265,19 +265,19 @@ public class character_effects : MonoBehaviour
 
 	public virtual Array GetEffectsByName(string name)
 	{
-		Array array = (Array)(new object[0]);
+		Array found = new object[0];
 		if (effects_list == null)
 		{
-			return array;
+			return found;
 		}
 		// Instantiated prefabs are named "<name>(Clone)", with an optional "_<id>" suffix added by
 		// fx. A prefix match therefore finds every instance of one prefab.
-		string text = RuntimeServices.op_Addition(name, "(Clone)");
+		string prefix = RuntimeServices.op_Addition(name, "(Clone)");
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(effects_list);
 		while (enumerator.MoveNext())
 		{
 			object current = enumerator.Current;
-			if (!RuntimeServices.ToBool(current) || !RuntimeServices.ToBool(RuntimeServices.Invoke(RuntimeServices.GetProperty(current, "name"), "StartsWith", new object[1] { text })))
+			if (!RuntimeServices.ToBool(current) || !RuntimeServices.ToBool(RuntimeServices.Invoke(RuntimeServices.GetProperty(current, "name"), "StartsWith", new object[1] { prefix })))
 			{
 				continue;
 			}
@@ -286,21 +286,21 @@ public class character_effects : MonoBehaviour
 			// result.
 			if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "transform"), "parent")))
 			{
-				array.Add(current);
+				found.Add(current);
 				UnityRuntimeServices.Update(enumerator, current);
 			}
 			else if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "transform"), "parent"), transform))
 			{
-				array.Add(current);
+				found.Add(current);
 				UnityRuntimeServices.Update(enumerator, current);
 			}
 			else if (funcs.IsTransformChildrenOf((Transform)RuntimeServices.Coerce(RuntimeServices.GetProperty(current, "transform"), typeof(Transform)), transform))
 			{
-				array.Add(current);
+				found.Add(current);
 				UnityRuntimeServices.Update(enumerator, current);
 			}
 		}
-		return array;
+		return found;
 	}
 
 	public virtual string GetEffectsNames()
@@ -343,15 +343,15 @@ public class character_effects : MonoBehaviour
 			{
 				UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(current, "transform"), "Translate", new object[2] { vector, Space.World }, typeof(MonoBehaviour));
 				UnityRuntimeServices.Update(enumerator, current);
-				Transform transform = BodyPart(posname);
-				if ((bool)transform)
+				Transform bodyPart = BodyPart(posname);
+				if ((bool)bodyPart)
 				{
-					object obj = UnityRuntimeServices.Invoke(current, "AddComponent", new object[1] { typeof(bind_pos) }, typeof(MonoBehaviour));
+					object binding = UnityRuntimeServices.Invoke(current, "AddComponent", new object[1] { typeof(bind_pos) }, typeof(MonoBehaviour));
 					UnityRuntimeServices.Update(enumerator, current);
-					RuntimeServices.SetProperty(obj, "parent", transform);
+					RuntimeServices.SetProperty(binding, "parent", bodyPart);
 					// The offset is the effect position minus the body part position, measured
 					// after the move above.
-					RuntimeServices.SetProperty(obj, "offset", RuntimeServices.InvokeBinaryOperator("op_Subtraction", RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "transform"), "position"), transform.transform.position));
+					RuntimeServices.SetProperty(binding, "offset", RuntimeServices.InvokeBinaryOperator("op_Subtraction", RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "transform"), "position"), bodyPart.transform.position));
 					UnityRuntimeServices.Update(enumerator, current);
 				}
 				continue;
@@ -398,41 +398,40 @@ public class character_effects : MonoBehaviour
 	public virtual object sfx(string fxname)
 	{
 		asset_proxy effectsAsset = GetEffectsAsset(fxname);
-		object obj = null;
+		object effect = null;
 		if (effectsAsset != null)
 		{
-			obj = effectsAsset.Load(RuntimeServices.op_Addition(RuntimeServices.op_Addition(fxname, "_"), @params.LANGUAGE));
-			if (!RuntimeServices.ToBool(obj))
+			effect = effectsAsset.Load(RuntimeServices.op_Addition(RuntimeServices.op_Addition(fxname, "_"), @params.LANGUAGE));
+			if (!RuntimeServices.ToBool(effect))
 			{
-				obj = effectsAsset.Load(fxname);
+				effect = effectsAsset.Load(fxname);
 			}
 		}
 		object result = null;
-		if (RuntimeServices.ToBool(obj))
+		if (RuntimeServices.ToBool(effect))
 		{
 			// The anchor search order is the "bone_damage" child, then "bones", then "_POINTS",
 			// the last only when a maneken_impl is present. With no anchor nothing is spawned and
 			// null is returned.
-			Transform transform = funcs.FindChildByName(base.transform, "bone_damage");
-			if (transform == null)
+			Transform anchor = funcs.FindChildByName(base.transform, "bone_damage");
+			if (anchor == null)
 			{
-				transform = base.transform.Find("bones");
+				anchor = base.transform.Find("bones");
 			}
-			if (transform == null && RuntimeServices.ToBool(base.gameObject.GetComponentInChildren(typeof(maneken_impl))))
+			if (anchor == null && RuntimeServices.ToBool(base.gameObject.GetComponentInChildren(typeof(maneken_impl))))
 			{
-				transform = base.transform.Find("_POINTS");
+				anchor = base.transform.Find("_POINTS");
 			}
-			if ((bool)transform)
+			if ((bool)anchor)
 			{
-				obj = UnityEngine.Object.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(obj, typeof(UnityEngine.Object)), transform.transform.position, Quaternion.identity);
-				Transform transform2 = transform;
-				object obj2 = RuntimeServices.GetProperty(obj, "transform");
-				RuntimeServices.SetProperty(obj2, "parent", transform2);
+				effect = UnityEngine.Object.Instantiate((UnityEngine.Object)RuntimeServices.Coerce(effect, typeof(UnityEngine.Object)), anchor.transform.position, Quaternion.identity);
+				object effectTransform = RuntimeServices.GetProperty(effect, "transform");
+				RuntimeServices.SetProperty(effectTransform, "parent", anchor);
 				UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[1]
 				{
-					new UnityRuntimeServices.MemberValueTypeChange(obj, "transform", obj2)
+					new UnityRuntimeServices.MemberValueTypeChange(effect, "transform", effectTransform)
 				});
-				result = obj;
+				result = effect;
 			}
 			else
 			{
@@ -447,22 +446,22 @@ public class character_effects : MonoBehaviour
 		asset_proxy effectsAsset = GetEffectsAsset(fxname);
 		if (effectsAsset != null)
 		{
-			object obj = effectsAsset.Load(RuntimeServices.op_Addition(RuntimeServices.op_Addition(fxname, "_"), @params.LANGUAGE));
-			if (!RuntimeServices.ToBool(obj))
+			object effect = effectsAsset.Load(RuntimeServices.op_Addition(RuntimeServices.op_Addition(fxname, "_"), @params.LANGUAGE));
+			if (!RuntimeServices.ToBool(effect))
 			{
-				obj = effectsAsset.Load(fxname);
+				effect = effectsAsset.Load(fxname);
 			}
-			return !RuntimeServices.EqualityOperator(obj, null);
+			return !RuntimeServices.EqualityOperator(effect, null);
 		}
 		return false;
 	}
 
 	public virtual Array GetEffectsByID(string id)
 	{
-		Array array = (Array)(new object[0]);
+		Array found = new object[0];
 		if (effects_list == null)
 		{
-			return array;
+			return found;
 		}
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(effects_list);
 		while (enumerator.MoveNext())
@@ -478,16 +477,16 @@ public class character_effects : MonoBehaviour
 			// this object, not deeper descendants.
 			if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "transform"), "parent"), transform))
 			{
-				array.Add(current);
+				found.Add(current);
 				UnityRuntimeServices.Update(enumerator, current);
 			}
 			else if (!RuntimeServices.ToBool(RuntimeServices.GetProperty(RuntimeServices.GetProperty(current, "transform"), "parent")))
 			{
-				array.Add(current);
+				found.Add(current);
 				UnityRuntimeServices.Update(enumerator, current);
 			}
 		}
-		return array;
+		return found;
 	}
 
 	public virtual IEnumerator LoadLocalEffects()
@@ -501,7 +500,7 @@ public class character_effects : MonoBehaviour
 		{
 			yield break;
 		}
-		string bundlePath = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(path, "/"), model_id.ToString()), "/"), "effects");
+		string bundlePath = RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(path, "/"), model_id), "/"), "effects");
 		yield return UnityRuntimeServices.Invoke(assets.downloader, "AssetDownloadWhileExists", new object[3] { gameObject, bundlePath, false }, typeof(MonoBehaviour));
 		AssetBundle bundle = (AssetBundle)RuntimeServices.Coerce(UnityRuntimeServices.Invoke(assets.downloader, "AssetGetBundle", new object[1] { bundlePath }, typeof(MonoBehaviour)), typeof(AssetBundle));
 		if (!bundle)
@@ -524,10 +523,10 @@ public class character_effects : MonoBehaviour
 			if (RuntimeServices.EqualityOperator(localeffects, null))
 			{
 				string text_id = (string)RuntimeServices.Coerce(RuntimeServices.GetProperty(GetComponent("character"), "model_id"), typeof(string));
-				object obj = UnityRuntimeServices.Invoke(assets.downloader, "AssetGetBundle", new object[1] { RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("characters/", text_id), "/"), text_id) }, typeof(MonoBehaviour));
-				if (RuntimeServices.ToBool(obj))
+				object bundle = UnityRuntimeServices.Invoke(assets.downloader, "AssetGetBundle", new object[1] { RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("characters/", text_id), "/"), text_id) }, typeof(MonoBehaviour));
+				if (RuntimeServices.ToBool(bundle))
 				{
-					localeffects = asset_proxy.New((AssetBundle)RuntimeServices.Coerce(obj, typeof(AssetBundle)));
+					localeffects = asset_proxy.New((AssetBundle)RuntimeServices.Coerce(bundle, typeof(AssetBundle)));
 				}
 			}
 			return localeffects;
@@ -578,7 +577,7 @@ public class character_effects : MonoBehaviour
 				UnityRuntimeServices.Update(enumerator, armor);
 			}
 		}
-		funcs.Print(RuntimeServices.op_Addition("WEAPONTYPE ", (object)weaponType));
+		funcs.Print(RuntimeServices.op_Addition("WEAPONTYPE ", weaponType));
 		string suffix = string.Empty;
 		// Model ids "1" and "2" pick a sound bundle by weapon type. For example, a TwoHanded
 		// weapon gives "characters/1/sounds2". Other models use an unsuffixed "sounds" bundle.
@@ -653,26 +652,26 @@ public class character_effects : MonoBehaviour
 			if (!berserk1)
 			{
 				berserk1 = true;
-				object obj = gameObject.GetComponentsInChildren(typeof(MeshRenderer));
-				if (RuntimeServices.ToBool(obj))
+				object renderers = gameObject.GetComponentsInChildren(typeof(MeshRenderer));
+				if (RuntimeServices.ToBool(renderers))
 				{
-					IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(obj);
+					IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(renderers);
 					while (enumerator.MoveNext())
 					{
 						object current = enumerator.Current;
-						object obj2 = UnityRuntimeServices.Invoke(current, "GetComponent", new object[1] { "armor_parameters" }, typeof(MonoBehaviour));
+						object armor = UnityRuntimeServices.Invoke(current, "GetComponent", new object[1] { "armor_parameters" }, typeof(MonoBehaviour));
 						UnityRuntimeServices.Update(enumerator, current);
-						if (!RuntimeServices.ToBool(obj2) || (ArmorTypes)RuntimeServices.GetProperty(obj2, "ArmorType") != ArmorTypes.weapon)
+						if (!RuntimeServices.ToBool(armor) || (ArmorTypes)RuntimeServices.GetProperty(armor, "ArmorType") != ArmorTypes.weapon)
 						{
 							continue;
 						}
 						// The weapon keeps only its first shared material, plus the blood material
 						// in slot 1. Any further original materials are dropped.
-						Material[] array = new Material[2];
-						array[0] = (Material)RuntimeServices.Coerce(RuntimeServices.GetSlice(current, "sharedMaterials", new object[1] { 0 }), typeof(Material));
+						Material[] materials = new Material[2];
+						materials[0] = (Material)RuntimeServices.Coerce(RuntimeServices.GetSlice(current, "sharedMaterials", new object[1] { 0 }), typeof(Material));
 						UnityRuntimeServices.Update(enumerator, current);
-						array[1] = assets.berserk_blood;
-						RuntimeServices.SetProperty(current, "sharedMaterials", array);
+						materials[1] = assets.berserk_blood;
+						RuntimeServices.SetProperty(current, "sharedMaterials", materials);
 						UnityRuntimeServices.Update(enumerator, current);
 						// Only the first renderer whose armor_parameters marks it as a weapon gets
 						// the blood material.
@@ -687,35 +686,35 @@ public class character_effects : MonoBehaviour
 				return;
 			}
 			berserk2 = true;
-			object obj3 = gameObject.GetComponentsInChildren(typeof(SkinnedMeshRenderer));
-			if (!RuntimeServices.ToBool(obj3))
+			object skinnedRenderers = gameObject.GetComponentsInChildren(typeof(SkinnedMeshRenderer));
+			if (!RuntimeServices.ToBool(skinnedRenderers))
 			{
 				return;
 			}
-			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(obj3);
+			IEnumerator enumerator2 = UnityRuntimeServices.GetEnumerator(skinnedRenderers);
 			while (enumerator2.MoveNext())
 			{
 				object current2 = enumerator2.Current;
-				// `num` counts how many original materials are kept, at most two. The new array
+				// `kept` counts how many original materials are kept, at most two. The new array
 				// has one extra slot for the blood material.
-				int num = 1;
+				int kept = 1;
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", RuntimeServices.GetProperty(RuntimeServices.GetProperty(current2, "sharedMaterials"), "length"), 1)))
 				{
-					num = 2;
+					kept = 2;
 				}
-				Material[] array2 = new Material[1 + num];
-				array2[0] = (Material)RuntimeServices.Coerce(RuntimeServices.GetSlice(current2, "sharedMaterials", new object[1] { 0 }), typeof(Material));
+				Material[] bodyMaterials = new Material[1 + kept];
+				bodyMaterials[0] = (Material)RuntimeServices.Coerce(RuntimeServices.GetSlice(current2, "sharedMaterials", new object[1] { 0 }), typeof(Material));
 				UnityRuntimeServices.Update(enumerator2, current2);
-				if (num > 1)
+				if (kept > 1)
 				{
-					array2[1] = (Material)RuntimeServices.Coerce(RuntimeServices.GetSlice(current2, "sharedMaterials", new object[1] { 1 }), typeof(Material));
+					bodyMaterials[1] = (Material)RuntimeServices.Coerce(RuntimeServices.GetSlice(current2, "sharedMaterials", new object[1] { 1 }), typeof(Material));
 					UnityRuntimeServices.Update(enumerator2, current2);
 				}
 				// Blood goes in the slot right after the kept materials. With one original
-				// material `num` is 1, so the array is [mat0, blood]. With two or more it is 2, so
+				// material `kept` is 1, so the array is [mat0, blood]. With two or more it is 2, so
 				// the array is [mat0, mat1, blood]. Materials past index 1 are dropped.
-				array2[RuntimeServices.NormalizeArrayIndex(array2, num)] = assets.berserk_blood;
-				RuntimeServices.SetProperty(current2, "sharedMaterials", array2);
+				bodyMaterials[RuntimeServices.NormalizeArrayIndex(bodyMaterials, kept)] = assets.berserk_blood;
+				RuntimeServices.SetProperty(current2, "sharedMaterials", bodyMaterials);
 				UnityRuntimeServices.Update(enumerator2, current2);
 			}
 		}
