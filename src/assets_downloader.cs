@@ -28,9 +28,9 @@ public class assets_downloader : MonoBehaviour
 
 	public assets_downloader()
 	{
-		objects = (Array)(System.Array)new object[0];
-		downloads = (Array)(System.Array)new object[0];
-		loaded = (Array)(System.Array)new object[0];
+		objects = new object[0];
+		downloads = new object[0];
+		loaded = new object[0];
 	}
 
 	public void Update()
@@ -54,7 +54,7 @@ public class assets_downloader : MonoBehaviour
 		{
 			WWW www = new UnityEngine.WWW(RuntimeServices.op_Addition(RuntimeServices.op_Addition(basePath, filename), ".unity3d"));
 			www_last = www;
-			downloads.Add((object)new object[] {www, filename});
+			downloads.Add(new object[] {www, filename});
 			yield return www;
 			bool wwwLoaded = false;
 			if (www.isDone && www.error == null && !www.data.Contains("404 Not Found"))
@@ -109,17 +109,17 @@ public class assets_downloader : MonoBehaviour
 		while (enumerator2.MoveNext())
 		{
 			object f = enumerator2.Current;
-			var www = new UnityEngine.WWW((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", (object)basePath, f), ".unity3d"), typeof(string)));
+			var www = new UnityEngine.WWW((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", basePath, f), ".unity3d"), typeof(string)));
 			www_last = www;
-			downloads.Add((object)new object[] {www, f});
+			downloads.Add(new object[] {www, f});
 			// Entry layout: 0 is the WWW, 1 is the filename, 2 is the handled flag, 3 is the
 			// loaded bundle or null.
-			var obj = new object[4];
-			obj[0] = ((object)www);
-			obj[1] = ((object)f);
-			obj[2] = ((object)false);
-			obj[3] = null;
-			wwws.Add(((object)obj));
+			var entry = new object[4];
+			entry[0] = www;
+			entry[1] = f;
+			entry[2] = false;
+			entry[3] = null;
+			wwws.Add(entry);
 		}
 		// This polls all requests once per frame. The handled flag makes bundlesDone count each
 		// request exactly once, so the loop ends when every request has finished or failed. With
@@ -135,7 +135,7 @@ public class assets_downloader : MonoBehaviour
 					continue;
 				}
 				UnityEngine.WWW www = (UnityEngine.WWW)RuntimeServices.Coerce(RuntimeServices.GetSlice(obj, string.Empty, new object[] {0}), typeof(UnityEngine.WWW));
-				if (!(www.isDone || www.error != (string)null))
+				if (!(www.isDone || www.error != null))
 				{
 					continue;
 				}
@@ -158,7 +158,7 @@ public class assets_downloader : MonoBehaviour
 					funcs.Print((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", "\tFile not found: ", RuntimeServices.GetSlice(obj, string.Empty, new object[] {1})), typeof(string)));
 				}
 			}
-			yield return (object)null;
+			yield return null;
 		}
 		if (autocreate)
 		{
@@ -209,25 +209,25 @@ public class assets_downloader : MonoBehaviour
 		}
 	}
 
-	public IEnumerator AssetDownloadWhileExists(GameObject obj, string filename, bool autocreate)
+	public IEnumerator AssetDownloadWhileExists(GameObject owner, string filename, bool autocreate)
 	{
 		StartCoroutine(AssetDownload(filename, autocreate));
 		// StartCoroutine runs AssetDownload up to its first yield, so the WWW is already
 		// registered here. If the file was cached, this is null and the loop is skipped.
-		WWW temp = (WWW)RuntimeServices.Coerce(GetDownloadedAsset(filename), typeof(WWW));
-		while (temp != (object)null)
+		WWW www = (WWW)RuntimeServices.Coerce(GetDownloadedAsset(filename), typeof(WWW));
+		while (www != null)
 		{
-			if (temp.isDone)
+			if (www.isDone)
 			{
 				yield break;
 			}
 			yield return null;
 			// If the owning object is destroyed mid-download, the request is deregistered and
 			// disposed.
-			if (!(obj != (UnityEngine.Object)null))
+			if (!(owner != null))
 			{
 				RemoveDownloadedAsset(filename);
-				temp.Dispose();
+				www.Dispose();
 				yield break;
 			}
 		}
