@@ -31,13 +31,13 @@ public class assets_loader : MonoBehaviour
 			funcs.Print( "Loaded Arena" );
 			var p = new Vector3( 0, 100, 0 );
 			object ObjectRef;
-			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(scene, "transform"), "position", (System.Object) (p) );
+			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(scene, "transform"), "position", p );
 			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(scene, "transform", ObjectRef ) });
-			assets.scene_parameters = (object) UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
+			assets.scene_parameters = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 		}
 		if( scene && ! @params.LOAD_LIGHT_ARENA )
 		{
-			var j = (object) UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
+			var j = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 			funcs.Print( "LoadArena gf" );
 			if( RuntimeServices.ToBool( RuntimeServices.GetProperty(j, "MoreFx") ) )
 			{
@@ -65,9 +65,9 @@ public class assets_loader : MonoBehaviour
 		{
 			var p = new Vector3( 0, 100, 0 );
 			object ObjectRef;
-			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(scene, "transform"), "position", (System.Object) (p) );
+			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(scene, "transform"), "position", p );
 			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(scene, "transform", ObjectRef ) });
-			assets.scene_parameters = (object) UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
+			assets.scene_parameters = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 		}
 		else
 			flash.Progress( "Error: can't load scene file" );
@@ -83,7 +83,7 @@ public class assets_loader : MonoBehaviour
 		var scene = (UnityEngine.Object) UnityRuntimeServices.Invoke(assets.downloader, "AssetCreate",  new object[]{  sid }, typeof(MonoBehaviour));
 		if( scene && ! @params.LOAD_LIGHT_ARENA )
 		{
-			var j = (object) UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
+			var j = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 			if( RuntimeServices.ToBool( RuntimeServices.GetProperty(j, "MoreFx") ) )
 			{
 				var c = UnityEngine.Object.Instantiate( (UnityEngine.Object) RuntimeServices.Coerce(RuntimeServices.GetProperty(j, "MoreFx"), typeof(UnityEngine.Object)) );
@@ -178,7 +178,7 @@ public class assets_loader : MonoBehaviour
 	/// </summary>
 	public bool LoadCharacterCheckManeken( object character, object current_hp_level )
 	{
-		if( ((System.Object)( character )) != null )
+		if( character != null )
 		{
 			var maneken = UnityRuntimeServices.Invoke(character, "GetComponent",  new object[]{  typeof(maneken_impl) }, typeof(MonoBehaviour));
 			if( Boo.Lang.Runtime.RuntimeServices.ToBool(maneken) )
@@ -235,9 +235,9 @@ public class assets_loader : MonoBehaviour
 			funcs.PrintForce( "LC1-2" );
 			ghost = (UnityEngine.Object) UnityRuntimeServices.Invoke(assets.downloader, "AssetCreate",  new object[]{  "characters/0/0" }, typeof(MonoBehaviour));
 			funcs.PrintForce( "LC1-3" );
-			RuntimeServices.SetProperty(ghost, "name", "user_" + user_id.ToString() + "_ghost" );
+			RuntimeServices.SetProperty(ghost, "name", "user_" + user_id + "_ghost" );
 			ghost_controller = UnityRuntimeServices.Invoke(ghost, "AddComponent",  new object[]{  "character" }, typeof(MonoBehaviour));
-			RuntimeServices.SetProperty(ghost_controller, "user_id", (System.Object) (user_id) );
+			RuntimeServices.SetProperty(ghost_controller, "user_id", user_id );
 			RuntimeServices.SetProperty(ghost_controller, "model_id", "0" );
 			funcs.PrintForce( "LC1-4" );
 			// The character already in this slot is destroyed before the ghost takes its place, so
@@ -288,7 +288,7 @@ public class assets_loader : MonoBehaviour
 			object ObjectRef2;
 			ObjectRef1 = RuntimeServices.GetProperty(charact, "transform");
 			ObjectRef2 = RuntimeServices.GetProperty(ObjectRef1, "position");
-			RuntimeServices.SetProperty(ObjectRef2, "y", (System.Object) (undershelter_offset) );
+			RuntimeServices.SetProperty(ObjectRef2, "y", undershelter_offset );
 			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(ObjectRef1, "position", ObjectRef2 ), new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", ObjectRef1 ) });
 		}
 		
@@ -298,7 +298,7 @@ public class assets_loader : MonoBehaviour
 		if( charact && character_loadings != 0 )
 		{
 			while(funcs.IsScenariosPlaying())
-				yield return (System.Object) null;
+				yield return null;
 		}
 		funcs.PrintForce( "LC5" );
 		
@@ -312,16 +312,16 @@ public class assets_loader : MonoBehaviour
 			// steps still touch charact in the same frame because Destroy is deferred.
 			if( ghost && (RuntimeServices.ToBool(RuntimeServices.GetProperty(ghost_controller, "dead"))) )
 				UnityEngine.Object.Destroy( charact );
-			RuntimeServices.SetProperty(charact, "name", "user_" + user_id.ToString() + "_character" );
+			RuntimeServices.SetProperty(charact, "name", "user_" + user_id + "_character" );
 			// Before Init the model is moved under the arena (y = -1000); SetCharacterPosition
 			// puts it in its final place afterwards.
 			var undershelter_offset2 = 1000;
 			object ObjectRef4;
-			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef4=RuntimeServices.GetProperty(charact, "transform"), "position", (System.Object) (new Vector3( 0, -undershelter_offset2, 0 )) );
+			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef4=RuntimeServices.GetProperty(charact, "transform"), "position", new Vector3( 0, -undershelter_offset2, 0 ) );
 			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", ObjectRef4 ) });
 			controller = UnityRuntimeServices.Invoke(charact, "AddComponent",  new object[]{  "character" }, typeof(MonoBehaviour));
-			RuntimeServices.SetProperty(controller, "user_id", (System.Object) (user_id) );
-			RuntimeServices.SetProperty(controller, "model_id", (System.Object) (model_id) );
+			RuntimeServices.SetProperty(controller, "user_id", user_id );
+			RuntimeServices.SetProperty(controller, "model_id", model_id );
 			yield return UnityRuntimeServices.Invoke(controller, "Init",  new object[]{ }, typeof(MonoBehaviour));
 			
 			// load character's data from user profile
@@ -331,7 +331,7 @@ public class assets_loader : MonoBehaviour
 			// Loading the body can itself start scenarios, so the wait runs again before the
 			// character is shown.
 			while(funcs.IsScenariosPlaying())
-				yield return (System.Object) null;
+				yield return null;
 			funcs.Print( "     " + user_id + " BEGIN END for IsScenariosPlaying() at assets_loader" );
 
 			// On a later load with no ghost (the ghost asset failed to create), the model is
@@ -470,13 +470,13 @@ public class assets_loader : MonoBehaviour
 				{
 					var undershelter_offset2 = 1000;
 					object ObjectRef;
-					Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(charact, "transform"), "position", (System.Object) (new Vector3( 0, -undershelter_offset2, 0 )) );
+					Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(charact, "transform"), "position", new Vector3( 0, -undershelter_offset2, 0 ) );
 					UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", ObjectRef ) });
 					var pet_controller = UnityRuntimeServices.Invoke(charact, "AddComponent",  new object[]{  "character_pet" }, typeof(MonoBehaviour));
-					RuntimeServices.SetProperty(pet_controller, "user_id", (System.Object) (user_id) );
-					RuntimeServices.SetProperty(pet_controller, "model_id", (System.Object) (pet_model_id) );
-					RuntimeServices.SetProperty(pet_controller, "character", (System.Object) (character) );
-					RuntimeServices.SetProperty(pet_controller, "loadparameters", (System.Object) (parameters) );
+					RuntimeServices.SetProperty(pet_controller, "user_id", user_id );
+					RuntimeServices.SetProperty(pet_controller, "model_id", pet_model_id );
+					RuntimeServices.SetProperty(pet_controller, "character", character );
+					RuntimeServices.SetProperty(pet_controller, "loadparameters", parameters );
 					// The owner links to the pet before the pet's Init runs.
 					RuntimeServices.SetProperty(chc, "pet", charact);
 					yield return UnityRuntimeServices.Invoke(pet_controller, "Init",  new object[]{ }, typeof(MonoBehaviour));
