@@ -46,33 +46,33 @@ public class battle_fx : UnityEngine.MonoBehaviour {
 			// effects start on the next frame.
 			bool has_mask = RuntimeServices.ToBool(fx2d_screenmask);
 			if (!(has_mask)) {
-				GameObject result;
-				result = GameObject.Find("fx2d_screenmask");
-				if (!(!(result != null))) {
-					result.transform.position = new Vector3((float)(0), (float)(0), (float)(0));
-					fx2d_screenmask = result.guiTexture;
+				GameObject mask;
+				mask = GameObject.Find("fx2d_screenmask");
+				if (mask != null) {
+					mask.transform.position = new Vector3(0, 0, 0);
+					fx2d_screenmask = mask.guiTexture;
 				}
 			} else {
-				if (player_hp > (float)(0) && player_hp < 0.31f) {
+				if (player_hp > 0 && player_hp < 0.31f) {
 					RuntimeServices.SetProperty(fx2d_screenmask, "enabled", true);
 					if (player_hp > 0.1f) {
 						// Example: at hp 0.2 the red is 0.3 and alpha ping-pongs between 0 and 0.2
 						// at the speed of Time.time / 6. Lower hp gives a faster pulse.
-						RuntimeServices.SetProperty(fx2d_screenmask, "color", (new Color((0.5f - player_hp), (float)(0), (float)(0), Mathf.PingPong((Time.time / (30 * player_hp)), 0.2f))));
+						RuntimeServices.SetProperty(fx2d_screenmask, "color", (new Color((0.5f - player_hp), 0, 0, Mathf.PingPong((Time.time / (30 * player_hp)), 0.2f))));
 					} else {
 						if (player_hp > 0.05f) {
-							RuntimeServices.SetProperty(fx2d_screenmask, "color", (new Color((0.5f - player_hp), (float)(0), (float)(0), Mathf.PingPong((Time.time / (20 * player_hp)), 0.3f))));
+							RuntimeServices.SetProperty(fx2d_screenmask, "color", (new Color((0.5f - player_hp), 0, 0, Mathf.PingPong((Time.time / (20 * player_hp)), 0.3f))));
 						} else {
 							// Below 0.05 the divisor would approach zero, so a fixed red and plain
 							// Time.time are used instead.
-							RuntimeServices.SetProperty(fx2d_screenmask, "color", (new Color((0.7f), (float)(0), (float)(0), Mathf.PingPong(Time.time, 0.3f))));
+							RuntimeServices.SetProperty(fx2d_screenmask, "color", (new Color(0.7f, 0, 0, Mathf.PingPong(Time.time, 0.3f))));
 						}
 					}
 				} else {
 					RuntimeServices.SetProperty(fx2d_screenmask, "enabled", false);
 				}
 				// This is an exact comparison, so only a value of exactly 0 starts the fade.
-				if (player_hp == (float)(0)) {
+				if (player_hp == 0) {
 					RuntimeServices.SetProperty(colorshader, "enabled", true);
 					float step;
 					// Offsets move 0.1 per second of play, so R reaches 0.1 after about 1 s, G
