@@ -32,24 +32,24 @@ public class cameramove_path_gizmos : UnityEngine.MonoBehaviour {
 		if (points.length > 1) {
 			// This is the straight distance from the first point to the newest one, not the path
 			// length.
-			dist = Vector3.Distance(((Vector3)(points[0])), ((Vector3)(points[checked((int)points.length - 1)])));
-			float dist_;
-			dist_ = Vector3.Distance(((Vector3)(points[checked((int)checked((int)points.length - 2))])), ((Vector3)(points[checked((int)points.length - 1)])));
-			dists = RuntimeServices.op_Addition(dists, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("|", dist_.ToString()), " - "), time.ToString()), "="), ((object)RuntimeServices.InvokeBinaryOperator("op_Division", dist_, time)).ToString()));
+			dist = Vector3.Distance((Vector3)points[0], (Vector3)points[checked(points.length - 1)]);
+			float segment;
+			segment = Vector3.Distance((Vector3)points[checked(points.length - 2)], (Vector3)points[checked(points.length - 1)]);
+			dists = RuntimeServices.op_Addition(dists, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("|", segment.ToString()), " - "), time.ToString()), "="), RuntimeServices.InvokeBinaryOperator("op_Division", segment, time).ToString()));
 		}
 		// Also set on the very first point, when there is no segment yet.
-		dist_to_target = Vector3.Distance(((Vector3)(points[checked((int)points.length - 1)])), target);
+		dist_to_target = Vector3.Distance((Vector3)points[checked(points.length - 1)], target);
 	}
 	
 	public void OnDrawGizmos(){
 		for (int index = 0; index < points.length; index = checked(index + 1)) {
-			Vector3 point_;
-			point_ = (Vector3)points[index];
+			Vector3 point;
+			point = (Vector3)points[index];
 			// Colours alternate so neighbouring segments can be told apart. A segment starting at
 			// an even index is white.
 			Gizmos.color = (index % 2 == (0)) ? Color.white : color;
 			if (index != checked(points.length - 1)) {
-				Gizmos.DrawLine(point_, ((Vector3)(points[checked(index + 1)])));
+				Gizmos.DrawLine(point, ((Vector3)(points[checked(index + 1)])));
 			}
 		}
 	}
