@@ -12,15 +12,15 @@ public class activity_move_offset : MonoBehaviour{
 	private float move_time;
 
 	public static void Add(object obj , string offset_x , string offset_y , string offset_z , string timeString ) {
-    var offset_x2 = funcs.StrToFloat(offset_x);
-    var offset_y2 = funcs.StrToFloat(offset_y);
-    var offset_z_1 = funcs.StrToFloat(offset_z);
-    var time_1 = funcs.StrToFloat(timeString);
+    var x = funcs.StrToFloat(offset_x);
+    var y = funcs.StrToFloat(offset_y);
+    var z = funcs.StrToFloat(offset_z);
+    var seconds = funcs.StrToFloat(timeString);
     var component = UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(obj, "gameObject"), 
       "AddComponent", 
       new object[] {typeof(activity_move_offset)}, typeof(MonoBehaviour)) as activity_move_offset;
-    component.offset = new Vector3(offset_x2 , offset_y2 , offset_z_1);
-    component.time = time_1;
+    component.offset = new Vector3(x , y , z);
+    component.time = seconds;
   }
 
 	/* on a GameObject */

@@ -9,13 +9,13 @@ public class activity_scale : MonoBehaviour{
   private character_body body;
 
 	public static void Add(object obj , string sizeString , string timeString ) {
-    var size_1 = funcs.StrToFloat(sizeString);
-    var time_1 = funcs.StrToFloat(timeString);
-    var component1 = UnityScript.Lang.UnityRuntimeServices.Invoke(Boo.Lang.Runtime.RuntimeServices.GetProperty(obj, "gameObject"), 
+    var target_size = funcs.StrToFloat(sizeString);
+    var seconds = funcs.StrToFloat(timeString);
+    var component = UnityScript.Lang.UnityRuntimeServices.Invoke(Boo.Lang.Runtime.RuntimeServices.GetProperty(obj, "gameObject"), 
       "AddComponent", 
       new object[] {typeof(activity_scale)}, typeof(MonoBehaviour)) as activity_scale;
-    component1.size = size_1;
-    component1.time = time_1;
+    component.size = target_size;
+    component.time = seconds;
   }
 
 	/* on a GameObject */
@@ -25,30 +25,29 @@ public class activity_scale : MonoBehaviour{
   }
 
 	public void Update() {
-		var stop = true;
 		var dt = Time.deltaTime * speed;
 		var size_x = body.SizeX();
 		var new_size = 0f;
-		var stop_ = false;
+		var done = false;
 		if (size_x < size) {
 			new_size = size_x + dt;
 			if (new_size >= size) {
 				new_size = size;
-				stop_ = true;
+				done = true;
 			}
 		} else if (size_x > size)  {
 			new_size = size_x - dt;
 			if (new_size <= size) {
 				new_size = size;
-				stop_ = true;
+				done = true;
 			}
 		} else {
 			new_size = size;
-			stop_ = true;
+			done = true;
 		}
 
 		body.DoScale(new_size);
 
-		if (stop_ == stop) DestroyObject(this);		
+		if (done) DestroyObject(this);		
   }
 }
