@@ -276,12 +276,12 @@ public class maneken_impl : MonoBehaviour
         funcs.Print("MANEKEN PLAY EFFECT skip=true " + oldFrame + " -> "+ frame_no);
 
             //try action
-            var scnrio = (character_scenarios)gameObject.GetComponent(typeof(character_scenarios));
-            if (scnrio!=null)
+            var scenarios = (character_scenarios)gameObject.GetComponent(typeof(character_scenarios));
+            if (scenarios!=null)
             {
                 // Each action pairs a frame number with the scenario to play when that frame is
                 // reached.
-                foreach (var action in scnrio.maneken_actions)
+                foreach (var action in scenarios.maneken_actions)
                 {
                     if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(((object[])action)[0], frame_no))
                     {
