@@ -74,8 +74,7 @@ public class sounds_manager {
 			var audioSource=null as AudioSource;
 			if (music_game_object as GameObject == null) {
 				music_game_object = new GameObject("GameObject music");
-        var music_game_object1 = music_game_object as GameObject;
-				audioSource = (AudioSource)(music_game_object1.AddComponent(typeof(AudioSource)));
+				audioSource = (AudioSource)(music_game_object as GameObject).AddComponent(typeof(AudioSource));
 			} else
 				audioSource=(AudioSource)(music_game_object as GameObject).GetComponent(typeof(AudioSource));
 
