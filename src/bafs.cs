@@ -11,7 +11,7 @@ public class bafs : MonoBehaviour {
 	public float bafs_delta = 0.43f;
 	
 	public float deviation_time = 0.43f;
-	public Array atl = new Array();
+	public Array bafs_queued = new Array();
 	public Array bafs_live = new Array();
 	public float bafs_time_last = 0;
 	
@@ -42,8 +42,8 @@ public class bafs : MonoBehaviour {
 		
 			BafInfo last_baf = null;
 			
-			if (atl.length > 0) {
-				last_baf = (BafInfo)atl[atl.length-1];
+			if (bafs_queued.length > 0) {
+				last_baf = (BafInfo)bafs_queued[bafs_queued.length-1];
 			} else if (bafs_live.length > 0) {
 				last_baf = (BafInfo)bafs_live[bafs_live.length-1];
 			}
@@ -61,15 +61,15 @@ public class bafs : MonoBehaviour {
 			}
 			
 			
-			atl.push( new BafInfo(id, dir, value, false));
+			bafs_queued.push( new BafInfo(id, dir, value, false));
 			// Waits until bafs_delta has passed since the last shown indicator; concurrent calls
 			// each poll here.
 			while(Time.time - bafs_time_last < bafs_delta)
 				yield return null;
 			
-			if (0 < atl.length) {
+			if (0 < bafs_queued.length) {
 				bafs_time_last = Time.time;
-				var baf = (BafInfo)atl.shift();
+				var baf = (BafInfo)bafs_queued.shift();
 				baf.Show(receiver, this, canDeviation);
 				bafs_live.push(baf);
 				
@@ -85,7 +85,7 @@ public class bafs : MonoBehaviour {
 	}
 	
 	public void Clear() {
-		atl = new Array();
+		bafs_queued = new Array();
 		bafs_live = new Array();
 		bafs_time_last = 0;
 	}

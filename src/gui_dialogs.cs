@@ -51,7 +51,7 @@ public class  gui_dialogs : MonoBehaviour {
     public int block_active_index = -1;
     public string battle_type = null;
     public int last_timeout = -1;
-    public object last_1, last_2;
+    public object last_backstab, last_backstab_display;
 
     public void OnGUI () {
         GetGUI();
@@ -550,9 +550,9 @@ public class  gui_dialogs : MonoBehaviour {
     public void ShowBackstab () {
         // Values are compared as boxed objects, so the log fires only when backstab or its display
         // flag changes.
-        if (!object.Equals(last_1, backstab) || !object.Equals(last_2, backstab_display)) {
-            last_1 = backstab;
-            last_2 = backstab_display;
+        if (!object.Equals(last_backstab, backstab) || !object.Equals(last_backstab_display, backstab_display)) {
+            last_backstab = backstab;
+            last_backstab_display = backstab_display;
             funcs.Print("ShowBackstab "+backstab_display+" "+backstab);
         }
         if (backstab > -1 && backstab_display) {
