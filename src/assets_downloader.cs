@@ -129,19 +129,19 @@ public class assets_downloader : MonoBehaviour
 			IEnumerator enumerator3 = UnityRuntimeServices.GetEnumerator((object)wwws);
 			while (enumerator3.MoveNext())
 			{
-				object obj = enumerator3.Current;
-				if (RuntimeServices.ToBool(RuntimeServices.GetSlice(obj, string.Empty, new object[] {2})))
+				object entry = enumerator3.Current;
+				if (RuntimeServices.ToBool(RuntimeServices.GetSlice(entry, string.Empty, new object[] {2})))
 				{
 					continue;
 				}
-				UnityEngine.WWW www = (UnityEngine.WWW)RuntimeServices.Coerce(RuntimeServices.GetSlice(obj, string.Empty, new object[] {0}), typeof(UnityEngine.WWW));
+				UnityEngine.WWW www = (UnityEngine.WWW)RuntimeServices.Coerce(RuntimeServices.GetSlice(entry, string.Empty, new object[] {0}), typeof(UnityEngine.WWW));
 				if (!(www.isDone || www.error != null))
 				{
 					continue;
 				}
-				RuntimeServices.SetSlice(obj, string.Empty, new object[] {2, true});
+				RuntimeServices.SetSlice(entry, string.Empty, new object[] {2, true});
 				bundlesDone++;
-				RemoveDownloadedAsset((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(obj, string.Empty, new object[] {1}), typeof(string)));
+				RemoveDownloadedAsset((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(entry, string.Empty, new object[] {1}), typeof(string)));
 				bool wwwLoaded = false;
 				if (www.isDone && www.error == null && !www.data.Contains("404 Not Found"))
 				{
@@ -149,13 +149,13 @@ public class assets_downloader : MonoBehaviour
 				}
 				if (wwwLoaded)
 				{
-					RuntimeServices.SetSlice(obj, string.Empty, new object[] {3, www.assetBundle});
+					RuntimeServices.SetSlice(entry, string.Empty, new object[] {3, www.assetBundle});
 					// The cache is given the downloaded byte count as the bundle's size.
-					assets.Add((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(obj, string.Empty, new object[] {1}), typeof(string)), (UnityEngine.AssetBundle)RuntimeServices.Coerce(RuntimeServices.GetSlice(obj, string.Empty, new object[] {3}), typeof(UnityEngine.AssetBundle)), www.bytes.Length);
+					assets.Add((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(entry, string.Empty, new object[] {1}), typeof(string)), (UnityEngine.AssetBundle)RuntimeServices.Coerce(RuntimeServices.GetSlice(entry, string.Empty, new object[] {3}), typeof(UnityEngine.AssetBundle)), www.bytes.Length);
 				}
 				else
 				{
-					funcs.Print((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", "\tFile not found: ", RuntimeServices.GetSlice(obj, string.Empty, new object[] {1})), typeof(string)));
+					funcs.Print((string)RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", "\tFile not found: ", RuntimeServices.GetSlice(entry, string.Empty, new object[] {1})), typeof(string)));
 				}
 			}
 			yield return null;
@@ -165,11 +165,11 @@ public class assets_downloader : MonoBehaviour
 			IEnumerator enumerator4 = UnityRuntimeServices.GetEnumerator((object)wwws);
 			while (enumerator4.MoveNext())
 			{
-				object obj = enumerator4.Current;
+				object entry = enumerator4.Current;
 				// Only entries whose download succeeded hold a bundle in slot 3.
-				if (RuntimeServices.ToBool(RuntimeServices.GetSlice(obj, string.Empty, new object[] {3})))
+				if (RuntimeServices.ToBool(RuntimeServices.GetSlice(entry, string.Empty, new object[] {3})))
 				{
-					AssetCreate((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(obj, string.Empty, new object[] {1}), typeof(string)));
+					AssetCreate((string)RuntimeServices.Coerce(RuntimeServices.GetSlice(entry, string.Empty, new object[] {1}), typeof(string)));
 				}
 			}
 		}

@@ -30,22 +30,22 @@ public class assets_loader : MonoBehaviour
 		{
 			funcs.Print( "Loaded Arena" );
 			var p = new Vector3( 0, 100, 0 );
-			object ObjectRef;
-			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(scene, "transform"), "position", p );
-			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(scene, "transform", ObjectRef ) });
+			object scene_transform;
+			Boo.Lang.Runtime.RuntimeServices.SetProperty(scene_transform=RuntimeServices.GetProperty(scene, "transform"), "position", p );
+			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(scene, "transform", scene_transform ) });
 			assets.scene_parameters = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 		}
 		if( scene && ! @params.LOAD_LIGHT_ARENA )
 		{
-			var j = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
+			var scene_params = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 			funcs.Print( "LoadArena gf" );
-			if( RuntimeServices.ToBool( RuntimeServices.GetProperty(j, "MoreFx") ) )
+			if( RuntimeServices.ToBool( RuntimeServices.GetProperty(scene_params, "MoreFx") ) )
 			{
-				var c = UnityEngine.Object.Instantiate( (UnityEngine.Object) RuntimeServices.Coerce(RuntimeServices.GetProperty(j, "MoreFx"), typeof(UnityEngine.Object)) );
-				object ObjectRef2;
-				object ObjectRef3 = RuntimeServices.GetProperty(scene, "transform");
-				Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef2=RuntimeServices.GetProperty(c, "transform"), "parent", ObjectRef3);
-				UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(c, "transform", ObjectRef2 ) });
+				var more_fx = UnityEngine.Object.Instantiate( (UnityEngine.Object) RuntimeServices.Coerce(RuntimeServices.GetProperty(scene_params, "MoreFx"), typeof(UnityEngine.Object)) );
+				object more_fx_transform;
+				object scene_transform = RuntimeServices.GetProperty(scene, "transform");
+				Boo.Lang.Runtime.RuntimeServices.SetProperty(more_fx_transform=RuntimeServices.GetProperty(more_fx, "transform"), "parent", scene_transform);
+				UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(more_fx, "transform", more_fx_transform ) });
 			}
 		}
 	}
@@ -64,9 +64,9 @@ public class assets_loader : MonoBehaviour
 		if( scene )
 		{
 			var p = new Vector3( 0, 100, 0 );
-			object ObjectRef;
-			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(scene, "transform"), "position", p );
-			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(scene, "transform", ObjectRef ) });
+			object scene_transform;
+			Boo.Lang.Runtime.RuntimeServices.SetProperty(scene_transform=RuntimeServices.GetProperty(scene, "transform"), "position", p );
+			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(scene, "transform", scene_transform ) });
 			assets.scene_parameters = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
 		}
 		else
@@ -83,17 +83,17 @@ public class assets_loader : MonoBehaviour
 		var scene = (UnityEngine.Object) UnityRuntimeServices.Invoke(assets.downloader, "AssetCreate",  new object[]{  sid }, typeof(MonoBehaviour));
 		if( scene && ! @params.LOAD_LIGHT_ARENA )
 		{
-			var j = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
-			if( RuntimeServices.ToBool( RuntimeServices.GetProperty(j, "MoreFx") ) )
+			var scene_params = UnityRuntimeServices.Invoke(scene, "GetComponent",  new object[]{  "scene_parameters" }, typeof(MonoBehaviour));
+			if( RuntimeServices.ToBool( RuntimeServices.GetProperty(scene_params, "MoreFx") ) )
 			{
-				var c = UnityEngine.Object.Instantiate( (UnityEngine.Object) RuntimeServices.Coerce(RuntimeServices.GetProperty(j, "MoreFx"), typeof(UnityEngine.Object)) );
-				Debug.Log(RuntimeServices.GetProperty(RuntimeServices.GetProperty(c, "transform"), "position"));
-				object ObjectRef3;
+				var more_fx = UnityEngine.Object.Instantiate( (UnityEngine.Object) RuntimeServices.Coerce(RuntimeServices.GetProperty(scene_params, "MoreFx"), typeof(UnityEngine.Object)) );
+				Debug.Log(RuntimeServices.GetProperty(RuntimeServices.GetProperty(more_fx, "transform"), "position"));
+				object more_fx_transform;
 				// MoreFx is instantiated at its own position and then parented to the scene, so it
 				// follows the scene afterwards (the scene has no position set in this method).
-				object ObjectRef4 = RuntimeServices.GetProperty(scene, "transform");
-				Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef3=RuntimeServices.GetProperty(c, "transform"), "parent", ObjectRef4);
-				UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(c, "transform", ObjectRef3 ) });
+				object scene_transform = RuntimeServices.GetProperty(scene, "transform");
+				Boo.Lang.Runtime.RuntimeServices.SetProperty(more_fx_transform=RuntimeServices.GetProperty(more_fx, "transform"), "parent", scene_transform);
+				UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(more_fx, "transform", more_fx_transform ) });
 			}
 		}
 	}
@@ -284,12 +284,12 @@ public class assets_loader : MonoBehaviour
 			// The fresh model is parked far above the arena (y = 10000) right away, so it stays
 			// out of view while the scenario wait and Init run.
 			var undershelter_offset = 10000;
-			object ObjectRef1;
-			object ObjectRef2;
-			ObjectRef1 = RuntimeServices.GetProperty(charact, "transform");
-			ObjectRef2 = RuntimeServices.GetProperty(ObjectRef1, "position");
-			RuntimeServices.SetProperty(ObjectRef2, "y", undershelter_offset );
-			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(ObjectRef1, "position", ObjectRef2 ), new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", ObjectRef1 ) });
+			object model_transform;
+			object model_position;
+			model_transform = RuntimeServices.GetProperty(charact, "transform");
+			model_position = RuntimeServices.GetProperty(model_transform, "position");
+			RuntimeServices.SetProperty(model_position, "y", undershelter_offset );
+			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(model_transform, "position", model_position ), new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", model_transform ) });
 		}
 		
 		funcs.PrintForce( "LC4" );
@@ -316,9 +316,9 @@ public class assets_loader : MonoBehaviour
 			// Before Init the model is moved under the arena (y = -1000); SetCharacterPosition
 			// puts it in its final place afterwards.
 			var undershelter_offset2 = 1000;
-			object ObjectRef4;
-			Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef4=RuntimeServices.GetProperty(charact, "transform"), "position", new Vector3( 0, -undershelter_offset2, 0 ) );
-			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", ObjectRef4 ) });
+			object model_transform;
+			Boo.Lang.Runtime.RuntimeServices.SetProperty(model_transform=RuntimeServices.GetProperty(charact, "transform"), "position", new Vector3( 0, -undershelter_offset2, 0 ) );
+			UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", model_transform ) });
 			controller = UnityRuntimeServices.Invoke(charact, "AddComponent",  new object[]{  "character" }, typeof(MonoBehaviour));
 			RuntimeServices.SetProperty(controller, "user_id", user_id );
 			RuntimeServices.SetProperty(controller, "model_id", model_id );
@@ -469,9 +469,9 @@ public class assets_loader : MonoBehaviour
 				if( charact )
 				{
 					var undershelter_offset2 = 1000;
-					object ObjectRef;
-					Boo.Lang.Runtime.RuntimeServices.SetProperty(ObjectRef=RuntimeServices.GetProperty(charact, "transform"), "position", new Vector3( 0, -undershelter_offset2, 0 ) );
-					UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", ObjectRef ) });
+					object model_transform;
+					Boo.Lang.Runtime.RuntimeServices.SetProperty(model_transform=RuntimeServices.GetProperty(charact, "transform"), "position", new Vector3( 0, -undershelter_offset2, 0 ) );
+					UnityScript.Lang.UnityRuntimeServices.PropagateValueTypeChanges(new UnityScript.Lang.UnityRuntimeServices.ValueTypeChange[]{ new UnityScript.Lang.UnityRuntimeServices.MemberValueTypeChange(charact, "transform", model_transform ) });
 					var pet_controller = UnityRuntimeServices.Invoke(charact, "AddComponent",  new object[]{  "character_pet" }, typeof(MonoBehaviour));
 					RuntimeServices.SetProperty(pet_controller, "user_id", user_id );
 					RuntimeServices.SetProperty(pet_controller, "model_id", pet_model_id );
