@@ -405,137 +405,138 @@ public class flash_commands : MonoBehaviour {
         @params.SendToFlashProcessStart(msg_id);
         funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_CHAR_SCENARIO ", msg), " "), funcs.GetPlayerUserId()), " "), funcs.GetEnemyUserId()), " "), msg_id), typeof(string)));
         funcs.PrintForce((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_CHAR_SCENARIO ", msg), " player= "), funcs.GetPlayerUserId()), " enemy= "), funcs.GetEnemyUserId()), " "), msg_id), typeof(string)));
-        string a = funcs.Part(msg, 1, "1");
-        string b = funcs.Part(msg, 2, "2");
-        string c = funcs.Part(msg, 3, string.Empty);
-        string d = funcs.Part(msg, 4, "2");
-        string e = funcs.Part(msg, 5, "0");
-        string f = funcs.Part(msg, 6, "0");
-        string g = funcs.Part(msg, 7, "0");
-        string h = funcs.Part(msg, 8, "0");
-        string i = funcs.Part(msg, 9, "0");
-        if (i != "0") {
+        string actor = funcs.Part(msg, 1, "1");
+        string target = funcs.Part(msg, 2, "2");
+        string scenario = funcs.Part(msg, 3, string.Empty);
+        string reaction = funcs.Part(msg, 4, "2");
+        string user_hp = funcs.Part(msg, 5, "0");
+        string opponent_hp = funcs.Part(msg, 6, "0");
+        string dmgtype = funcs.Part(msg, 7, "0");
+        string absorb = funcs.Part(msg, 8, "0");
+        string block = funcs.Part(msg, 9, "0");
+        if (block != "0") {
             // Field 9 other than "0" turns the reaction into a block unless the death flag is set.
             // Crit is kept: crit becomes BLOCK|CRIT, and anything else becomes plain BLOCK.
-            if ((int.Parse(d) & @params.REACT_DEATH) == 0) d = (int.Parse(d) & @params.REACT_CRIT) == 0 ? @params.REACT_BLOCK.ToString() : (@params.REACT_BLOCK | @params.REACT_CRIT).ToString();
+            if ((int.Parse(reaction) & @params.REACT_DEATH) == 0) reaction = (int.Parse(reaction) & @params.REACT_CRIT) == 0 ? @params.REACT_BLOCK.ToString() : (@params.REACT_BLOCK | @params.REACT_CRIT).ToString();
         }
         // Self-targeted action: the value in field 6 replaces field 5, and the player's action
         // buttons are reset.
-        if (a == b) {
-            e = f;
+        if (actor == target) {
+            user_hp = opponent_hp;
             UnityRuntimeServices.Invoke(gui.dialogs, "ResetActionButtons", new object[0], typeof(MonoBehaviour));
         }
         // While an opponent is being loaded, a queued, non-immediate action aimed at someone other
         // than target "0" is held in this loop, checked every frame. Backstab scenarios are not
         // held.
-        if (!immediately && this.opponent_loading && !(b == "0") && !c.Contains("backstab")) {
-            string j = RuntimeServices.op_Addition(RuntimeServices.op_Addition(" !!! ", a), " is waiting for CharactersIsExists() at flash_messages US_CHAR_SCENARIO");
-            while (funcs.CharactersIsExists()) {
+        if (!immediately && this.opponent_loading && !(target == "0") && !scenario.Contains("backstab")) {
+            string wait_text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(" !!! ", actor), " is waiting for CharactersIsExists() at flash_messages US_CHAR_SCENARIO");
+            while (funcs.CharactersAreMissing()) {
                 yield return null;
-                funcs.PrintDetailed(j);
+                funcs.PrintDetailed(wait_text);
             }
         }
-        bool k = false;
-        bool l = false;
-        bool m = false;
-        string n = string.Empty;
-        string o = string.Empty;
+        bool target_missing = false;
+        bool actor_missing = false;
+        bool buff_on_target = false;
+        string player_id = string.Empty;
+        string enemy_id = string.Empty;
         // The actor or target may not be on the scene, for example the other fighter in a group
         // battle. A missing target plays the actor's "_cast" variant. A missing actor plays
-        // "global_<name>_buff" on the target instead, and sets m so that u becomes "0".
-        if (a != b && a != "0" && b != "0") {
-            if ((bool) assets.player) n = (string) RuntimeServices.Coerce(RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id"), typeof(string));
-            if ((bool) assets.enemy) o = (string) RuntimeServices.Coerce(RuntimeServices.GetProperty(assets.enemy.GetComponent("character"), "user_id"), typeof(string));
-            if (b != n && b != o) k = true;
-            if (a != n && a != o) l = true;
-            if (k) c = RuntimeServices.op_Addition(c, "_cast"); else if (l) {
-                c = RuntimeServices.op_Addition(RuntimeServices.op_Addition("global_", c), "_buff");
-                a = b;
-                m = true;
+        // "global_<name>_buff" on the target instead, and sets buff_on_target so that
+        // play_user_hp becomes "0".
+        if (actor != target && actor != "0" && target != "0") {
+            if ((bool) assets.player) player_id = (string) RuntimeServices.Coerce(RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id"), typeof(string));
+            if ((bool) assets.enemy) enemy_id = (string) RuntimeServices.Coerce(RuntimeServices.GetProperty(assets.enemy.GetComponent("character"), "user_id"), typeof(string));
+            if (target != player_id && target != enemy_id) target_missing = true;
+            if (actor != player_id && actor != enemy_id) actor_missing = true;
+            if (target_missing) scenario = RuntimeServices.op_Addition(scenario, "_cast"); else if (actor_missing) {
+                scenario = RuntimeServices.op_Addition(RuntimeServices.op_Addition("global_", scenario), "_buff");
+                actor = target;
+                buff_on_target = true;
             }
         }
         // When neither side is on scene, only a stats update "UCB_UPDATE_STATS:actor:value" goes
         // back to the page.
-        if (a != n && a != o && b != n && b != o) flash.Send(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.UCB_UPDATE_STATS, ":"), a), ":"), e));
-        object p = funcs.GetUserOrEnemyCharacterScript(a);
+        if (actor != player_id && actor != enemy_id && target != player_id && target != enemy_id) flash.Send(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.UCB_UPDATE_STATS, ":"), actor), ":"), user_hp));
+        object actor_script = funcs.GetUserOrEnemyCharacterScript(actor);
         // No character script for the actor: the process id is finished and the dependent messages
         // are released with zeros, so the queue does not stall.
-        if (!RuntimeServices.ToBool(p)) {
+        if (!RuntimeServices.ToBool(actor_script)) {
             @params.SendToFlashProcessFinish(msg_id);
             UnityRuntimeServices.Invoke(flash.messages, "DependedMSG", new object[] { msg_id, 0, 0 }, typeof(MonoBehaviour));
             yield break;
         }
         // A non-immediate action by the enemy clears the opponent's countdown. Fury scenarios
         // leave it running.
-        if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(p, "gameObject"), assets.enemy) && !immediately && !c.Contains("fury")) RuntimeServices.SetProperty(gui.dialogs, "opponent_timeout", 0);
+        if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(actor_script, "gameObject"), assets.enemy) && !immediately && !scenario.Contains("fury")) RuntimeServices.SetProperty(gui.dialogs, "opponent_timeout", 0);
         // A model_id of "0" means the model is not ready yet. The wait is capped at GHOST_TIMEOUT
         // seconds of scaled game time, after which play continues anyway.
-        if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(p, "model_id"), "0")) {
-            float q = @params.GHOST_TIMEOUT;
+        if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(actor_script, "model_id"), "0")) {
+            float wait_left = @params.GHOST_TIMEOUT;
             funcs.Print("GHOST WAIT TIMEOUT");
-            while (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(p, "model_id"), "0") && q > 0) {
-                q -= Time.deltaTime;
+            while (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(actor_script, "model_id"), "0") && wait_left > 0) {
+                wait_left -= Time.deltaTime;
                 yield return null;
             }
             funcs.Print("   GHOST WAIT END TIMEOUT");
         }
-        bool r = false;
+        bool skip = false;
         // Queued actions wait for every running scenario. Immediate ones wait only for this
         // character to return to idle, and record whether a bottle or magic_baf scenario was
-        // running, passed on as r.
+        // running, passed on as skip.
         if (!immediately) {
-            string s = RuntimeServices.op_Addition(RuntimeServices.op_Addition(" !!! ", a), " is waiting for IsScenariosPlaying() at flash_messages");
+            string wait_text = RuntimeServices.op_Addition(RuntimeServices.op_Addition(" !!! ", actor), " is waiting for IsScenariosPlaying() at flash_messages");
             if (funcs.IsScenariosPlaying()) {
-                funcs.PrintDetailed(s);
+                funcs.PrintDetailed(wait_text);
                 while (funcs.IsScenariosPlaying()) {
                     yield return null;
                 }
-                funcs.PrintDetailed(RuntimeServices.op_Addition("END ", s));
+                funcs.PrintDetailed(RuntimeServices.op_Addition("END ", wait_text));
             }
         } else {
             funcs.Print(RuntimeServices.op_Addition("BEGINw1 ", msg));
-            while (!RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(RuntimeServices.GetProperty(p, "actions"), "currentanimation"), RuntimeServices.GetProperty(p, "idle_name"))) {
-                object t = RuntimeServices.GetProperty(RuntimeServices.GetProperty(funcs.GetUserCharacter(a).GetComponent("character"), "scenarios"), "playing_name");
-                if (RuntimeServices.ToBool(RuntimeServices.Invoke(t, "Contains", new object[] { "botles_" })) || RuntimeServices.ToBool(RuntimeServices.Invoke(t, "Contains", new object[] { "magic_baf_" }))) r = true;
+            while (!RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(RuntimeServices.GetProperty(actor_script, "actions"), "currentanimation"), RuntimeServices.GetProperty(actor_script, "idle_name"))) {
+                object playing_name = RuntimeServices.GetProperty(RuntimeServices.GetProperty(funcs.GetUserCharacter(actor).GetComponent("character"), "scenarios"), "playing_name");
+                if (RuntimeServices.ToBool(RuntimeServices.Invoke(playing_name, "Contains", new object[] { "botles_" })) || RuntimeServices.ToBool(RuntimeServices.Invoke(playing_name, "Contains", new object[] { "magic_baf_" }))) skip = true;
                 yield return null;
             }
             funcs.Print(RuntimeServices.op_Addition("BEGINw1 END ", msg));
         }
         // The waits above can outlast the fighter. If the actor is no longer player or enemy, the
         // process finishes here without playing.
-        if (!RuntimeServices.EqualityOperator(a, funcs.GetPlayerUserId()) && !RuntimeServices.EqualityOperator(a, funcs.GetEnemyUserId())) {
+        if (!RuntimeServices.EqualityOperator(actor, funcs.GetPlayerUserId()) && !RuntimeServices.EqualityOperator(actor, funcs.GetEnemyUserId())) {
             funcs.Print("OUT OF SCENARIO 2");
             @params.SendToFlashProcessFinish(msg_id);
             yield break;
         }
         // Fetched again because the character object may have been replaced while waiting.
-        p = funcs.GetUserOrEnemyCharacterScript(a);
-        funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SC1 ", c), " "), msg), " "), a), " "), b), "  receiver="), p), " "), RuntimeServices.EqualityOperator(p, assets.player)), " "), RuntimeServices.EqualityOperator(p, assets.enemy)), " "), funcs.GetPlayerUserId()), " "), funcs.GetEnemyUserId()), typeof(string)));
-        string u = e;
-        if (m) u = "0";
+        actor_script = funcs.GetUserOrEnemyCharacterScript(actor);
+        funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("SC1 ", scenario), " "), msg), " "), actor), " "), target), "  receiver="), actor_script), " "), RuntimeServices.EqualityOperator(actor_script, assets.player)), " "), RuntimeServices.EqualityOperator(actor_script, assets.enemy)), " "), funcs.GetPlayerUserId()), " "), funcs.GetEnemyUserId()), typeof(string)));
+        string play_user_hp = user_hp;
+        if (buff_on_target) play_user_hp = "0";
         // Flags an area spell cast by the local player, where the name starts with "magic_aoe_"
         // and the actor is the player.
-        bool v = c.Length > 10 && c.Substring(0, 10) == "magic_aoe_" && n == a;
-        bool w = true;
-        // w is cleared when the player acts on someone other than the enemy, or the enemy on
-        // someone other than the player.
-        if (!RuntimeServices.EqualityOperator(funcs.GetEnemyUserId(), b) && RuntimeServices.EqualityOperator(funcs.GetPlayerUserId(), a)) w = false; else if (RuntimeServices.EqualityOperator(funcs.GetEnemyUserId(), a) && !RuntimeServices.EqualityOperator(funcs.GetPlayerUserId(), b)) {
-            w = false;
+        bool called_from_aoe = scenario.Length > 10 && scenario.Substring(0, 10) == "magic_aoe_" && player_id == actor;
+        bool is_opponent_real = true;
+        // is_opponent_real is cleared when the player acts on someone other than the enemy, or
+        // the enemy on someone other than the player.
+        if (!RuntimeServices.EqualityOperator(funcs.GetEnemyUserId(), target) && RuntimeServices.EqualityOperator(funcs.GetPlayerUserId(), actor)) is_opponent_real = false; else if (RuntimeServices.EqualityOperator(funcs.GetEnemyUserId(), actor) && !RuntimeServices.EqualityOperator(funcs.GetPlayerUserId(), target)) {
+            is_opponent_real = false;
             funcs.Print("OUT OF SCENARIO 2a");
         }
         funcs.Print(RuntimeServices.op_Addition("SC20 ", msg));
-        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(p, "scenarios"), "Play", new object[] { immediately, c, d, u, f, msg_id, g, h, true, r, v, w }, typeof(MonoBehaviour));
+        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(actor_script, "scenarios"), "Play", new object[] { immediately, scenario, reaction, play_user_hp, opponent_hp, msg_id, dmgtype, absorb, true, skip, called_from_aoe, is_opponent_real }, typeof(MonoBehaviour));
         funcs.Print(RuntimeServices.op_Addition("SC2 ", msg));
         // A fatal reaction on a top-level message also queues a react_death scenario when the hit
         // was self-inflicted. It then pauses 1.5*game_speed scaled seconds, which is 1.5 real
         // seconds while timeScale equals game_speed.
-        if (!depended && (int.Parse(d) & @params.REACT_DEATH) != 0) {
-            object x = null;
-            if ((bool) assets.player) x = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
-            object y = null;
-            if ((bool) assets.enemy) y = RuntimeServices.GetProperty(assets.enemy.GetComponent("character"), "user_id");
-            funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition("SC3 ", msg), " "), x), " "), y), typeof(string)));
-            if (a == b) UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[] { RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), a), ":0:react_death:"), d) }, typeof(MonoBehaviour));
+        if (!depended && (int.Parse(reaction) & @params.REACT_DEATH) != 0) {
+            object log_player_id = null;
+            if ((bool) assets.player) log_player_id = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
+            object log_enemy_id = null;
+            if ((bool) assets.enemy) log_enemy_id = RuntimeServices.GetProperty(assets.enemy.GetComponent("character"), "user_id");
+            funcs.Print((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition("SC3 ", msg), " "), log_player_id), " "), log_enemy_id), typeof(string)));
+            if (actor == target) UnityRuntimeServices.Invoke(flash.messages, "InternalMSG", new object[] { RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), actor), ":0:react_death:"), reaction) }, typeof(MonoBehaviour));
             yield return new WaitForSeconds(1.5f * @params.game_speed);
         }
         @params.SendToFlashProcessFinish(msg_id);

@@ -256,9 +256,9 @@ public class funcs : UnityEngine.MonoBehaviour {
     }
 
     /// <summary>
-    /// Returns true when either character is missing; the name reads the other way round.
+    /// Returns true when either character is missing.
     /// </summary>
-    public static bool CharactersIsExists() {
+    public static bool CharactersAreMissing() {
         if (!assets.player) return true;
         if (!assets.enemy) return true;
         return false;
