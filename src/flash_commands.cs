@@ -122,47 +122,46 @@ public class flash_commands : MonoBehaviour {
     /// inventory, then the character.
     /// </summary>
     public IEnumerator US_LOAD_ATELYE(string msg, bool immediately, bool callback, bool depended) {
-        string a = funcs.Part(msg, 1, "0");
-        string b = funcs.Part(msg, 2, "1");
-        string c = funcs.Part(msg, 3, "1");
-        string d = funcs.Part(msg, 4, "0");
-        string e = funcs.Part(msg, 5, string.Empty);
-        string f = funcs.Part(msg, 6, string.Empty);
+        string scene_id = funcs.Part(msg, 1, "0");
+        string user_id = funcs.Part(msg, 2, "1");
+        string model_id = funcs.Part(msg, 3, "1");
+        string body_parameters = funcs.Part(msg, 4, "0");
+        string pet_id = funcs.Part(msg, 5, string.Empty);
+        string pet_parameters = funcs.Part(msg, 6, string.Empty);
         // HackPetSize returns the adjusted body parameters in [0] and pet parameters in [1]. Field
         // 5 is passed in but not replaced.
-        string[] g = funcs.HackPetSize(d, e, f);
-        d = g[0];
-        f = g[1];
-        funcs.PrintTemp(RuntimeServices.op_Addition("body_parameters= ", d));
-        d = this.RemoveArmorsText(d, "#4128");
-        funcs.PrintTemp(RuntimeServices.op_Addition("body_parameters= ", d));
-        d = this.RemoveArmorsText(d, "#4098");
-        funcs.PrintTemp(RuntimeServices.op_Addition("body_parameters= ", d));
+        string[] adjusted = funcs.HackPetSize(body_parameters, pet_id, pet_parameters);
+        body_parameters = adjusted[0];
+        pet_parameters = adjusted[1];
+        funcs.PrintTemp(RuntimeServices.op_Addition("body_parameters= ", body_parameters));
+        body_parameters = this.RemoveArmorsText(body_parameters, "#4128");
+        funcs.PrintTemp(RuntimeServices.op_Addition("body_parameters= ", body_parameters));
+        body_parameters = this.RemoveArmorsText(body_parameters, "#4098");
+        funcs.PrintTemp(RuntimeServices.op_Addition("body_parameters= ", body_parameters));
         if (assets.sounds != null) assets.sounds.DestroyAllSounds();
         yield return UnityRuntimeServices.Invoke(assets.downloader, "DeleteAllObjects", new object[0], typeof(MonoBehaviour));
-        GameObject h = GameObject.Find("inventory");
-        if ((bool) h) UnityEngine.Object.Destroy(h);
+        GameObject old_inventory = GameObject.Find("inventory");
+        if ((bool) old_inventory) UnityEngine.Object.Destroy(old_inventory);
         flash.Progress("3");
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadColors", new object[0], typeof(MonoBehaviour));
         flash.Progress("7");
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadInventoryScene", new object[] { a }, typeof(MonoBehaviour));
-        GameObject i = new GameObject("inventory");
-        i.AddComponent("inventory");
-        object j = i.GetComponent("inventory");
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadInventoryScene", new object[] { scene_id }, typeof(MonoBehaviour));
+        GameObject inventory_object = new GameObject("inventory");
+        inventory_object.AddComponent("inventory");
+        object inventory_script = inventory_object.GetComponent("inventory");
         // Camera limits for the dressing room. The profile view in US_LOAD_USERINFO leaves the
         // defaults.
-        RuntimeServices.SetProperty(j, "scroll_max", 2f);
-        RuntimeServices.SetProperty(j, "cam_zoom_to_y_max", 0.8f);
-        RuntimeServices.SetProperty(j, "cam_zoom_to_y_changed", true);
+        RuntimeServices.SetProperty(inventory_script, "scroll_max", 2f);
+        RuntimeServices.SetProperty(inventory_script, "cam_zoom_to_y_max", 0.8f);
+        RuntimeServices.SetProperty(inventory_script, "cam_zoom_to_y_changed", true);
         flash.Progress("5");
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { b, c, d, e, f, "1" }, typeof(MonoBehaviour));
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { user_id, model_id, body_parameters, pet_id, pet_parameters, "1" }, typeof(MonoBehaviour));
         if ((bool) assets.player) {
-            object k = assets.player.GetComponent("character");
-            object l = assets.player.GetComponent(typeof(character_body));
+            object body = assets.player.GetComponent(typeof(character_body));
             // Face and hair are shown again in case a previous view turned them off.
-            if (RuntimeServices.ToBool(l)) {
-                RuntimeServices.SetProperty(l, "face_off", false);
-                RuntimeServices.SetProperty(l, "hairs_off", false);
+            if (RuntimeServices.ToBool(body)) {
+                RuntimeServices.SetProperty(body, "face_off", false);
+                RuntimeServices.SetProperty(body, "hairs_off", false);
             }
         }
         flash.Send(@params.UR_LOAD_COMPLETE);
@@ -175,27 +174,27 @@ public class flash_commands : MonoBehaviour {
     /// hair reset.
     /// </summary>
     public IEnumerator US_LOAD_USERINFO(string msg, bool immediately, bool callback, bool depended) {
-        string a = funcs.Part(msg, 1, "0");
-        string b = funcs.Part(msg, 2, "1");
-        string c = funcs.Part(msg, 3, "1");
-        string d = funcs.Part(msg, 4, "0");
-        string e = funcs.Part(msg, 5, string.Empty);
-        string f = funcs.Part(msg, 6, string.Empty);
-        string[] g = funcs.HackPetSize(d, e, f);
-        d = g[0];
-        f = g[1];
+        string scene_id = funcs.Part(msg, 1, "0");
+        string user_id = funcs.Part(msg, 2, "1");
+        string model_id = funcs.Part(msg, 3, "1");
+        string body_parameters = funcs.Part(msg, 4, "0");
+        string pet_id = funcs.Part(msg, 5, string.Empty);
+        string pet_parameters = funcs.Part(msg, 6, string.Empty);
+        string[] adjusted = funcs.HackPetSize(body_parameters, pet_id, pet_parameters);
+        body_parameters = adjusted[0];
+        pet_parameters = adjusted[1];
         if (assets.sounds != null) assets.sounds.DestroyAllSounds();
         yield return UnityRuntimeServices.Invoke(assets.downloader, "DeleteAllObjects", new object[0], typeof(MonoBehaviour));
-        GameObject h = GameObject.Find("inventory");
-        if ((bool) h) UnityEngine.Object.Destroy(h);
+        GameObject old_inventory = GameObject.Find("inventory");
+        if ((bool) old_inventory) UnityEngine.Object.Destroy(old_inventory);
         flash.Progress("3");
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadColors", new object[0], typeof(MonoBehaviour));
         flash.Progress("7");
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadInventoryScene", new object[] { a }, typeof(MonoBehaviour));
-        GameObject i = new GameObject("inventory");
-        i.AddComponent("inventory");
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadInventoryScene", new object[] { scene_id }, typeof(MonoBehaviour));
+        GameObject inventory_object = new GameObject("inventory");
+        inventory_object.AddComponent("inventory");
         flash.Progress("5");
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { b, c, d, e, f, "1" }, typeof(MonoBehaviour));
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { user_id, model_id, body_parameters, pet_id, pet_parameters, "1" }, typeof(MonoBehaviour));
         flash.Send(@params.UR_LOAD_COMPLETE);
         Application.ExternalCall("unity_callback_loaded");
         flash.Progress(string.Empty);
