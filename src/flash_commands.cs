@@ -213,17 +213,17 @@ public class flash_commands : MonoBehaviour {
         Time.timeScale = @params.game_speed;
         @params.is_opponent_in_react_dmg_set("US_LOAD_BATTLE", false);
         @params.opponent_updated_hp_set("load battle", -1);
-        string a = funcs.Part(msg, 1, "3");
-        string b = funcs.Part(msg, 2, "3");
-        string c = funcs.Part(msg, 3, "1");
-        string d = funcs.Part(msg, 4, "0");
-        string e = funcs.Part(msg, 5, string.Empty);
-        string f = funcs.Part(msg, 6, string.Empty);
+        string scene_id = funcs.Part(msg, 1, "3");
+        string user_id = funcs.Part(msg, 2, "3");
+        string model_id = funcs.Part(msg, 3, "1");
+        string body_parameters = funcs.Part(msg, 4, "0");
+        string pet_id = funcs.Part(msg, 5, string.Empty);
+        string pet_parameters = funcs.Part(msg, 6, string.Empty);
         RuntimeServices.SetProperty(gui.dialogs, "battle_type", funcs.Part(msg, 7, string.Empty));
-        funcs.PrintForce((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_LOAD_BATTLE_impl battle_type=", a), " "), b), " "), c), " "), d), " "), e), " "), f), " "), RuntimeServices.GetProperty(gui.dialogs, "battle_type")), typeof(string)));
-        string[] g = funcs.HackPetSize(d, e, f);
-        d = g[0];
-        f = g[1];
+        funcs.PrintForce((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_LOAD_BATTLE_impl battle_type=", scene_id), " "), user_id), " "), model_id), " "), body_parameters), " "), pet_id), " "), pet_parameters), " "), RuntimeServices.GetProperty(gui.dialogs, "battle_type")), typeof(string)));
+        string[] adjusted = funcs.HackPetSize(body_parameters, pet_id, pet_parameters);
+        body_parameters = adjusted[0];
+        pet_parameters = adjusted[1];
         if (assets.sounds != null) assets.sounds.DestroyAllSounds();
         flash.Progress("1");
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadEffects", new object[0], typeof(MonoBehaviour));
@@ -234,19 +234,19 @@ public class flash_commands : MonoBehaviour {
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadGlobalScenarios", new object[0], typeof(MonoBehaviour));
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadColors", new object[0], typeof(MonoBehaviour));
         flash.Progress("4");
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadArena", new object[] { a }, typeof(MonoBehaviour));
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadArena", new object[] { scene_id }, typeof(MonoBehaviour));
         flash.Progress("5");
         // Light mode forces field 3 values "1" and "2" to "0" and drops the body parameters.
-        if (@params.LIGHTMODE) if (c == "1" || c == "2") {
-            c = "0";
-            d = string.Empty;
+        if (@params.LIGHTMODE) if (model_id == "1" || model_id == "2") {
+            model_id = "0";
+            body_parameters = string.Empty;
         }
         // The "battle" object exists during character loading, but its battle component is added
         // only after the character has loaded.
-        GameObject h = new GameObject("battle");
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { b, c, d, e, f, "1" }, typeof(MonoBehaviour));
+        GameObject battle_object = new GameObject("battle");
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { user_id, model_id, body_parameters, pet_id, pet_parameters, "1" }, typeof(MonoBehaviour));
         flash.Progress("6");
-        h.AddComponent("battle");
+        battle_object.AddComponent("battle");
         // One frame passes before load complete is reported to the page.
         yield return null;
         flash.Send(@params.UR_LOAD_COMPLETE);
@@ -279,8 +279,8 @@ public class flash_commands : MonoBehaviour {
         demo.loadscreen_text = "LOAD OPPONENT CHARACTER";
         yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { "2", funcs.Part(msg, 4, "1"), funcs.Part(msg, 5, string.Empty), string.Empty, string.Empty, "1" }, typeof(MonoBehaviour));
         demo.loadscreen_text = "LOAD BATTLE MODE";
-        GameObject a = new GameObject("battle");
-        a.AddComponent("battle");
+        GameObject battle_object = new GameObject("battle");
+        battle_object.AddComponent("battle");
         flash.Send(@params.UR_LOAD_COMPLETE);
         demo.show_loadscreen = false;
         yield return new WaitForSeconds(0.2f);
@@ -292,16 +292,16 @@ public class flash_commands : MonoBehaviour {
     /// </summary>
     public IEnumerator US_LOAD_CHAR(string msg_id, string msg, bool immediately, bool callback, bool depended) {
         @params.SendToFlashProcessStart(msg_id);
-        string a = funcs.Part(msg, 1, "2");
-        string b = funcs.Part(msg, 2, "1");
-        string c = funcs.Part(msg, 3, string.Empty);
-        string d = funcs.Part(msg, 4, string.Empty);
-        string e = funcs.Part(msg, 5, string.Empty);
-        string f = funcs.Part(msg, 6, "1");
-        funcs.Print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_LOAD_CHAR- ", msg), " "), f));
-        string[] g = funcs.HackPetSize(c, d, e);
-        c = g[0];
-        e = g[1];
+        string user_id = funcs.Part(msg, 1, "2");
+        string model_id = funcs.Part(msg, 2, "1");
+        string body_parameters = funcs.Part(msg, 3, string.Empty);
+        string pet_id = funcs.Part(msg, 4, string.Empty);
+        string pet_parameters = funcs.Part(msg, 5, string.Empty);
+        string current_hp_level = funcs.Part(msg, 6, "1");
+        funcs.Print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_LOAD_CHAR- ", msg), " "), current_hp_level));
+        string[] adjusted = funcs.HackPetSize(body_parameters, pet_id, pet_parameters);
+        body_parameters = adjusted[0];
+        pet_parameters = adjusted[1];
         this.opponent_loading = true;
         UnityRuntimeServices.Invoke(gui.dialogs, "DisableBackstab", new object[0], typeof(MonoBehaviour));
         // Waits for the local player to exist and for all scenarios to stop, so the new model does
@@ -309,22 +309,22 @@ public class flash_commands : MonoBehaviour {
         while (!assets.player || funcs.IsScenariosPlaying()) {
             yield return null;
         }
-        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { a, b, c, d, e, f }, typeof(MonoBehaviour));
-        bool h = false;
-        GameObject i = null;
-        // Polls every frame with no limit until the player or the enemy carries user_id a. If that
+        yield return UnityRuntimeServices.Invoke(assets.loader, "LoadCharacter", new object[] { user_id, model_id, body_parameters, pet_id, pet_parameters, current_hp_level }, typeof(MonoBehaviour));
+        bool loaded = false;
+        GameObject fighter = null;
+        // Polls every frame with no limit until the player or the enemy carries user_id. If that
         // never happens, the coroutine never finishes.
-        while (!h) {
-            i = assets.player;
-            if ((bool) i && !RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(i.GetComponent("character"), "user_id"), a)) i = null;
-            if (!i) {
-                i = assets.enemy;
-                if ((bool) i && !RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(i.GetComponent("character"), "user_id"), a)) i = null;
+        while (!loaded) {
+            fighter = assets.player;
+            if ((bool) fighter && !RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(fighter.GetComponent("character"), "user_id"), user_id)) fighter = null;
+            if (!fighter) {
+                fighter = assets.enemy;
+                if ((bool) fighter && !RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(fighter.GetComponent("character"), "user_id"), user_id)) fighter = null;
             }
-            if ((bool) i) h = true;
+            if ((bool) fighter) loaded = true;
             yield return null;
         }
-        if (callback) flash.Send(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.UCB_LOAD_CHAR, ":"), a));
+        if (callback) flash.Send(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.UCB_LOAD_CHAR, ":"), user_id));
         @params.SendToFlashProcessFinish(msg_id);
         funcs.PrintTemp("US_LOAD_CHAR battle_wait_opponent = false");
         // Finishes the process id that US_WAIT_OPPONENT left open, then marks it spent with "-1".
