@@ -347,48 +347,47 @@ public class flash_commands : MonoBehaviour {
             funcs.Print("US_CHANGE_ATELYE_PART failed: no player");
             yield break;
         }
-        string a = string.Empty;
-        object b = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
-        string c = funcs.Part(msg, 1, string.Empty);
-        string d = funcs.Part(msg, 2, string.Empty);
-        funcs.PrintTemp((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "US_CHANGE_ATELYE_PART ", b), " "), c), " "), d), typeof(string)));
-        string e = "0";
-        string f = "-1";
-        string g = "0";
-        string h = "-1";
-        if (c == "phair") {
-            e = !(d != "0") ? "-2" : d;
-        } else if (c == "chair") f = d; else if (c == "pbeard") {
-            g = !(d != "0") ? "-2" : d;
-        } else if (c == "cbeard") h = d; else if (c == "cbody") {
+        object user_id = RuntimeServices.GetProperty(assets.player.GetComponent("character"), "user_id");
+        string part_name = funcs.Part(msg, 1, string.Empty);
+        string value = funcs.Part(msg, 2, string.Empty);
+        funcs.PrintTemp((string) RuntimeServices.Coerce(RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", "US_CHANGE_ATELYE_PART ", user_id), " "), part_name), " "), value), typeof(string)));
+        string hairs_id = "0";
+        string hairs_color_id = "-1";
+        string face_id = "0";
+        string face_color_id = "-1";
+        if (part_name == "phair") {
+            hairs_id = !(value != "0") ? "-2" : value;
+        } else if (part_name == "chair") hairs_color_id = value; else if (part_name == "pbeard") {
+            face_id = !(value != "0") ? "-2" : value;
+        } else if (part_name == "cbeard") face_color_id = value; else if (part_name == "cbody") {
             funcs.Print("US_CHANGE_ATELYE_PART apply cbody");
-            yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(funcs.GetUserOrEnemyCharacterScript((string) RuntimeServices.Coerce(b, typeof(string))), "body"), "LoadSkin", new object[] { d, "0", "0", "0", "0", "0", "0", "0" }, typeof(MonoBehaviour));
+            yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(funcs.GetUserOrEnemyCharacterScript((string) RuntimeServices.Coerce(user_id, typeof(string))), "body"), "LoadSkin", new object[] { value, "0", "0", "0", "0", "0", "0", "0" }, typeof(MonoBehaviour));
             yield break;
         } else {
-            funcs.Print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_CHANGE_ATELYE_PART unknown partName=", c), " "), msg));
+            funcs.Print(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition("US_CHANGE_ATELYE_PART unknown partName=", part_name), " "), msg));
             yield break;
         }
         funcs.Print("US_CHANGE_ATELYE_PART apply face");
-        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(funcs.GetUserOrEnemyCharacterScript((string) RuntimeServices.Coerce(b, typeof(string))), "body"), "LoadHead", new object[] { e, f, g, h }, typeof(MonoBehaviour));
+        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(funcs.GetUserOrEnemyCharacterScript((string) RuntimeServices.Coerce(user_id, typeof(string))), "body"), "LoadHead", new object[] { hairs_id, hairs_color_id, face_id, face_color_id }, typeof(MonoBehaviour));
         yield break;
     }
     /// <summary>
     /// Body parameters are applied before the pet. The pet load is started but not awaited.
     /// </summary>
     public IEnumerator US_CHAR_PARAMS(string msg, bool immediately, bool callback, bool depended) {
-        string a = funcs.Part(msg, 1, "1");
-        string b = funcs.Part(msg, 2, string.Empty);
-        string c = funcs.Part(msg, 3, string.Empty);
-        string d = funcs.Part(msg, 4, string.Empty);
-        funcs.Print(RuntimeServices.op_Addition("oldBP=", b));
-        funcs.Print(RuntimeServices.op_Addition("oldPP=", d));
-        string[] e = funcs.HackPetSize(b, c, d);
-        b = e[0];
-        d = e[1];
-        funcs.Print(RuntimeServices.op_Addition("BP=", b));
-        funcs.Print(RuntimeServices.op_Addition("PP=", d));
-        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(funcs.GetUserOrEnemyCharacterScript(a), "body"), "Load", new object[] { b }, typeof(MonoBehaviour));
-        UnityRuntimeServices.Invoke(assets.loader, "LoadPet", new object[] { a, c, d }, typeof(MonoBehaviour));
+        string user_id = funcs.Part(msg, 1, "1");
+        string body_parameters = funcs.Part(msg, 2, string.Empty);
+        string pet_id = funcs.Part(msg, 3, string.Empty);
+        string pet_parameters = funcs.Part(msg, 4, string.Empty);
+        funcs.Print(RuntimeServices.op_Addition("oldBP=", body_parameters));
+        funcs.Print(RuntimeServices.op_Addition("oldPP=", pet_parameters));
+        string[] adjusted = funcs.HackPetSize(body_parameters, pet_id, pet_parameters);
+        body_parameters = adjusted[0];
+        pet_parameters = adjusted[1];
+        funcs.Print(RuntimeServices.op_Addition("BP=", body_parameters));
+        funcs.Print(RuntimeServices.op_Addition("PP=", pet_parameters));
+        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(funcs.GetUserOrEnemyCharacterScript(user_id), "body"), "Load", new object[] { body_parameters }, typeof(MonoBehaviour));
+        UnityRuntimeServices.Invoke(assets.loader, "LoadPet", new object[] { user_id, pet_id, pet_parameters }, typeof(MonoBehaviour));
         yield break;
     }
     /// <summary>
@@ -397,8 +396,8 @@ public class flash_commands : MonoBehaviour {
     /// </summary>
     public void US_CHAR_RESURECT(string msg, bool immediately, bool callback, bool depended, string msg_id) {
         @params.SendToFlashProcessStart(msg_id);
-        object a = funcs.GetUserOrEnemyCharacterScript(funcs.Part(msg, 1, "0"));
-        if (RuntimeServices.ToBool(a)) UnityRuntimeServices.Invoke(a, "Resurect", new object[] { msg_id }, typeof(MonoBehaviour)); else @params.SendToFlashProcessFinish(msg_id);
+        object character_script = funcs.GetUserOrEnemyCharacterScript(funcs.Part(msg, 1, "0"));
+        if (RuntimeServices.ToBool(character_script)) UnityRuntimeServices.Invoke(character_script, "Resurect", new object[] { msg_id }, typeof(MonoBehaviour)); else @params.SendToFlashProcessFinish(msg_id);
     }
     public IEnumerator US_CHAR_SCENARIO(string msg, bool immediately, bool callback, bool depended, string msg_id) {
         @params.SendToFlashProcessStart(msg_id);
@@ -545,26 +544,26 @@ public class flash_commands : MonoBehaviour {
     /// and fields 7 and 8 in the 7th and 8th. Nothing here starts or finishes msg_id.
     /// </summary>
     public IEnumerator US_PET_SCENARIO(string msg, bool immediately, bool callback, bool depended, string msg_id) {
-        string a = funcs.Part(msg, 1, "1");
-        string b = funcs.Part(msg, 2, "2");
-        string c = funcs.Part(msg, 3, string.Empty);
-        string d = funcs.Part(msg, 4, "2");
-        string e = funcs.Part(msg, 7, "0");
-        string f = funcs.Part(msg, 8, "0");
-        string g = funcs.Part(msg, 5, "0");
-        string h = funcs.Part(msg, 6, "0");
-        object i = funcs.GetPetCharacterScript(a);
-        if (!RuntimeServices.ToBool(i)) {
+        string owner = funcs.Part(msg, 1, "1");
+        string target = funcs.Part(msg, 2, "2");
+        string scenario = funcs.Part(msg, 3, string.Empty);
+        string reaction = funcs.Part(msg, 4, "2");
+        string dmgtype = funcs.Part(msg, 7, "0");
+        string absorb = funcs.Part(msg, 8, "0");
+        string user_hp = funcs.Part(msg, 5, "0");
+        string opponent_hp = funcs.Part(msg, 6, "0");
+        object pet = funcs.GetPetCharacterScript(owner);
+        if (!RuntimeServices.ToBool(pet)) {
             funcs.Print(RuntimeServices.op_Addition("PET.Play cant find pet. ", msg));
             yield break;
         }
         funcs.Print(RuntimeServices.op_Addition("PET.Play pet waits idle ", msg));
         // Waits, with no limit, for the pet to be idle before playing.
-        while (!RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(RuntimeServices.GetProperty(i, "actions"), "currentanimation"), RuntimeServices.GetProperty(i, "idle_name"))) {
+        while (!RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(RuntimeServices.GetProperty(pet, "actions"), "currentanimation"), RuntimeServices.GetProperty(pet, "idle_name"))) {
             yield return null;
         }
         funcs.Print(RuntimeServices.op_Addition("PET.Play pet Play ", msg));
-        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(i, "scenarios"), "Play", new object[] { immediately, c, d, g, h, msg_id, e, f, false, false, false, true }, typeof(MonoBehaviour));
+        yield return UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(pet, "scenarios"), "Play", new object[] { immediately, scenario, reaction, user_hp, opponent_hp, msg_id, dmgtype, absorb, false, false, false, true }, typeof(MonoBehaviour));
         yield break;
     }
     /// <summary>
@@ -573,20 +572,20 @@ public class flash_commands : MonoBehaviour {
     /// </summary>
     public void US_CHAR_HP(string msg, bool immediately, bool callback, bool depended, string msg_id) {
         @params.SendToFlashProcessStart(msg_id);
-        string a = funcs.Part(msg, 1, "1");
-        string b = funcs.Part(msg, 2, "2");
-        string c = funcs.Part(msg, 3, "0");
-        string d = funcs.Part(msg, 4, "0");
-        string g = funcs.Part(msg, 5, "0");
-        string n = funcs.Part(msg, 6, "0");
-        object p = funcs.GetUserOrEnemyCharacterScript(a);
-        bool r = false;
-        if (RuntimeServices.ToBool(p)) {
-            r = RuntimeServices.UnboxBoolean(RuntimeServices.GetProperty(p, "dead"));
+        string user_id = funcs.Part(msg, 1, "1");
+        string reaction = funcs.Part(msg, 2, "2");
+        string hp = funcs.Part(msg, 3, "0");
+        string dmgtype = funcs.Part(msg, 4, "0");
+        string absorb = funcs.Part(msg, 5, "0");
+        string block = funcs.Part(msg, 6, "0");
+        object character_script = funcs.GetUserOrEnemyCharacterScript(user_id);
+        bool dead = false;
+        if (RuntimeServices.ToBool(character_script)) {
+            dead = RuntimeServices.UnboxBoolean(RuntimeServices.GetProperty(character_script, "dead"));
             // Order of the checks: a death flag on a living fighter plays react_death, a nonzero
             // field 6 plays react_block, otherwise ShowHP. A fighter already marked dead goes to
             // ShowHP as well.
-            if (!r && (int.Parse(b) & @params.REACT_DEATH) != 0) UnityRuntimeServices.Invoke(flash.messages, "InternalMSGWithMsgId", new object[] { msg_id, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), a), ":0:react_death:"), b), ":"), c), ":"), d) }, typeof(MonoBehaviour)); else if (RuntimeServices.ToBool(p) && !r && n != "0") UnityRuntimeServices.Invoke(flash.messages, "InternalMSGWithMsgId", new object[] { msg_id, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), a), ":0:react_block:0:"), c), ":"), d) }, typeof(MonoBehaviour)); else if (RuntimeServices.ToBool(p)) UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(p, "scenarios"), "ShowHP", new object[] { msg_id, maneken_impl.s_showhp_char_hp, p, b, c, 0, d, g }, typeof(MonoBehaviour)); else @params.SendToFlashProcessFinish(msg_id);
+            if (!dead && (int.Parse(reaction) & @params.REACT_DEATH) != 0) UnityRuntimeServices.Invoke(flash.messages, "InternalMSGWithMsgId", new object[] { msg_id, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), user_id), ":0:react_death:"), reaction), ":"), hp), ":"), dmgtype) }, typeof(MonoBehaviour)); else if (RuntimeServices.ToBool(character_script) && !dead && block != "0") UnityRuntimeServices.Invoke(flash.messages, "InternalMSGWithMsgId", new object[] { msg_id, RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(RuntimeServices.op_Addition(@params.US_CHAR_SCENARIO, ":"), user_id), ":0:react_block:0:"), hp), ":"), dmgtype) }, typeof(MonoBehaviour)); else if (RuntimeServices.ToBool(character_script)) UnityRuntimeServices.Invoke(RuntimeServices.GetProperty(character_script, "scenarios"), "ShowHP", new object[] { msg_id, maneken_impl.s_showhp_char_hp, character_script, reaction, hp, 0, dmgtype, absorb }, typeof(MonoBehaviour)); else @params.SendToFlashProcessFinish(msg_id);
         } else @params.SendToFlashProcessFinish(msg_id);
     }
     public void US_UPDATE_HP(string msg, bool immediately, bool callback, bool depended) {
@@ -602,26 +601,24 @@ public class flash_commands : MonoBehaviour {
     /// Waits without limit for a loaded model (model_id not "0") with this user id before applying.
     /// </summary>
     public IEnumerator US_BERSERK(string msg, bool immediately, bool callback, bool depended) {
-        string a = funcs.Part(msg, 1, "0");
-        string b = funcs.Part(msg, 2, "0");
-        object c = funcs.GetUserOrEnemyCharacterScript(a);
-        while (!RuntimeServices.ToBool(c)) {
-            c = funcs.GetUserOrEnemyCharacterScript(a);
-            if (RuntimeServices.ToBool(c)) {
-                if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(c, "model_id"), "0")) c = null;
-                if (RuntimeServices.ToBool(c) && !RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(c, "user_id"), a)) c = null;
+        string user_id = funcs.Part(msg, 1, "0");
+        string berserk = funcs.Part(msg, 2, "0");
+        object character_script = funcs.GetUserOrEnemyCharacterScript(user_id);
+        while (!RuntimeServices.ToBool(character_script)) {
+            character_script = funcs.GetUserOrEnemyCharacterScript(user_id);
+            if (RuntimeServices.ToBool(character_script)) {
+                if (RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(character_script, "model_id"), "0")) character_script = null;
+                if (RuntimeServices.ToBool(character_script) && !RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(character_script, "user_id"), user_id)) character_script = null;
             }
             yield return null;
         }
-        if (RuntimeServices.ToBool(c) && RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(c, "user_id"), a)) {
-            string berserk;
-            berserk = b;
+        if (RuntimeServices.ToBool(character_script) && RuntimeServices.EqualityOperator(RuntimeServices.GetProperty(character_script, "user_id"), user_id)) {
             object effect;
-            effect = RuntimeServices.GetProperty(c, "effects");
+            effect = RuntimeServices.GetProperty(character_script, "effects");
             RuntimeServices.SetProperty(effect, "berserk", berserk);
             // effects is written back to the character so the berserk value is not lost on a
             // copied value.
-            UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[] { new UnityRuntimeServices.MemberValueTypeChange(c, "effects", effect) });
+            UnityRuntimeServices.PropagateValueTypeChanges(new UnityRuntimeServices.ValueTypeChange[] { new UnityRuntimeServices.MemberValueTypeChange(character_script, "effects", effect) });
         }
         yield break;
     }
